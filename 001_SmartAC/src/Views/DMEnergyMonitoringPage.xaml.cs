@@ -1,0 +1,18 @@
+using Syncfusion.SfChart.XForms;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Syncfusion.SfPicker.XForms;
+
+namespace SmartAC.Views
+{
+    public partial class DMEnergyMonitoringPage : ContentPage
+    {
+        public DMEnergyMonitoringPage()
+        {
+            InitializeComponent();
+
+            NavigationPage.SetHasBackButton(this, true);
+            NavigationPage.SetBackButtonTitle(this, "");
+        }
+    }
+}

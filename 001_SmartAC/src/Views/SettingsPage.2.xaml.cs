@@ -1,0 +1,9 @@
+namespace SmartAC.Views
+{
+    /// <summary>
+    /// Settings page.
+    /// </summary>
+    public partial class SettingsPage
+    {
+    }
+}
