@@ -1,5 +1,4 @@
 using SmartAC.Models;
-using SmartAC.Resources;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using SmartAC.Views.cell;
 using System.Diagnostics.CodeAnalysis;
 using System.Timers;
 using SmartAC.Models;

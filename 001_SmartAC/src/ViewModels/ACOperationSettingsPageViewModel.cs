@@ -19,7 +19,7 @@ using SmartAC.common;
 using SmartAC.Helper;
 using SmartAC.Models;
 using SmartAC.Models.ACServices;
-using SmartAC.Models.ACServices.CurrentACStateModel;
+using static SmartAC.Models.ACServices.CurrentACStateModel;
 using SmartAC.Models.MQTTServices;
 using SmartAC.Models.MQTTServices.MqttACCommandModel;
 using SmartAC.Resx;

@@ -12,7 +12,7 @@ using Prism.AppModel;
 using Syncfusion.SfPicker.XForms;
 using Xamarin.Forms;
 using System.Windows.Input;
-using SmartAC.Models.ACServices.CurrentACStateModel;
+using static SmartAC.Models.ACServices.CurrentACStateModel;
 using SmartAC.Services.RESTServices;
 using System.Collections.ObjectModel;
 using Acr.UserDialogs;

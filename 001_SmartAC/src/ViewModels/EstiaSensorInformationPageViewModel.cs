@@ -10,7 +10,7 @@ using SmartAC.Helper;
 using Prism.AppModel;
 using Syncfusion.SfPicker.XForms;
 using Xamarin.Forms;
-using SmartAC.Models.ACServices.CurrentACStateModel;
+using static SmartAC.Models.ACServices.CurrentACStateModel;
 using SmartAC.Services.RESTServices;
 using System.Collections.ObjectModel;
 using Acr.UserDialogs;

@@ -1,7 +1,7 @@
 using Prism;
 using Prism.Mvvm;
 using SmartAC.Helper;
-using SmartAC.Models.ACServices.CurrentACStateModel;
+using static SmartAC.Models.ACServices.CurrentACStateModel;
 using SmartAC.Services.FirmwareServices;
 using System;
 using Prism.Common;

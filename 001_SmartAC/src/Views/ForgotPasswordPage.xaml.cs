@@ -1,5 +1,5 @@
 using SmartAC.common;
-using SmartAC.common.Constants;
+using static SmartAC.common.Constants;
 using SmartAC.Helper;
 using SmartAC.Resx;
 using System;

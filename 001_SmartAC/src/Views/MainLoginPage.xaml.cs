@@ -2,7 +2,7 @@ using System;
 using Xamarin.Forms;
 using SmartAC.ViewModels;
 using Xamarin.Forms.Xaml;
-using SmartAC.common.Constants;
+using static SmartAC.common.Constants;
 using Rg.Plugins.Popup.Extensions;
 
 namespace SmartAC.Views

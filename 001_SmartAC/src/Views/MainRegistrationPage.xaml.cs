@@ -1,7 +1,7 @@
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using SmartAC.common;
-using SmartAC.common.Constants;
+using static SmartAC.common.Constants;
 using SmartAC.Helper;
 using SmartAC.ViewModels;
 using System;

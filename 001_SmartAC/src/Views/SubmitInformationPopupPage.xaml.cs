@@ -1,7 +1,7 @@
 using System;
 using Rg.Plugins.Popup.Extensions;
 using SmartAC.common;
-using SmartAC.common.Constants;
+using static SmartAC.common.Constants;
 using SmartAC.Resx;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

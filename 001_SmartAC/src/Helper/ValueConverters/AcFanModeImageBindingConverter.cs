@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using SmartAC.Resx;
-using SmartAC.Models.AddAcModels;
 using Xamarin.Forms;
 
 namespace SmartAC.Helper.ValueConverters

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using SmartAC.Models.AddAcModels;
 using SmartAC.Resx;
 using Xamarin.Forms;
 

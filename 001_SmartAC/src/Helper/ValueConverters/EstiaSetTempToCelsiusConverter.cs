@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using System;
 using SmartAC.Resx;
 using System.Globalization;
-using SmartAC.Interfaces.OrchestratorInterfaces.LocationInterface;
 using SmartAC.Models;
 
 namespace SmartAC.Helper.ValueConverters

@@ -6,7 +6,7 @@
  */
 using SmartAC.common;
 using SmartAC.Models.ACServices;
-using SmartAC.Models.ACServices.CurrentACStateModel;
+using static SmartAC.Models.ACServices.CurrentACStateModel;
 using SmartAC.Models.ACServices.DeleteAcMappingModel;
 using SmartAC.Models.ACServices.DeviceConfigModel;
 using SmartAC.Models.ACServices.RegisterMobileDeviceModel;

@@ -1,4 +1,3 @@
-using SmartAC.Helpers;
 using SmartAC.Resx;
 using System.Collections.Generic;
 

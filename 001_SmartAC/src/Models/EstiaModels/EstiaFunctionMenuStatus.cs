@@ -1,5 +1,4 @@
 using Prism.Mvvm;
-using SmartAC.Enums;
 
 namespace SmartAC.Models.EstiaModels
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SmartAC.common;
-using SmartAC.Interface;
 using static SmartAC.common.Constants;
 using Newtonsoft.Json;
 

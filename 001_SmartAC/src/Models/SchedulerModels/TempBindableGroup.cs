@@ -1,7 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using Prism.Mvvm;
-using SmartAC.common.Constants;
+using static SmartAC.common.Constants;
 using SmartAC.Helper;
 using SmartAC.Models.EstiaModels;
 using Xamarin.Forms;

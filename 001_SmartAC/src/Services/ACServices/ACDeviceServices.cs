@@ -8,7 +8,7 @@ using SmartAC.Interfaces.ACServices;
 using SmartAC.Interfaces.AddAcServices;
 using SmartAC.Interfaces.LoggingService;
 using SmartAC.Models.ACServices;
-using SmartAC.Models.ACServices.CurrentACStateModel;
+using static SmartAC.Models.ACServices.CurrentACStateModel;
 using SmartAC.Models.EnergyModels;
 using SmartAC.Resx;
 using SmartAC.Services.LoggerServices;
