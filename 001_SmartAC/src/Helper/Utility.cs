@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SmartAC.Models;
-using SmartAC.Orchestrators;
-using SmartAC.Interfaces.OrchestratorInterfaces;
 using SmartAC.Resx;
 using Xamarin.Forms;
 using System.Threading.Tasks;
@@ -16,7 +14,6 @@ using Plugin.Connectivity;
 using System.Text.RegularExpressions;
 using System.Linq;
 using Xamarin.Essentials;
-using SmartAC.Models.AzureModel;
 using SmartAC.Interfaces.LoggingService;
 using System.Globalization;
 using SmartAC.Services.LoggerServices;
@@ -25,7 +22,6 @@ using SmartAC.Models.SchedulerModels;
 using SmartAC.Net;
 using Newtonsoft.Json.Linq;
 using SmartAC.Interfaces.AddAcServices;
-using SmartAC.Models.AddAcModels;
 
 namespace SmartAC.Helper
 {
