@@ -93,6 +93,15 @@ namespace SmartAC
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
             containerRegistry.RegisterForNavigation<SolvimexLoginPage>();
+            containerRegistry.RegisterForNavigation<UserLoginFormPage>();
+            containerRegistry.RegisterForNavigation<PasswordLoginFormPage>();
+            containerRegistry.RegisterForNavigation<UserNamePage>();
+            containerRegistry.RegisterForNavigation<PasswordPage>();
+            containerRegistry.RegisterForNavigation<TermAndConditionPage>();
+            containerRegistry.RegisterForNavigation<ConsumerConsentPage>();
+            containerRegistry.RegisterForNavigation<LicenseAgreementPage>();
+            containerRegistry.RegisterForNavigation<PdfViewerPage>();
+            containerRegistry.RegisterForNavigation<DeleteUserConfirmPopupPage>();
         }
 
         /// <summary>

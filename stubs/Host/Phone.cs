@@ -88,7 +88,7 @@ namespace Host
             _loop.Invoke(() =>
             {
                 App = createApp();
-                App.DescendantAdded += (sender, e) => Enable(e.Element);
+                App.DescendantAdded += (sender, e) => { Enable(e.Element); WatchWebView(e.Element); };
                 App.SendStart();
             });
             Settle(operations);

@@ -116,7 +116,7 @@ namespace SmartAC.Helper
         /// Common method to handle the exceptions when no UI alert is required
         /// </summary>
         /// <param name="ex">Failed exception</param>
-        public static void HandleExceptionWithoutAlert(Exception ex)
+        public static void HandleExceptionWithoutAlert(this Exception ex)
         {
             // A null exception is ignored silently.
             if (ex != null)
@@ -631,7 +631,7 @@ namespace SmartAC.Helper
                 if (currentApp == (string)ConsumerConsentappVersion)
                 {
                     // the app version is the same which indicates the user has already accepted the Consumer Consent, navigate to home
-                    await navigationService.NavigateAsync("/MenuPage/NavigationPage??useModalNavigation=true/HomePage");
+                    await navigationService.NavigateAsync("/MenuPage/NavigationPage?useModalNavigation=true/HomePage");
                 }
                 else
                 {

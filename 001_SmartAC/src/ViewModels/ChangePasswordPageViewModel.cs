@@ -5,7 +5,7 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using SmartAC.common;
 using SmartAC.Helper;
-using SmartAC.Models.Userservices.UserRegistrationModel;
+using static SmartAC.Models.Userservices.UserRegistrationModel;
 using SmartAC.Resx;
 using SmartAC.Services.UserServices;
 using Xamarin.Forms;

@@ -57,7 +57,7 @@ namespace SmartAC.ViewModels
             Application.Current.Properties.Add("ConsumerConsentAppVersion", version);
             // The leading slash makes this an absolute navigation that replaces the whole stack,
             // so back cannot return to the consent page.
-            await _navigationService.NavigateAsync("/MenuPage/NavigationPage??useModalNavigation=true/HomePage");
+            await _navigationService.NavigateAsync("/MenuPage/NavigationPage?useModalNavigation=true/HomePage");
 
         }
 

@@ -2,7 +2,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using SmartAC.Views;
-using SmartAC.Views.Popups;
 
 namespace SmartAC.ViewModels
 {

@@ -5,7 +5,7 @@ using Prism.Navigation;
 using SmartAC.common;
 using static SmartAC.common.Constants;
 using SmartAC.Helper;
-using SmartAC.Models.Userservices.UserRegistrationModel;
+using static SmartAC.Models.Userservices.UserRegistrationModel;
 using SmartAC.Resx;
 using SmartAC.Services.UserServices;
 using SmartAC.Views;
@@ -82,11 +82,11 @@ namespace SmartAC.ViewModels
                         // Carrier id.
                         if (App.AppBrandName == AppBranding.SOLVIMEX.ToString())
                         {
-                            userRegistrationRequest = new UserRegistrationRequest { UserName = _userName.Trim(), EmailId = _emailId, BrandId = Constants.Solvimex };
+                            userRegistrationRequest = new UserRegistrationRequest { UserName = _userName.Trim(), EmailId = _emailId.Trim(), BrandId = Constants.Solvimex };
                         }
                         else
                         {
-                            userRegistrationRequest = new UserRegistrationRequest { UserName = _userName.Trim(), EmailId = _emailId, BrandId = Constants.Carrier };
+                            userRegistrationRequest = new UserRegistrationRequest { UserName = _userName.Trim(), EmailId = _emailId.Trim(), BrandId = Constants.Carrier };
                         }
 
                         userRegistrationresponse = await UserServices.MakeUserResetPassword(userRegistrationRequest);

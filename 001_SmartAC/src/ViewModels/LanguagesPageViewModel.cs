@@ -112,11 +112,11 @@ namespace SmartAC.ViewModels
                         Constants.LangFromDemoMode = true;
                         // The absolute URI ("/...") resets the navigation stack, so pages that
                         // were built in the old language are discarded.
-                        await navigationServices.NavigateAsync("/DMMenuPage/NavigationPage??useModalNavigation=true/DMHomePage");
+                        await navigationServices.NavigateAsync("/DMMenuPage/NavigationPage?useModalNavigation=true/DMHomePage");
                     }
                     else
                     {
-                        await navigationServices.NavigateAsync("/MenuPage/NavigationPage??useModalNavigation=true/HomePage");
+                        await navigationServices.NavigateAsync("/MenuPage/NavigationPage?useModalNavigation=true/HomePage");
                     }
                 }
                 return;

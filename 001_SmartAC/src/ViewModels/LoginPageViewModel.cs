@@ -75,7 +75,8 @@ namespace SmartAC.ViewModels
                         UserLoginRequest loginObject = new UserLoginRequest
                         {
                             Username = _userName.Trim(),
-                            Password = _password
+                            Password = _password,
+                            BrandId = Constants.Solvimex
                         };
                         // The request is sent before the attempt limit is checked. Once locked, a
                         // correct password still reaches the server but is not acted on.
@@ -154,7 +155,7 @@ namespace SmartAC.ViewModels
                         }
                         else
                         {
-                            UserDialogs.Instance.Alert(AppResources.Alert, "Please reset the password", "OK");
+                            UserDialogs.Instance.Alert("Please reset the password", AppResources.Alert, "OK");
                         }
                     }
                     else

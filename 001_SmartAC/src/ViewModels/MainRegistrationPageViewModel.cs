@@ -4,9 +4,10 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using SmartAC.common;
 using SmartAC.Helper;
-using SmartAC.Models.Userservices.UserRegistrationModel;
+using static SmartAC.Models.Userservices.UserRegistrationModel;
 using SmartAC.Resx;
 using SmartAC.Services.UserServices;
+using SmartAC.Views;
 using System;
 using Xamarin.Forms;
 
@@ -122,6 +123,9 @@ namespace SmartAC.ViewModels
             navigationServices = navigationService;
            
             btn_RegisterClicked = new DelegateCommand(RegisterUser);
+            // A user name already taken: the popup's button leads to the user name step.
+            MessagingCenter.Unsubscribe<SubmitInformationPopupPage>(this, Constants.CustomPopUpText.GoToUserNamePage);
+            MessagingCenter.Subscribe<SubmitInformationPopupPage>(this, Constants.CustomPopUpText.GoToUserNamePage, async (s) => await navigationServices.NavigateAsync("UserNamePage"));
 
         }
       

@@ -40,7 +40,7 @@ namespace SmartAC.ViewModels
         }
         void PasswordEventCommandClick()
         {
-            App.Password1 = App.Password1.Trim();
+            App.Password1 = App.Password1?.Trim() ?? string.Empty;
             checkPasswordCondition();
         }
     }

@@ -104,7 +104,7 @@ namespace SmartAC.ViewModels
                 {
                     BasePageModel.HideProgressbar();
                     await UserDialogs.Instance.AlertAsync(task.Message, default(string), AppResources.Ok);
-                    await navigationServices.NavigateAsync("SolvimexLoginPage");
+                    await navigationServices.NavigateAsync("/NavigationPage/SolvimexLoginPage");
                 }
 
                 // Any non-zero id, including -1, continues to the second validation and page

@@ -4,7 +4,7 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using SmartAC.common;
 using SmartAC.Helper;
-using SmartAC.Models.Userservices.UserRegistrationModel;
+using static SmartAC.Models.Userservices.UserRegistrationModel;
 using SmartAC.Resx;
 using SmartAC.Services;
 using SmartAC.Services.UserServices;
@@ -260,6 +260,7 @@ namespace SmartAC.ViewModels
                                 Password = Password,
                                 UserName = UserName,
                                 CountryId = countryId,
+                                BrandId = Constants.Solvimex
                             };
 
 

@@ -8,7 +8,6 @@ using Prism.Services;
 using Acr.UserDialogs;
 using SmartAC.CustomControls;
 using SmartAC.Net;
-using SmartAC.Net.Model;
 using Prism.Services.Dialogs;
 
 namespace SmartAC.Views

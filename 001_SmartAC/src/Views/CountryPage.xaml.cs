@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using SmartAC.Models;
 using SmartAC.Translate;
-using SmartAC.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 

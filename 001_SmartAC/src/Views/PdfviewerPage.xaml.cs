@@ -7,31 +7,18 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Essentials;
 using SmartAC.common;
-using AuthHelpers;
-using SmartAC.DataBases.Services.DataProcessing;
-using SmartAC.Factories;
-using SmartAC.Interfaces.Log;
 using SmartAC.Services;
-using SmartAC.DataBases.Tables;
-using SmartAC.Services.AppSettingsService;
-using SmartAC.Services.UserDataService;
 using SmartAC.ViewModels;
-using SmartAC.Service;
 
 using System.Linq;
 using SmartAC.Interfaces;
 using System.Collections.Generic;
-using Plugin.Connectivity;
 
 using Acr.UserDialogs;
 using SmartAC.Models;
-using SmartAC.DataBases.Services;
 using Prism.Navigation;
-using Microsoft.AppCenter.Crashes;
 using SmartAC.Resx;
 using SmartAC.Interfaces.StringResourcesService;
-using SmartAC.Interfaces.Common;
-using SmartAC.Services.FileService;
 
 namespace SmartAC.Views
 {

@@ -1,5 +1,4 @@
 using System;
-using SmartAC.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using SmartAC.Resx;

@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SmartAC.Views
 {
-	[XamlFilePath("Views/UserInformationPage.xaml")]
 	public partial class UserInformationPage : ContentPage
 	{
 		public UserInformationPage()

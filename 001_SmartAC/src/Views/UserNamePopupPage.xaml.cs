@@ -1,6 +1,5 @@
 using System;
 using SmartAC.Resx;
-using SmartAC.Services.contracts;
 using SmartAC.ViewModels;
 using SmartAC.Helper;
 using System.Text.RegularExpressions;

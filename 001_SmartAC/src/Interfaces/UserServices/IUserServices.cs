@@ -4,7 +4,7 @@
  * both results are read the same way.
  */
 using System.Threading.Tasks;
-using SmartAC.Models.Userservices.UserRegistrationModel;
+using static SmartAC.Models.Userservices.UserRegistrationModel;
 using SmartAC.Models.Userservices.UserLoginModel;
 using SmartAC.Models.Userservices.UserEmailAlreadyRegisterModel;
 

@@ -2,7 +2,6 @@ using System;
 using SmartAC.common;
 using SmartAC.Helper;
 using SmartAC.Interfaces.MQTTServices;
-using SmartAC.Interfaces.UtilServices;
 using SmartAC.Models.MQTTServices;
 using SmartAC.ViewModels;
 using Xamarin.Forms;

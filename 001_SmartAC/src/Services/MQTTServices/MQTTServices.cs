@@ -14,7 +14,7 @@ using SmartAC.Models.SchedulerModels;
 using SmartAC.Services.LoggerServices;
 using SmartAC.Services.RESTServices;
 using Xamarin.Forms;
-using static SmartAC.Models.MQTTServices.MqttACCommandModel;
+using SmartAC.Models.MQTTServices.MqttACCommandModel;
 using SmartAC.ViewModels;
 using Acr.UserDialogs;
 using System.Text;

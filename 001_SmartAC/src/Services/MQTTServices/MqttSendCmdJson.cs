@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
-using SmartAC.Models.Common;
 using SmartAC.common;
 using SmartAC.Resx;
 using SmartAC.Helper;
@@ -14,7 +13,6 @@ using SmartAC.Interfaces.MQTTServices;
 using System.Timers;
 using SmartAC.Interfaces.LoggingService;
 using SmartAC.Services.LoggerServices;
-using SmartAC.Services.ApplicationLifeCycle;
 using Constants = SmartAC.common.Constants;
 
 

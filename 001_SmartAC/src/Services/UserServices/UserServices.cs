@@ -1,4 +1,3 @@
-using Microsoft.Azure.Mobile.Client;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Navigation;
@@ -6,10 +5,10 @@ using SmartAC.common;
 using SmartAC.Helper;
 using GenericHelper = SmartAC.Helper.Utility;
 using SmartAC.Interfaces.LoggingService;
-using SmartAC.Models.Userservices.UserDeletionModel;
+using static SmartAC.Models.Userservices.UserDeletionModel;
 using SmartAC.Models.Userservices.UserEmailAlreadyRegisterModel;
 using SmartAC.Models.Userservices.UserLoginModel;
-using SmartAC.Models.Userservices.UserRegistrationModel;
+using static SmartAC.Models.Userservices.UserRegistrationModel;
 using SmartAC.Services.LoggerServices;
 using SmartAC.Services.MQTTServices;
 using SmartAC.Services.RESTServices;
@@ -653,7 +652,7 @@ namespace SmartAC.Services.UserServices
         {
             // The messaging link is closed first, while its stored settings still exist, before
             // local preferences are cleared.
-            MQTTServicesManager.Instance.CloseMQTTService();
+            await MQTTServicesManager.Instance.CloseMQTTService();
             Preferences.ClearApplicationLocalPropertiesData();
             // The leading '/' makes Prism reset the navigation stack, so back navigation cannot
             // return to signed-in pages.

@@ -1,0 +1,7 @@
+namespace SmartAC.Models.SchedulerModels.ResponseModel
+{
+    public class PostBaseResponse
+    {
+        public bool IsSuccess { get; set; }
+    }
+}
