@@ -6,7 +6,11 @@ using Prism.Unity;
 using SmartAC.common;
 using SmartAC.Helper;
 using SmartAC.Interfaces.UserServices;
+using SmartAC.Interfaces.MQTTServices;
 using SmartAC.Resx;
+using SmartAC.Services.CmsServices;
+using SmartAC.Services.MQTTServices;
+using SmartAC.Services.SchedulerServices;
 using SmartAC.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -44,6 +48,7 @@ namespace SmartAC
         public static string AlertTitleStr;
         public static string AlertMsgStr;
         public static bool IsRemoveAdapterWhenBootUp;
+        public static CmsItemDatabase CmsDatabase = new CmsItemDatabase();
 
         public App() : base()
         {
@@ -92,16 +97,81 @@ namespace SmartAC
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            containerRegistry.RegisterForNavigation<SolvimexLoginPage>();
-            containerRegistry.RegisterForNavigation<UserLoginFormPage>();
-            containerRegistry.RegisterForNavigation<PasswordLoginFormPage>();
-            containerRegistry.RegisterForNavigation<UserNamePage>();
-            containerRegistry.RegisterForNavigation<PasswordPage>();
-            containerRegistry.RegisterForNavigation<TermAndConditionPage>();
+            containerRegistry.RegisterForNavigation<ACOperationSettingsPage>();
+            containerRegistry.RegisterForNavigation<AddAcByAdapterTypePage>();
+            containerRegistry.RegisterForNavigation<AddAcByModePage>();
+            containerRegistry.RegisterForNavigation<CYRONIXOperationSettingsPage>();
+            containerRegistry.RegisterForNavigation<ChangePasswordPage>();
+            containerRegistry.RegisterForNavigation<ChildLockPage>();
+            containerRegistry.RegisterForNavigation<ChooseScanOptionPage>();
+            containerRegistry.RegisterForNavigation<ConfirmationPopUpPage>();
             containerRegistry.RegisterForNavigation<ConsumerConsentPage>();
+            containerRegistry.RegisterForNavigation<CountryPage>();
+            containerRegistry.RegisterForNavigation<CustomScanPage>();
+            containerRegistry.RegisterForNavigation<DMEnergyMonitoringPage>();
+            containerRegistry.RegisterForNavigation<DMEstiaOperationSettingsPage>();
+            containerRegistry.RegisterForNavigation<DMHomePage>();
+            containerRegistry.RegisterForNavigation<DMSchedulerEstiaPage>();
+            containerRegistry.RegisterForNavigation<DMSchedulerPage>();
+            containerRegistry.RegisterForNavigation<DateandTimePage>();
+            containerRegistry.RegisterForNavigation<EnergyCostCalculatorPopup>();
+            containerRegistry.RegisterForNavigation<EnergyDisplayTypePage>();
+            containerRegistry.RegisterForNavigation<EnergyExportPopupPage>();
+            containerRegistry.RegisterForNavigation<EnergyMonitoringPage>();
+            containerRegistry.RegisterForNavigation<EnergyMonitoringSettingPage>();
+            containerRegistry.RegisterForNavigation<EstiaOperationSettingsPage>();
+            containerRegistry.RegisterForNavigation<EstiaSensorInformationPage>();
+            containerRegistry.RegisterForNavigation<ForgotPasswordPage>();
+            containerRegistry.RegisterForNavigation<HomePage>();
+            containerRegistry.RegisterForNavigation<LanguagesPage>();
             containerRegistry.RegisterForNavigation<LicenseAgreementPage>();
+            containerRegistry.RegisterForNavigation<LoginPage>();
+            containerRegistry.RegisterForNavigation<MainLoginPage>();
+            containerRegistry.RegisterForNavigation<MainRegistrationPage>();
+            containerRegistry.RegisterForNavigation<MessagesWebPage>();
+            containerRegistry.RegisterForNavigation<OperationSettingsPage>();
             containerRegistry.RegisterForNavigation<PdfViewerPage>();
+            containerRegistry.RegisterForNavigation<RegistrationFormPage>();
+            containerRegistry.RegisterForNavigation<RepeatScheduleSettingPage>();
+            containerRegistry.RegisterForNavigation<ScanPage>();
+            containerRegistry.RegisterForNavigation<ScanResultPage>();
+            containerRegistry.RegisterForNavigation<ScheduleEstiaOperationSettingsPage>();
+            containerRegistry.RegisterForNavigation<SchedulerEstiaPage>();
+            containerRegistry.RegisterForNavigation<SchedulerEstiaSlotsPage>();
+            containerRegistry.RegisterForNavigation<SchedulerPage>();
+            containerRegistry.RegisterForNavigation<SchedulerSlotsPage>();
+            containerRegistry.RegisterForNavigation<ServiceFunctionPage>();
+            containerRegistry.RegisterForNavigation<ServiceFunctionWebPage>();
+            containerRegistry.RegisterForNavigation<SettingsPage>();
+            containerRegistry.RegisterForNavigation<SolvimexLoginPage>();
+            containerRegistry.RegisterForNavigation<TermAndConditionPage>();
+            containerRegistry.RegisterForNavigation<TimeZonePage>();
+            containerRegistry.RegisterForNavigation<UserInformationPage>();
+            containerRegistry.RegisterForNavigation<UserLoginFormPage>();
+            containerRegistry.RegisterForNavigation<UserNamePage>();
+            containerRegistry.RegisterForNavigation<UserRegistrationPage>();
+            containerRegistry.RegisterForNavigation<WifiAdapterSettingPage>();
+            containerRegistry.RegisterForNavigation<WifiRouterPage>();
+            containerRegistry.RegisterForNavigation<WirelessAdapterManualPage>();
+            containerRegistry.RegisterForNavigation<MenuPage>();
+            containerRegistry.RegisterForNavigation<DMMenuPage>();
+            containerRegistry.RegisterForNavigation<CalendarPopupPage>();
+            containerRegistry.RegisterForNavigation<ProgressbarPopupPage>();
+            containerRegistry.RegisterForNavigation<AddAcWifiConnectionNotePopupPage>();
             containerRegistry.RegisterForNavigation<DeleteUserConfirmPopupPage>();
+            containerRegistry.RegisterForNavigation<GenericApModeGuidePage>();
+            containerRegistry.RegisterForNavigation<ApModeGuidePage>();
+            containerRegistry.RegisterForNavigation<AdapterBuiltinTypePairingPage>();
+            containerRegistry.RegisterForNavigation<CustomDatePickerPopupPage>();
+            containerRegistry.RegisterForNavigation<FirmwareUpdatePopupPage>();
+            containerRegistry.RegisterForNavigation<HomeRouterWpsGuidePage>();
+            containerRegistry.RegisterForNavigation<MessagesPage>();
+            containerRegistry.RegisterForNavigation<PushNotificationPopup>();
+            containerRegistry.RegisterForNavigation<PasswordLoginFormPage>();
+            containerRegistry.RegisterForNavigation<PasswordPage>();
+            containerRegistry.RegisterForNavigation<AppServiceFunctionPage>();
+            containerRegistry.Register<ISchedulerService, SchedulerService>();
+            containerRegistry.Register<IMqttSendCmdJson, MqttSendCmdJson>();
         }
 
         /// <summary>

@@ -16,6 +16,13 @@ namespace Host
             DependencyService.RegisterSingleton<ILocalizationService>(new LocalizationService(phone));
             DependencyService.RegisterSingleton<IAppVersionAndBuild>(new AppVersionAndBuild(typeof(IAppVersionAndBuild).Assembly));
             DependencyService.RegisterSingleton<IStringResourcesService>(new StringResources());
+            var phoneServices = new PhoneServices(phone);
+            DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.IWifiSetting>(phoneServices);
+            DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.IRemoveAdapter>(phoneServices);
+            DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.ICameraPermission>(phoneServices);
+            DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.ILocationPermission>(phoneServices);
+            DependencyService.RegisterSingleton<SmartAC.Interfaces.ACServices.IPingDNS>(phoneServices);
+            DependencyService.RegisterSingleton<SmartAC.Interfaces.ExternalServices.IOpenAppService>(phoneServices);
         }
     }
 

@@ -238,6 +238,11 @@ namespace Host
                 case "scan":
                     LastScan = rest;
                     Print($"[camera] reads: {rest}");
+                    var camera = (Element)PopupNavigation.Instance.PopupStack.LastOrDefault() ?? VisiblePage(out _);
+                    foreach (var scanner in camera?.Descendants().OfType<SmartAC.CustomControls.BarcodeScanner>() ?? Enumerable.Empty<SmartAC.CustomControls.BarcodeScanner>())
+                    {
+                        scanner.ReceiveBarcode(rest);
+                    }
                     break;
             }
         }

@@ -31,6 +31,13 @@ namespace Host
         List<Item> _newRows;
         bool _active;
 
+        static readonly BindablePropertyKey IsFocusedKey = (BindablePropertyKey)typeof(VisualElement)
+            .GetField("IsFocusedPropertyKey", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+
+        /// <summary>What a platform renderer reports when a view gets or loses the focus (raises Focused/Unfocused).</summary>
+        static void SetFocused(VisualElement element, bool focused) =>
+            ((IElementController)element).SetValueFromRenderer(IsFocusedKey, focused);
+
         string Render()
         {
             try
@@ -174,6 +181,20 @@ namespace Host
                     {
                         editor.Text = text;
                         ((IEditorController)editor).SendCompleted();
+                    });
+                    return;
+                case TimePicker timePicker:
+                    Add(depth, "time picker: " + timePicker.Time.ToString(@"hh\:mm"), timePicker, type: text =>
+                    {
+                        // As a phone's picker dialog: focus, the chosen time, unfocus.
+                        if (!TimeSpan.TryParse(text, out var time))
+                        {
+                            Print("not a time (HH:mm): " + text);
+                            return;
+                        }
+                        SetFocused(timePicker, true);
+                        timePicker.Time = time;
+                        SetFocused(timePicker, false);
                     });
                     return;
                 case Switch toggle:

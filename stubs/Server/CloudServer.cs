@@ -97,6 +97,9 @@ namespace Server
             });
             server.MapAccounts(app);
             server.MapContent(app);
+            server.StartHub();
+            server.MapHub(app);
+            server.MapAirConditioners(app);
             app.StartAsync().GetAwaiter().GetResult();
             server._app = app;
             server.BaseUrl = app.Services.GetRequiredService<IServer>().Features
@@ -109,6 +112,7 @@ namespace Server
             var app = _app;
             _app = null;
             if (app == null) return;
+            StopHub();
             app.StopAsync().GetAwaiter().GetResult();
             app.DisposeAsync().AsTask().GetAwaiter().GetResult();
         }
@@ -212,15 +216,23 @@ namespace Server
 
         public static int Main(string[] args)
         {
-            // --urls URL (default http://127.0.0.1:5080), --token-lifetime SECONDS (default 3600)
+            // --urls URL (default http://127.0.0.1:5080), --token-lifetime SECONDS (default 3600),
+            // --units USER:N (N simulated air conditioners that belong to USER once USER registers)
             string url = "http://127.0.0.1:5080", lifetime = null;
+            var units = new List<string>();
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls") url = args[++i];
                 else if (args[i] == "--token-lifetime") lifetime = args[++i];
+                else if (args[i] == "--units") units.Add(args[++i]);
             }
             using var server = Start(url.Split(';')[0]);
             if (lifetime != null) server.TokenLifetimeSeconds = int.Parse(lifetime);
+            foreach (var unit in units)
+            {
+                var parts = unit.Split(':');
+                for (int n = 1; n <= int.Parse(parts[1]); n++) server.AddAirConditioner(parts[0], "Unit " + n);
+            }
             Console.WriteLine("Cloud stand-in listening on " + server.BaseUrl + " (Ctrl+C to stop)");
             server._app.WaitForShutdownAsync().GetAwaiter().GetResult();
             return 0;

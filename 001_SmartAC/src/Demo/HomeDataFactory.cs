@@ -62,7 +62,7 @@ namespace SmartAC.Demo
             ResObj Resobjall = new ResObj()
             {
                 GroupId = "3",
-                GroupName = AppResources.All,
+                GroupName = Constants.All,
                 ACList = GetACList("3"),
                 PowerOnOffImage = "on_40"
             };

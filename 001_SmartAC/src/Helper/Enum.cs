@@ -163,4 +163,13 @@ namespace SmartAC.Helper
         Connected = 1,
         Disconnected =2
     }
+
+    /// <summary>
+    /// Weekly schedule switch of a heat pump, sent as two hex digits ("01" on, "02" off).
+    /// </summary>
+    public enum SchedulerStatus
+    {
+        On = 1,
+        Off = 2
+    }
 }

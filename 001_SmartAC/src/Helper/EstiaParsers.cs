@@ -258,10 +258,10 @@ namespace SmartAC.Helper
             try
             {
                 var hourMin = data?.SlotTime?.Split('.');
-                string hour = hourMin?[0];
-                // A SlotTime without minutes gets "00". Hour and minute are not padded, so a
-                // single-digit hour shortens the record below 24 characters.
-                string minute = hourMin.Length == 2 ? hourMin[1] : "00";
+                string hour = hourMin?[0].PadLeft(2, '0');
+                // A SlotTime without minutes gets "00"; hour and minute are padded to two digits,
+                // so the record keeps its 24 characters.
+                string minute = hourMin.Length == 2 ? hourMin[1].PadLeft(2, '0') : "00";
                 // Enum value 0 is written as "ff", the unset marker that GetParsedProgram skips.
                 string e5DHWOnOff = (int)data.DHWOnOff == 0 ? "ff" : ((int)data.DHWOnOff).ToString("x2");
                 string e6DHWSetTemp = string.IsNullOrEmpty(data.DHWSetTemp) ? "ff" : data.DHWSetTemp;

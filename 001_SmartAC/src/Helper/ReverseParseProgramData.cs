@@ -25,9 +25,9 @@ namespace SmartAC.Helper
             try
             {
                 var splittedSlot = data?.SlotTime?.Split(new[] { '.' });
-                var convertedSlotHour = splittedSlot?[0];
-                // A slot time without a dot gets "00" as minutes.
-                var convertedSlotMinutes = splittedSlot.Length == 2 ? splittedSlot[1] : "00";
+                var convertedSlotHour = splittedSlot?[0].PadLeft(2, '0');
+                // A slot time without a dot gets "00" as minutes; both parts are padded to two digits.
+                var convertedSlotMinutes = splittedSlot.Length == 2 ? splittedSlot[1].PadLeft(2, '0') : "00";
 
                 var convertedStatus = GetProgramStatus(data.Status);
                 // An off entry keeps only time and status: 4 + 2 + 10 "f" = 16 characters, with

@@ -10,6 +10,7 @@ using System.Timers;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using Nito.Mvvm;
+using Prism.AppModel;
 using Prism.Commands;
 using Prism.Common;
 using Prism.Mvvm;
@@ -70,7 +71,7 @@ namespace SmartAC.ViewModels
         private string drymodebutton = "dry_off_48.png";
         private string hotmodeButton = "heat_off_48.png";
         private string fanmodeButton = "fan_off_48.png";
-        protected ObservableCollection<Models.Grouping<string, RadioOption>> RadioOptionsList = new ObservableCollection<Models.Grouping<string, RadioOption>>();
+        protected ObservableCollection<Helper.Grouping<string, RadioOption>> RadioOptionsList = new ObservableCollection<Helper.Grouping<string, RadioOption>>();
         private List<OperationSettingsLookUpModel> lookUptable;
         public bool applySettingToGroup = false;
         public bool applySettingToAll = false;
@@ -124,7 +125,7 @@ namespace SmartAC.ViewModels
         /// then keeps the power button in the off state even if the unit reports On.
         /// </summary>
         public static bool _isTimerOnModeSet = false;
-        private ObservableCollection<Models.Grouping<string, RadioOption>> _timerList = new ObservableCollection<Models.Grouping<string, RadioOption>>();
+        private ObservableCollection<Helper.Grouping<string, RadioOption>> _timerList = new ObservableCollection<Helper.Grouping<string, RadioOption>>();
         private RadioOption _TimerSelectedItemListView = new RadioOption(RadioCategory.CategoryA);
         private HomeAcBindableGroup _selectedItemListview;
         private List<HomeAcBindableGroup> _lstOfAcs = new List<HomeAcBindableGroup>();
@@ -418,7 +419,7 @@ namespace SmartAC.ViewModels
             get { return _isScrollEnabled; }
             set { _isScrollEnabled = value; RaisePropertyChanged(); }
         }
-        public ObservableCollection<Models.Grouping<string, RadioOption>> TimerListItemSource
+        public ObservableCollection<Helper.Grouping<string, RadioOption>> TimerListItemSource
         {
             get { return _timerList; }
             set { _timerList = value; RaisePropertyChanged(); }
@@ -699,7 +700,7 @@ namespace SmartAC.ViewModels
                 if (itemTapped == null)
                     return;
                 // found the group now select item
-                foreach (Models.Grouping<string, RadioOption> grouping in RadioOptionsList)
+                foreach (Helper.Grouping<string, RadioOption> grouping in RadioOptionsList)
                 {
                     // The option is selected in place, because the list works on a copy and this
                     // item is the one the list shows.
@@ -926,9 +927,9 @@ namespace SmartAC.ViewModels
                 // category name.
                 var mycustomgroupfilelist =
                   from x in groups
-                  select new Models.Grouping<string, RadioOption>(x.Key.ToString(), x);
+                  select new Helper.Grouping<string, RadioOption>(x.Key.ToString(), x);
 
-                RadioOptionsList = new ObservableCollection<Models.Grouping<string, RadioOption>>(mycustomgroupfilelist);
+                RadioOptionsList = new ObservableCollection<Helper.Grouping<string, RadioOption>>(mycustomgroupfilelist);
 
                 TimerListItemSource = RadioOptionsList;
             }
@@ -1019,7 +1020,7 @@ namespace SmartAC.ViewModels
                                SwingConfigViewModel.IsSwingConfigVisible = false;
                            });
                         }
-                        else if (cleanString == ((int)TimerEnum.OffRelative).ToString() && Constants.Triggered)
+                        else if (cleanString == ((int)TimerEnum.OffRelative).ToString("X2") && Constants.Triggered)
                         {
                             TimerMode = AppResources.Timer;
                             TimerToShow = string.Empty;
@@ -2274,7 +2275,7 @@ namespace SmartAC.ViewModels
             }
             else
             {
-                HiPowerIconOpacity = Constants.NotSupported;
+                EightDegreeIconOpacity = Constants.NotSupported;
             }
         }
         /// <summary>
@@ -4251,11 +4252,11 @@ namespace SmartAC.ViewModels
             }
             if (applySettingToGroup)
             {
-                MQTTServicesManager.Instance.RestartSendCommandTimer(acidTobeSelected, AcConfiguration, isFromGroup: true);
+                MQTTServicesManager.Instance.RestartSendCommandTimer(acidTobeSelected, AcConfiguration, isGroupCommand: true);
             }
             else if (applySettingToAll)
             {
-                MQTTServicesManager.Instance.RestartSendCommandTimer(AllAcIds, AcConfiguration, isFromGroup: true);
+                MQTTServicesManager.Instance.RestartSendCommandTimer(AllAcIds, AcConfiguration, isGroupCommand: true);
             }
             else
             {
@@ -4303,7 +4304,7 @@ namespace SmartAC.ViewModels
             MessagingCenter.Unsubscribe<object, TemperatureNotification>(this, Constants.GET_TEMPERATURE);
             MessagingCenter.Unsubscribe<object>(this, Constants.RESET_AC_CONFIG);
             MessagingCenter.Unsubscribe<MQTTServices, MQTTSendCommandStatusModel>(this, Constants.MQTT_SENDCOMMAND_STATUS);
-            MessagingCenter.Unsubscribe<WifiAdapterSettingPageViewModel, CurrentAcInformation>(this, Constants.WIFIADAPTER_NEW_FIRMWAREAVAILABLE);
+            MessagingCenter.Unsubscribe<FirmwareServiceManager, CurrentAcInformation>(this, Constants.WIFIADAPTER_NEW_FIRMWAREAVAILABLE);
             navigatingFromACPage = true;
         }
         /// <summary>
@@ -4322,7 +4323,7 @@ namespace SmartAC.ViewModels
             {
                 UpdateModeTemperature(args2);
             });
-            MessagingCenter.Subscribe<WifiAdapterSettingPageViewModel, CurrentAcInformation>(this, Constants.WIFIADAPTER_NEW_FIRMWAREAVAILABLE, (arg1, arg2) =>
+            MessagingCenter.Subscribe<FirmwareServiceManager, CurrentAcInformation>(this, Constants.WIFIADAPTER_NEW_FIRMWAREAVAILABLE, (arg1, arg2) =>
             {
                 if (CurrentAcStateData != null && CurrentAcStateData.CurrentAcInfo != null)
                 {

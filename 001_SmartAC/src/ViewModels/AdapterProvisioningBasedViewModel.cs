@@ -8,7 +8,7 @@ using SmartAC.common;
 using SmartAC.Helper;
 using SmartAC.Interfaces.ACServices;
 using SmartAC.Models.ACServices;
-using SmartAC.Models.ACServices.DeviceConfigModel;
+using static SmartAC.Models.ACServices.DeviceConfigModel;
 using SmartAC.Resx;
 using SmartAC.Services.ACServices;
 using System;
@@ -212,13 +212,13 @@ namespace SmartAC.ViewModels
                     MessagingCenter.Unsubscribe<AdapterPairingBasedViewModel>(this, "RetryPairingSuccess");
                     await UpdateProgressDialog(10, AppResources.AcProvisioningSetAdaptorToWifiRouter);
 
-                    // The firmware info is expected as "code-version". A value without a '-' makes
-                    // data[1] throw here.
+                    // The firmware info is expected as "code-version". A value without a '-' has no
+                    // version, so no OTA is offered for it.
                     if (!string.IsNullOrEmpty(Constants.SaveAdapterFirmwareInfo))
                     {
                         String[] data = Constants.SaveAdapterFirmwareInfo.Split('-');
                         string currentFwCode = data[0];
-                        string currentFwVersion = data[1];
+                        string currentFwVersion = data.Length > 1 ? data[1] : string.Empty;
 
                         OTASetup Ota_data = null;
                         List<Models.ACServices.AddACFirmware> firmwares = AddACManager.Instance.addACManagement?.Firmwares;
@@ -228,7 +228,7 @@ namespace SmartAC.ViewModels
                             // OTA data is sent only when an enabled firmware entry for this code
                             // has a newer version than the adapter's. For example, adapter 1.2
                             // against server 1.3 compares below 0, so an update is sent.
-                            if (firmware != null && !string.IsNullOrEmpty(firmware.Version) && AddACManager.Instance.CompareVersion(currentFwVersion, firmware.Version) < 0)
+                            if (firmware != null && !string.IsNullOrEmpty(currentFwVersion) && !string.IsNullOrEmpty(firmware.Version) && AddACManager.Instance.CompareVersion(currentFwVersion, firmware.Version) < 0)
                             {
                                 Ota_data = new OTASetup
                                 {

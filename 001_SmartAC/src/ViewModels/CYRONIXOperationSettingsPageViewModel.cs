@@ -224,13 +224,13 @@ namespace SmartAC.ViewModels
                                 tempObjAuto.IsModified = true;
                                 // A stored temperature of 0 is treated as unset, and the default
                                 // command temperature is sent instead.
-                                MessagingCenter.Send(this, "MessageReceived", tempObjAuto.CurrentValue.ToString() != "0" ? tempObjAuto.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
+                                MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceived", tempObjAuto.CurrentValue.ToString() != "0" ? tempObjAuto.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
                             }
                         }
                         else
                         {
                             BackgroundColors = "OffmodeImage";
-                            MessagingCenter.Send(this, "MessageReceived", tempObjAuto.CurrentValue.ToString() != "0" ? tempObjAuto.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
+                            MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceived", tempObjAuto.CurrentValue.ToString() != "0" ? tempObjAuto.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
                         }
                         // Model "1" gets its own feature restrictions. Every other model has all
                         // merit features disabled and marked unsupported.
@@ -255,13 +255,13 @@ namespace SmartAC.ViewModels
                             if (AcConfiguration.Temparature != null)
                             {
                                 tempObjCools.IsModified = true;
-                                MessagingCenter.Send(this, "MessageReceived", tempObjCools.CurrentValue.ToString() != "0" ? tempObjCools.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
+                                MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceived", tempObjCools.CurrentValue.ToString() != "0" ? tempObjCools.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
                             }
                         }
                         else
                         {
                             BackgroundColors = "OffmodeImage";
-                            MessagingCenter.Send(this, "MessageReceived", tempObjCools.CurrentValue.ToString() != "0" ? tempObjCools.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
+                            MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceived", tempObjCools.CurrentValue.ToString() != "0" ? tempObjCools.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
                         }
                         if (CurrentAcStateData.CurrentAcInfo.Model == "1")
                         {
@@ -284,13 +284,13 @@ namespace SmartAC.ViewModels
                             if (AcConfiguration.Temparature != null)
                             {
                                 tempObjDry.IsModified = true;
-                                MessagingCenter.Send(this, "MessageReceived", tempObjDry.CurrentValue.ToString() != "0" ? tempObjDry.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
+                                MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceived", tempObjDry.CurrentValue.ToString() != "0" ? tempObjDry.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
                             }
                         }
                         else
                         {
                             BackgroundColors = "OffmodeImage";
-                            MessagingCenter.Send(this, "MessageReceived", tempObjDry.CurrentValue.ToString() != "0" ? tempObjDry.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
+                            MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceived", tempObjDry.CurrentValue.ToString() != "0" ? tempObjDry.CurrentValue.ToString() : CommandToACConfiguration.Temperature);
 
                         }
                         // For Dry mode, model "1" keeps fan speed and quiet supported but dimmed;
@@ -377,7 +377,7 @@ namespace SmartAC.ViewModels
                             BackgroundColors = "FanmodeImage";
                             // Fan mode shows no temperature, so it sends a fan data-source message
                             // instead of a temperature.
-                            MessagingCenter.Send(this, "FanModeDataSource");
+                            MessagingCenter.Send<ACOperationSettingsPageViewModel>(this, "FanModeDataSource");
                         }
                         else
                         {
@@ -441,7 +441,7 @@ namespace SmartAC.ViewModels
                     }
                     else
                     {
-                        MessagingCenter.Send<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceived",
+                        MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceived",
                                     AcConfiguration.Temparature[mode].CurrentValue.ToString());
                     }
                 }
@@ -461,7 +461,7 @@ namespace SmartAC.ViewModels
             {
                 if (lorsaviaVersion?.Is8CSupported ?? false)
                 {
-                    MessagingCenter.Send<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceivedFullHeatRange", setTempString);
+                    MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceivedFullHeatRange", setTempString);
                     return;
                 }
             }
@@ -470,12 +470,12 @@ namespace SmartAC.ViewModels
             {
                 if ((lorsaviaVersion?.Is8CSupported ?? false) && Constants._is8cMeritSelected)
                 {
-                    MessagingCenter.Send<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceived8C", setTempString);
+                    MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceived8C", setTempString);
                     return;
                 }
             }
 
-            MessagingCenter.Send<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceived", setTempString);
+            MessagingCenter.Send<ACOperationSettingsPageViewModel, string>(this, "MessageReceived", setTempString);
         }
     }
 }

@@ -3,7 +3,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using SmartAC.common;
-using SmartAC.Services.AddAcServices;
 
 namespace SmartAC.ViewModels
 {

@@ -30,7 +30,7 @@ namespace SmartAC.ViewModels
                 // Setting a result triggers navigation at once, so the setter must only receive
                 // final scan text.
                 if (!string.IsNullOrEmpty(_dataMatrixResult))
-                    if (_dataMatrixResult.Contains(","))
+                    if (_dataMatrixResult.Split(',').Length == 2)
                     {
                         var vs = _dataMatrixResult.Split(',');
                         // Accepted when both comma-separated parts are exactly 8 characters, or

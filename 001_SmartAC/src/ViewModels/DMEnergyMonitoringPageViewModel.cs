@@ -1,9 +1,7 @@
-using SmartAC.Constant;
 using SmartAC.DemoMode;
 using SmartAC.Helper;
 using SmartAC.Models.ACServices;
 using SmartAC.Models.EnergyModels;
-using SmartAC.Models.FirmwareModel;
 using SmartAC.Resx;
 using SmartAC.Services.EnergyServices;
 using Acr.UserDialogs;
@@ -16,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Syncfusion.SfPicker.XForms;
 using SmartAC.common;
 
 namespace SmartAC.ViewModels

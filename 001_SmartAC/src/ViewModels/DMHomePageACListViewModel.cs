@@ -74,13 +74,13 @@ namespace SmartAC.ViewModels
                     // tab. Other tabs are handed to the home page view model. The call there is
                     // not awaited.
                     var solvimexACResponse = HomeDataFactory.CreateSolvimexACResponseData();
-                    if (SelectedACTypeTab == ACTypeTabEnum.SOLVIMEX)
+                    if (SelectedACTypeTab == ACTypeTabEnum.AIR_CONDITIONER)
                     {
                         if (!solvimexACResponse.IsSuccess)
                         {
                             if (!string.IsNullOrEmpty(solvimexACResponse?.Message))
                             {
-                                logger.LogEvent(EventLevel.Exception, solvimexACResponse.Message);
+                                logger.LogEvent(EventLevel.Exception, solvimexACResponse.Message, null);
                             }
                             ShowRetryAlert();
                         }
@@ -471,12 +471,12 @@ namespace SmartAC.ViewModels
                     // by the catch.
                     if (param != null && !param.IsGroupHeader)
                     {
-                        if (param.DeviceUniqueId != null || param.DeviceUniqueId != "")
+                        if (param.DeviceUniqueId != null && param.DeviceUniqueId != "")
                         {
                             Constants.ACtargetID = param.DeviceUniqueId;
                         }
 
-                        if (param.Id != null || param.Id != "")
+                        if (param.Id != null && param.Id != "")
                         {
                             Constants.ACID = param.Id;
                         }

@@ -40,7 +40,7 @@ namespace SmartAC.ViewModels
             // Adding a unit is replaced by a demo notice. The command parameter is ignored.
             AddAcCommand = new Command<EstiaListItemModel>((param) =>
             {
-                ShowAlert(AppResources.DemoAlertError);
+                BasePageModel.ShowAlert(AppResources.DemoAlertError);
                 return;
             });
 
@@ -130,7 +130,7 @@ namespace SmartAC.ViewModels
                                 ObservableCollection<EstiaListItemModel> filterList = new ObservableCollection<EstiaListItemModel>(EstiaListItems.Distinct());
                                 EstiaListItems = filterList;
                             }
-                            await UpdateHomepageEstiaUI(response, isTimerExpired: false);
+                            await UpdateHomepageEstiaUI(response, isSendCommand: false);
                         }
                         // The list is shown on any successful response, even one with an empty
                         // ResObj. In that case it keeps its earlier contents.
@@ -158,7 +158,7 @@ namespace SmartAC.ViewModels
                     // repeat, and later token-expired errors while the flag is set show nothing.
                     if (ex.Message.Contains(AppResources.TokenExpired) && !App.IsTokenExpired)
                     {
-                        ShowAlert(ex.Message);
+                        BasePageModel.ShowAlert(ex.Message);
                         App.IsTokenExpired = true;
                         (Application.Current as App).InitializeLoginPage();
                     }
@@ -376,15 +376,14 @@ namespace SmartAC.ViewModels
 
                 if (param != null)
                 {
-                    // Both conditions use ||, so each is always true and the id is copied even
-                    // when it is null or empty.
-                    if (param.DeviceUniqueId != null || param.DeviceUniqueId != "")
+                    // An empty id leaves the previous selection in place.
+                    if (param.DeviceUniqueId != null && param.DeviceUniqueId != "")
                     {
                         // The selected device ids are kept in global Constants so the settings
                         // page can read them, and they stay until the next selection.
                         Constants.ACtargetID = param.DeviceUniqueId;
                     }
-                    if (param.Id != null || param.Id != "")
+                    if (param.Id != null && param.Id != "")
                     {
                         Constants.ACID = param.Id;
                     }
@@ -506,40 +505,13 @@ namespace SmartAC.ViewModels
                     }
                     else
                     {
-                        ShowAlert(AppResources.NoEstiaExists);
+                        BasePageModel.ShowAlert(AppResources.NoEstiaExists);
                     }
                 }
                 else if (actionSheetSelection == AppResources.DeleteEstiaMenuOption)
                 {
-
-                    if (!Utility.IsNetworkAvilable())
-                    {
-                        Utility.ShowAlertMessageAysnc(AppResources.Alert, AppResources.DeviceisofflinePleasecheckinternetconnectivity);
-                        return;
-                    }
-                    // The delete popup lists only the unit headers, and it opens on the main
-                    // thread without being awaited.
-                    List<EstiaListItemModel> estiaItems = EstiaListItems.Where(x => (x.IsGroupHeader == true && x.IsGroupAll != true)).ToList();
-                    if (estiaItems != null && estiaItems.Count() > 0)
-                    {
-                        Device.BeginInvokeOnMainThread(() =>
-                        {
-                            DeleteGroupEstiaPopupPage popupPage = new DeleteGroupEstiaPopupPage(estiaItems);
-                            if (Navigation != null)
-                            {
-                                _ = Navigation.PushPopupAsync(popupPage, true);
-                            }
-                        });
-                        // The key unsubscribed here ("DeleteGroupData") differs from the one
-                        // subscribed ("DeleteGroupEstiaData"). Each time the menu is used, another
-                        // handler is added for the subscribed key.
-                        MessagingCenter.Unsubscribe<DeleteGroupEstiaPopupPage, List<string>>(this, "DeleteGroupData");
-                        MessagingCenter.Subscribe<DeleteGroupEstiaPopupPage, List<string>>(this, "DeleteGroupEstiaData", DeleteGroupEstiaCommand);
-                    }
-                    else
-                    {
-                        ShowAlert(AppResources.NoEstiaExists);
-                    }
+                    // Deleting is not offered in demo mode, as for a single unit.
+                    BasePageModel.ShowAlert(AppResources.DemoAlertError);
                 }
             }
             catch (Exception ex)
@@ -579,7 +551,7 @@ namespace SmartAC.ViewModels
                 }
                 else if (actionSheetSelection == AppResources.ChangeNameMenuOption)
                 {
-                    ShowAlert(AppResources.DemoAlertError);
+                    BasePageModel.ShowAlert(AppResources.DemoAlertError);
                 }
                 else if (actionSheetSelection == AppResources.EstiaSensorInformation)
                 {
@@ -627,12 +599,12 @@ namespace SmartAC.ViewModels
                     }
                     else
                     {
-                        ShowAlert(AppResources.NoEstiaExists);
+                        BasePageModel.ShowAlert(AppResources.NoEstiaExists);
                     }
                 }
                 else if (actionSheetSelection == AppResources.DeleteEstiaMenuOption)
                 {
-                    ShowAlert(AppResources.DemoAlertError);
+                    BasePageModel.ShowAlert(AppResources.DemoAlertError);
                     return;
                 }
             }

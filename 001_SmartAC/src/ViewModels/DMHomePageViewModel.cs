@@ -2,12 +2,10 @@ using Prism.Commands;
 using Prism.Navigation;
 using SmartAC.common;
 using SmartAC.Demo;
-using SmartAC.Demo.data;
 using SmartAC.Helper;
 using SmartAC.Models.ACServices;
 using SmartAC.Models.EstiaModels;
 using SmartAC.Resx;
-using SmartAC.Services.Cosmos;
 using SmartAC.Services.GroupServices;
 using Syncfusion.SfChart.XForms;
 using System;
@@ -54,7 +52,7 @@ namespace SmartAC.ViewModels
 
         protected override async Task GoToSchedulerpage()
         {
-            if (SelectedACTypeTab == ACTypeTabEnum.AC)
+            if (SelectedACTypeTab == ACTypeTabEnum.AIR_CONDITIONER)
             {
                 var navigationParams = new NavigationParameters();
                 // Passes a snapshot copy of the AC groups, so later list refreshes do not change
@@ -84,7 +82,7 @@ namespace SmartAC.ViewModels
             // tab is open.
             if (HomeDataFactory.IsNetworkAvilable())
             {
-                if(SelectedACTypeTab == ACTypeTabEnum.AC)
+                if(SelectedACTypeTab == ACTypeTabEnum.AIR_CONDITIONER)
                 {
                     if (ACListViewModel.AcGroupList != null)
                     {
@@ -160,7 +158,7 @@ namespace SmartAC.ViewModels
         {
             return Task.Run(async () =>
             {
-                if (SelectedACTypeTab == ACTypeTabEnum.AC)
+                if (SelectedACTypeTab == ACTypeTabEnum.AIR_CONDITIONER)
                 {
                         Device.BeginInvokeOnMainThread(() =>
                         {

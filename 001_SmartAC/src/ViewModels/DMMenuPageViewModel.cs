@@ -100,6 +100,7 @@ namespace SmartAC.ViewModels
             // the login page replaces it.
             MessagingCenter.Unsubscribe<DMMenuPage, string>(this, "ExitDemo");
             ExitDemoMode();
+            Constants.IsDemoMode = false;
             // The leading slash resets the navigation stack, so the user cannot go back into demo
             // pages.
             await this._navigationService.NavigateAsync("/SolvimexLoginPage");

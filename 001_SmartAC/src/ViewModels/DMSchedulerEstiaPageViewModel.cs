@@ -146,14 +146,14 @@ namespace SmartAC.ViewModels
                     // repeated expired-session error is passed over without any alert.
                     if (ex.Message.Contains(AppResources.TokenExpired) && !App.IsTokenExpired)
                     {
-                        ShowAlert(ex.Message);
+                        BasePageModel.ShowAlert(ex.Message);
                         App.IsTokenExpired = true;
                         ((App)Application.Current).InitializeLoginPage();
                         return;
                     }
                     else if (!ex.Message.Contains(AppResources.TokenExpired))
                     {
-                        ShowAlert(ex.Message);
+                        BasePageModel.ShowAlert(ex.Message);
                         return;
                     }
                 }
@@ -254,14 +254,14 @@ namespace SmartAC.ViewModels
                 {
                     if (ex.Message.Contains(AppResources.TokenExpired) && !App.IsTokenExpired)
                     {
-                        ShowAlert(ex.Message);
+                        BasePageModel.ShowAlert(ex.Message);
                         App.IsTokenExpired = true;
                         ((App)Application.Current).InitializeLoginPage();
                         return;
                     }
                     else if (!ex.Message.Contains(AppResources.TokenExpired))
                     {
-                        ShowAlert(ex.Message);
+                        BasePageModel.ShowAlert(ex.Message);
                         return;
                     }
                 }
@@ -342,13 +342,13 @@ namespace SmartAC.ViewModels
                 {
                     if (ex.Message.Contains(AppResources.TokenExpired) && !App.IsTokenExpired)
                     {
-                        ShowAlert(ex.Message);
+                        BasePageModel.ShowAlert(ex.Message);
                         App.IsTokenExpired = true;
                         ((App)Application.Current).InitializeLoginPage();
                     }
                     else if (!ex.Message.Contains(AppResources.TokenExpired))
                     {
-                        ShowAlert(ex.Message);
+                        BasePageModel.ShowAlert(ex.Message);
                     }
                 }
             }

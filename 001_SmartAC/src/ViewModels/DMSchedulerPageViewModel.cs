@@ -7,19 +7,14 @@ using SmartAC.Resx;
 using SmartAC.Models.SchedulerModels;
 using SmartAC.common;
 using SmartAC.Services.SchedulerServices;
-using SmartAC.Services.TranslateService;
-using SmartAC.Services.UserProxyService.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using SmartAC.Services.MQTTServices;
 using System.Threading.Tasks;
-using SmartAC.Services.Cache;
 using SmartAC.Models;
 using SmartAC.Models.ACServices;
 using SmartAC.DemoMode;
-using SmartAC.Services.AzureFunctionServices.DownloadServices;
-using SmartAC.Services.AzureFunctionServices.DeleteServices;
 using Xamarin.Forms;
 
 namespace SmartAC.ViewModels

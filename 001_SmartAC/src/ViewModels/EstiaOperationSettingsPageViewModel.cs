@@ -9,7 +9,6 @@ using SmartAC.Services.MQTTServices;
 using System.Collections.Generic;
 using SmartAC.Helper;
 using Prism.AppModel;
-using Syncfusion.SfPicker.XForms;
 using Xamarin.Forms;
 using System.Windows.Input;
 using static SmartAC.Models.ACServices.CurrentACStateModel;
@@ -348,6 +347,8 @@ namespace SmartAC.ViewModels
             EstiaModeButton modeButton = obj as EstiaModeButton;
             if (modeButton != null)
             {
+                // Snapshot first so a failed send can restore the state before the tap.
+                EstiaStateAttributes previousAttributes = EstiaServiceManager.Instance.CreateCacheEstiaStateAttribute(EstiaOperationItem.EstiaState);
                 // The local zone mode changes before the command is built, so the UI reflects the
                 // tap even if no command results.
                 EstiaServiceManager.Instance.UpdateEstiaActiveZoneMode(EstiaOperationItem, modeButton, true);
@@ -356,7 +357,7 @@ namespace SmartAC.ViewModels
                 // still redrawn.
                 if (estiaCmdToAdapterModel != null)
                 {
-                    CacheEstiaAttributes = estiaCmdToAdapterModel.PreviousAttributes;
+                    CacheEstiaAttributes = previousAttributes;
                     SendCommand(EstiaOperationItem.GroupDeviceUniqueIds, estiaCmdToAdapterModel.Payload);
                 }
                 EstiaOperationItem.UpdateACStateHexString();
@@ -595,6 +596,7 @@ namespace SmartAC.ViewModels
                     if (args.DeviceUniqueId == EstiaOperationItem.DeviceUniqueId)
                     {
                         EstiaServiceManager.Instance.UpdateOnReceivedCommandEstiaStateAttribute(EstiaOperationItem.EstiaState, args.EstiaState);
+                        EstiaOperationItem.UpdateACStateHexString();
                         UpdateOperationSettingUI();
                     }
                 }

@@ -8,7 +8,6 @@ using SmartAC.Services.MQTTServices;
 using System.Collections.Generic;
 using SmartAC.Helper;
 using Prism.AppModel;
-using Syncfusion.SfPicker.XForms;
 using Xamarin.Forms;
 using static SmartAC.Models.ACServices.CurrentACStateModel;
 using SmartAC.Services.RESTServices;

@@ -1,6 +1,5 @@
 using Prism.Mvvm;
 using Prism.Navigation;
-using SmartAC.Views.Popups;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Services;
 

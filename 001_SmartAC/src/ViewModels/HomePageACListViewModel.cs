@@ -13,10 +13,7 @@ using SmartAC.common;
 using SmartAC.Helper;
 using SmartAC.Interfaces.LoggingService;
 using SmartAC.Models.ACServices;
-using SmartAC.Models.ACServices.ACOprationRequestModel;
-using SmartAC.Models.ACServices.ACOprationResponseModel;
-using SmartAC.Models.ACServices.DeleteAcMappingModel;
-using SmartAC.Models.ErrorLogModel;
+using static SmartAC.Models.ACServices.DeleteAcMappingModel;
 using SmartAC.Models.MQTTServices;
 using SmartAC.Resx;
 using SmartAC.Services.ACServices;
@@ -201,7 +198,7 @@ namespace SmartAC.ViewModels
         private void RegisterForMessages()
         {
             MessagingCenter.Unsubscribe<UserRegistrationPageViewModel>(this, "AddAcName");
-            MessagingCenter.Unsubscribe<MQTTServices>(this, "NewFCUCommandHomeScreen");
+            MessagingCenter.Unsubscribe<MQTTServices, CommandToACConfiguration>(this, "NewFCUCommandHomeScreen");
             MessagingCenter.Subscribe<MQTTServices, CommandToACConfiguration>(this, "NewFCUCommandHomeScreen", CommandRecieved);
         }
 
@@ -302,7 +299,7 @@ namespace SmartAC.ViewModels
                     {
                         // For a single unit isModified is passed as false, while the group and
                         // all-units paths below pass true.
-                        MQTTServicesManager.Instance.RestartSendCommandTimer(new List<string> { SmartAC.common.Constants.ACtargetID }, AcConfiguration, isModified: false);
+                        MQTTServicesManager.Instance.RestartSendCommandTimer(new List<string> { SmartAC.common.Constants.ACtargetID }, AcConfiguration, isGroupCommand: false);
                     }
                     
                 }
@@ -343,7 +340,7 @@ namespace SmartAC.ViewModels
                             acidTobeSelected.Add(item.DeviceUniqueId);
                         }
                         if (isSendCommand)
-                            MQTTServicesManager.Instance.RestartSendCommandTimer(acidTobeSelected, AcConfiguration, isModified: true);
+                            MQTTServicesManager.Instance.RestartSendCommandTimer(acidTobeSelected, AcConfiguration, isGroupCommand: true);
                     }
                     else
                     {
@@ -404,7 +401,7 @@ namespace SmartAC.ViewModels
                                 acidTobeSelected.Add(item.DeviceUniqueId);
                             }
                             if (isSendCommand)
-                                MQTTServicesManager.Instance.RestartSendCommandTimer(acidTobeSelected, AcConfiguration, isModified: true);
+                                MQTTServicesManager.Instance.RestartSendCommandTimer(acidTobeSelected, AcConfiguration, isGroupCommand: true);
                         }
                     }
                     else
@@ -586,7 +583,7 @@ namespace SmartAC.ViewModels
                                 {
                                     acs.IsChecked = true;
                                 }
-                                ObservableCollection<HomeAcBindableGroup> AcDetails = new ObservableCollection<HomeAcBindableGroup>(AcDetails1.Distinct());
+                                ObservableCollection<HomeAcBindableGroup> AcDetails = new ObservableCollection<HomeAcBindableGroup>(AcDetailList.Distinct());
                                 if (AcDetails != null && AcDetails.Count() > 0)
                                 {
                                     Device.BeginInvokeOnMainThread(async () =>
@@ -667,7 +664,7 @@ namespace SmartAC.ViewModels
                                     {
                                         acs.IsChecked = true;
                                     }
-                                    ObservableCollection<HomeAcBindableGroup> AcDetails = new ObservableCollection<HomeAcBindableGroup>(AcDetails1.Distinct());
+                                    ObservableCollection<HomeAcBindableGroup> AcDetails = new ObservableCollection<HomeAcBindableGroup>(AcDetailList.Distinct());
                                     if (AcDetails != null && AcDetails.Count() > 0)
                                     {
                                         Device.BeginInvokeOnMainThread(async () =>
@@ -1029,7 +1026,8 @@ namespace SmartAC.ViewModels
                     
                     if (res != null)
                     {
-                        Application.Current.Properties.Remove("Swing_" + ACID.MeritFeature + "_" + ACID.DeviceUniqueId);
+                        Application.Current.Properties.Remove("FixedLouverNG_" + ACID.MeritFeature + "_" + ACID.DeviceUniqueId);
+                        Application.Current.Properties.Remove("LRLouverNG_" + ACID.MeritFeature + "_" + ACID.DeviceUniqueId);
                        
                         _homePageViewModel.IsLoading = true;
                         this.IsListVisible = false;
@@ -1223,9 +1221,9 @@ namespace SmartAC.ViewModels
                                                         UpdateGroupOnOffStatus(result.GroupId);
                                                     }
 
-                                                    // AcMode.None means the message carries no mode, so
+                                                    // AcMode.Invalid means the message carries no mode, so
                                                     // the current mode icon is kept.
-                                                    if (TempAcConfigCommnadData.mode != AcMode.None)
+                                                    if (TempAcConfigCommnadData.mode != AcMode.Invalid)
                                                     {
                                                         string imgPath = UpdateModeUI(TempAcConfigCommnadData.mode);
                                                         if (imgPath != null)
@@ -1320,7 +1318,7 @@ namespace SmartAC.ViewModels
                 // This counts group headers, excluding the all-units header, that are currently
                 // on. One group that is on is enough to turn the all-units header on.
                 int allAcCount = AcGroupList.Where(x => x.IsGroupHeader && x.PowerOnOffImg.Contains("on_40") && string.Compare(AppResources.allACs, x.GroupName, true) != 0).ToList().Count();
-                var allAcs = AcGroupList.Where(x => (x.GroupName.Equals(AppResources.allACs) || !x.GroupName.Equals(AppResources.allACs)) && !x.IsGroupHeader && x.PowerOnOffImg.Equals("on_40_24.png")).ToList().Count();
+                var allAcs = AcGroupList.Where(x => (x.GroupName.Equals(AppResources.allACs) || !x.GroupName.Equals(AppResources.allACs)) && !x.IsGroupHeader && x.PowerOnOffImg.Equals("on_40_24")).ToList().Count();
                 UpdateAllACPoweIconStatus(allAcs + allAcCount, AllACGroup);
                 return;
             }
@@ -1346,7 +1344,7 @@ namespace SmartAC.ViewModels
                     errUnderAllACcount = AcGroupList.Where(ac => string.Compare(ac.GroupId, AllACGroup.GroupId, true) == 0 && !ac.IsGroupHeader && ac.PowerOnOffImg.Contains("error_")).ToList().Count();
                 }
 
-                var allAcs = AcGroupList.Where(x => (x.GroupName.Equals(AppResources.allACs) || !x.GroupName.Equals(AppResources.allACs)) && !x.IsGroupHeader && x.PowerOnOffImg.Equals("on_40_24.png")).ToList();
+                var allAcs = AcGroupList.Where(x => (x.GroupName.Equals(AppResources.allACs) || !x.GroupName.Equals(AppResources.allACs)) && !x.IsGroupHeader && x.PowerOnOffImg.Equals("on_40_24")).ToList();
 
 
                 // Example: 1 group header on, 0 units on and 2 units in error under the all-units
@@ -1647,10 +1645,7 @@ namespace SmartAC.ViewModels
                         tmpAcListItems?.Add(acBindableGroup);
                         if (group?.ACList == null)
                         {
-                            if (group?.ACList.Count == 0)
-                            {
-                                return;
-                            }
+                            continue;
                         }
                         foreach (ACList ac in group?.ACList)
                         {
@@ -1772,7 +1767,7 @@ namespace SmartAC.ViewModels
                                         else
                                             bindableAc.IndoorTemp = "--";
                                         bindableAc.SetRoomTempLable = bindableAc.SetTemp + "/" + bindableAc.IndoorTemp + AppResources.C;
-                                        if (_commandToACModel.mode != AcMode.None)
+                                        if (_commandToACModel.mode != AcMode.Invalid)
                                         {
                                             string imgPath = UpdateModeUI(_commandToACModel.mode);
                                             if (imgPath != null)
@@ -2234,11 +2229,11 @@ namespace SmartAC.ViewModels
                 string groupOprations = "";
                 if (param != null && !param.IsGroupHeader)
                 {
-                    if (param.DeviceUniqueId != null || param.DeviceUniqueId != "")
+                    if (param.DeviceUniqueId != null && param.DeviceUniqueId != "")
                     {
                         Constants.ACtargetID = param.DeviceUniqueId;
                     }
-                    if (param.Id != null || param.Id != "")
+                    if (param.Id != null && param.Id != "")
                     {
                         Constants.ACID = param.Id;
                     }
@@ -2443,7 +2438,7 @@ namespace SmartAC.ViewModels
                 else
                 {
                     if (!string.IsNullOrEmpty(res?.Message))
-                        logger.LogEvent(EventLevel.Exception,res.Message);
+                        logger.LogEvent(EventLevel.Exception,res.Message, string.Empty);
                     ShowRetryAlert();
                 }
 

@@ -6,7 +6,7 @@ using SmartAC.common;
 using SmartAC.Helper;
 using SmartAC.Interfaces.LoggingService;
 using SmartAC.Models.ACServices;
-using SmartAC.Models.ACServices.DeleteAcMappingModel;
+using static SmartAC.Models.ACServices.DeleteAcMappingModel;
 using SmartAC.Models.EstiaModels;
 using SmartAC.Resx;
 using SmartAC.Services;
@@ -128,7 +128,7 @@ namespace SmartAC.ViewModels
                 catch (Exception ex)
                 {
                     Utility.HandleExceptionWithoutAlert(ex);
-                    HideProgressbar();
+                    BasePageModel.HideProgressbar();
                 }
                 return;
             }
@@ -148,7 +148,7 @@ namespace SmartAC.ViewModels
             SelectedEstiaItemListView = null;
         }
 
-        public override void SetSelectedACTypeTab(ACTypeTabEnum tab)
+        public new void SetSelectedACTypeTab(ACTypeTabEnum tab)
         {
             base.SetSelectedACTypeTab(tab);
             if (SelectedACTypeTab != ACTypeTabEnum.ESTIA)
@@ -222,7 +222,7 @@ namespace SmartAC.ViewModels
                         {
                             if (!string.IsNullOrEmpty(res?.Message))
                             {
-                                logger.LogEvent(EventLevel.Exception, res.Message);
+                                logger.LogEvent(EventLevel.Exception, res.Message, null);
                             }
                             ShowRetryAlert();
                         }
@@ -236,7 +236,7 @@ namespace SmartAC.ViewModels
                             // fail together, and other errors get the retry prompt.
                             if (ex.Message.Contains(AppResources.TokenExpired) && !App.IsTokenExpired)
                             {
-                                ShowAlert(ex.Message);
+                                BasePageModel.ShowAlert(ex.Message);
                                 App.IsTokenExpired = true;
                                 ((App)Application.Current).InitializeLoginPage();
                             }
@@ -332,10 +332,8 @@ namespace SmartAC.ViewModels
 
                         result?.Add(item);
 
-                        // Both parts of this test must hold for it to skip. A group with a null
-                        // ACList therefore reaches the foreach below and throws, and the outer
-                        // catch abandons the whole rebuild.
-                        if (group?.ACList == null && group?.ACList.Count == 0)
+                        // A group with a null or empty ACList has no unit rows.
+                        if (group?.ACList == null || group?.ACList.Count == 0)
                         {
                             continue;
                         }
@@ -1216,7 +1214,7 @@ namespace SmartAC.ViewModels
                 {
                     if (ex.Message.Contains(AppResources.TokenExpired) && !App.IsTokenExpired)
                     {
-                        ShowAlert(ex.Message);
+                        BasePageModel.ShowAlert(ex.Message);
                         App.IsTokenExpired = true;
                         ((App)Application.Current).InitializeLoginPage();
                     }
@@ -1398,7 +1396,7 @@ namespace SmartAC.ViewModels
                 {
                     if (ex.Message.Contains(AppResources.TokenExpired) && !App.IsTokenExpired)
                     {
-                        ShowAlert(ex.Message);
+                        BasePageModel.ShowAlert(ex.Message);
                         App.IsTokenExpired = true;
                         ((App)Application.Current).InitializeLoginPage();
                     }
@@ -1447,18 +1445,18 @@ namespace SmartAC.ViewModels
                             {
                                 if (!string.IsNullOrEmpty(result.Message))
                                 {
-                                    ShowAlert(result.Message);
+                                    BasePageModel.ShowAlert(result.Message);
                                 }
                                 else
                                 {
-                                    ShowAlert(AppResources.ErrorRenameEstia);
+                                    BasePageModel.ShowAlert(AppResources.ErrorRenameEstia);
                                 }
 
                             }
                         }
                         else
                         {
-                            ShowAlert(AppResources.Pleaseprovideallinputs);
+                            BasePageModel.ShowAlert(AppResources.Pleaseprovideallinputs);
                             return;
                         }
                     }
@@ -1471,17 +1469,17 @@ namespace SmartAC.ViewModels
             finally
             {
                 // Runs on every exit path, including the early returns.
-                HideProgressbar();
+                BasePageModel.HideProgressbar();
             }
         }
         #endregion Command Handlers
 
-        public override void OnNavigatedTo(INavigationParameters parameters)
+        public new void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
         }
 
-        public override void OnNavigatedFrom(INavigationParameters parameters)
+        public new void OnNavigatedFrom(INavigationParameters parameters)
         {
             base.OnNavigatedFrom(parameters);
         }

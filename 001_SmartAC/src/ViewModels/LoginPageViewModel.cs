@@ -11,7 +11,6 @@ using SmartAC.Models.Userservices.UserLoginModel;
 using SmartAC.Resx;
 using SmartAC.Services.UserServices;
 using Xamarin.Forms;
-using static SmartAC.ViewModels.MainLoginPageViewModel;
 
 namespace SmartAC.ViewModels
 {

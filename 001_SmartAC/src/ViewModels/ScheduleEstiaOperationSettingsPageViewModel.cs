@@ -204,8 +204,8 @@ namespace SmartAC.ViewModels
                     IsModeActionButtonVisible = true;
                 }
 
-                // Built for a non-hourly schedule, with automatic switching disabled.
-                EstiaTempListVM = new EstiaTempListViewModel(EstiaZones, EstiaOperationItem, this, isHourlySchedule: false)
+                // Built for local edits only (no command is sent), with automatic switching disabled.
+                EstiaTempListVM = new EstiaTempListViewModel(EstiaZones, EstiaOperationItem, this, isSendCommand: false)
                 {
                     SwitchAutoStatus = EstiaSwitchAutoStatusEnum.DISABLE
                 };

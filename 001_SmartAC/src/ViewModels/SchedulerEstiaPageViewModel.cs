@@ -317,9 +317,8 @@ namespace SmartAC.ViewModels
                 ConsumerProgramSetting scheduleResponse = await _schedulerService.GetConsumerEstiaProgramSettingsAsync(Constants.consumerId);
                 UserDialogs.Instance.HideLoading();
 
-                // The comparison ignores case. A null ResponseMessage on a non-null response
-                // throws here, and the exception is reported through the catch below.
-                if (scheduleResponse == null || scheduleResponse.ResponseMessage.ToLower() != Constants.SUCCESS_STATUS_CODE.ToLower())
+                // The comparison ignores case; a null ResponseMessage (no reply) counts as a failure.
+                if (scheduleResponse == null || scheduleResponse.ResponseMessage?.ToLower() != Constants.SUCCESS_STATUS_CODE.ToLower())
                 {
                     BasePageModel.HideProgressbar();
                     if (string.IsNullOrEmpty(scheduleResponse?.ResponseMessage))
@@ -447,19 +446,18 @@ namespace SmartAC.ViewModels
                         var tempGroup1 = ScheduleServiceManager.Instance.CreateHeaderEstiaScheduleItem(groupData, program, dayName);
                         viewPageData.Add(tempGroup1);
                         
-                        // EstiaItem is read without a null check, so a program with no matching
-                        // unit throws here. The catch then shows the generic alert.
-                        if(program.EstiaItem.IsZone1Valid)
+                        // A program with no matching unit (EstiaItem null) gets only its header row.
+                        if(program.EstiaItem?.IsZone1Valid == true)
                         { 
                             var tempZone = ScheduleServiceManager.Instance.CreateZoneScheduleItem(groupData, program, dayName, Constants.ESTIA_ZONE.ZONE_1);
                             viewPageData.Add(tempZone);
                         }
-                        if(program.EstiaItem.IsZone2Valid)
+                        if(program.EstiaItem?.IsZone2Valid == true)
                         { 
                             var tempZone = ScheduleServiceManager.Instance.CreateZoneScheduleItem(groupData, program, dayName, Constants.ESTIA_ZONE.ZONE_2);
                             viewPageData.Add(tempZone);
                         }
-                        if(program.EstiaItem.IsDHWValid)
+                        if(program.EstiaItem?.IsDHWValid == true)
                         { 
                             var tempZone = ScheduleServiceManager.Instance.CreateZoneScheduleItem(groupData, program, dayName, Constants.ESTIA_ZONE.DHW);
                             viewPageData.Add(tempZone);

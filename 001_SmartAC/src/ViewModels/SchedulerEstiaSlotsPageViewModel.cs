@@ -566,9 +566,9 @@ namespace SmartAC.ViewModels {
 
         private async void OnMQTTScheduleSendCommand(MQTTServices service, MQTTSendCommandStatusModel commandStatus) {
             try {
-                ConsumerProgramSetting consumerProgram = await _schedulerService.GetConsumerProgramSettingsAsync(Constants.consumerId);
+                ConsumerProgramSetting consumerProgram = await _schedulerService.GetConsumerEstiaProgramSettingsAsync(Constants.consumerId);
 
-                if (TempBindableGroupSettings.IsGroupHeader) {
+                if (TempBindableGroupSettings.IsGroupAll) {
                     AcGroupProgramSettings acGroup = consumerProgram.AcGroupProgramSettings.Find(x => x.GroupId == TempBindableGroupSettings.GroupId);
                     SetRepeatScheduleDaysText(acGroup?.ProgramSetting, TempBindableGroupSettings.DayName);
                 }
@@ -576,7 +576,7 @@ namespace SmartAC.ViewModels {
                     // For a single unit, a missing group makes Find return null and this throws;
                     // the catch still clears the busy state.
                     AcProgramSetting acProgram = consumerProgram.AcGroupProgramSettings
-                    .Find(x => x.GroupId == TempBindableGroupSettings.GroupId).AcProgramSettingList.Find(ac => ac.AcUniqueId == TempBindableGroupSettings.GroupOrAcId);
+                    .Find(x => x.GroupId == TempBindableGroupSettings.GroupId).AcProgramSettingList.Find(ac => ac.AcUniqueId == TempBindableGroupSettings.ACUniqueId);
                     SetRepeatScheduleDaysText(acProgram?.ProgramSetting, TempBindableGroupSettings.DayName);
                 }
 

@@ -486,10 +486,10 @@ namespace SmartAC.ViewModels
                         UserDialogs.Instance.HideLoading();
                         // A response counts as successful only when ResponseMessage equals
                         // SUCCESS_STATUS_CODE, compared without case.
-                        if (data == null || data.ResponseMessage.ToLower() != Constants.SUCCESS_STATUS_CODE.ToLower())
+                        if (data == null || data.ResponseMessage?.ToLower() != Constants.SUCCESS_STATUS_CODE.ToLower())
                         {
                             BasePageModel.HideProgressbar();
-                            if (!string.IsNullOrEmpty(data.ResponseMessage))
+                            if (!string.IsNullOrEmpty(data?.ResponseMessage))
                             {
                                 await UserDialogs.Instance.AlertAsync(data.ResponseMessage, AppResources.Alert, AppResources.Ok);
                             }

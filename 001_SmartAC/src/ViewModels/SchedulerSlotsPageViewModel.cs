@@ -613,9 +613,8 @@ namespace SmartAC.ViewModels
                 else
                 {
                     Models.SchedulerModels.AcGroupProgramSettings groupSettings = updatedConsumerPrograms.AcGroupProgramSettings.Find(x => x.GroupId == TempBindableGroupSettings.GroupId);
-                    // Finds this unit's settings inside its group by matching AcUniqueId against
-                    // GroupOrAcId.
-                    Models.SchedulerModels.AcProgramSetting updatedAcGroupProgramSettings = groupSettings.AcProgramSettingList.Find(ac => ac.AcUniqueId == TempBindableGroupSettings.GroupOrAcId);
+                    // Finds this unit's settings inside its group by its unique id.
+                    Models.SchedulerModels.AcProgramSetting updatedAcGroupProgramSettings = groupSettings.AcProgramSettingList.Find(ac => ac.AcUniqueId == TempBindableGroupSettings.ACUniqueId);
                     SetRepeatScheduleDaysText(updatedAcGroupProgramSettings?.ProgramSetting, TempBindableGroupSettings.DayName);
                     return;
                 }

@@ -31,6 +31,8 @@ namespace SmartAC.ViewModels
 
         private INavigationService _navigationServices;
         private List<ServiceItemModel> _serviceItems = new List<ServiceItemModel>();
+        private int _fetchNumber;
+        private bool _isPageShown;
         #endregion
 
         #region Public Properties
@@ -160,6 +162,7 @@ namespace SmartAC.ViewModels
         {
             // Cancels the shared manager's request so a fetch still running after the user leaves
             // does not keep going in the background.
+            _isPageShown = false;
             ServiceFunctionManager.Instance.CancelRequestTask();
         }
 
@@ -170,6 +173,7 @@ namespace SmartAC.ViewModels
         /// <param name="parameters"></param>
         public void OnNavigatedTo(INavigationParameters parameters)
         {
+            _isPageShown = true;
             ExecuteRefreshCommand();
         }
         #endregion
@@ -193,8 +197,12 @@ namespace SmartAC.ViewModels
                     BraningGuid = Constants.Carrier;
                 }
               
+                    int fetchNumber = ++_fetchNumber;
                     ServiceItemsResponse response =
                         await ServiceFunctionManager.Instance.GetServiceItems(Constants.countryId, BraningGuid.ToString());
+                    // A newer fetch or leaving the page has taken over: nothing left to do here.
+                    if (fetchNumber != _fetchNumber || !_isPageShown)
+                        return;
                     if (response.IsSuccess)
                     {
                         foreach (ServiceItemModel serviceItem in response.ServiceItems)
@@ -213,11 +221,9 @@ namespace SmartAC.ViewModels
                     }
                     else
                     {
-                        // A cancelled request is retried at once with no prompt. Any other failure
-                        // asks the user, and only Retry fetches again.
-                        if (response.StatusCode == "OperationCanceledException")
-                            ExecuteRefreshCommand();
-                        else if (await UserDialogs.Instance.ConfirmAsync(
+                        // Any failure, the 60 s timeout included, asks the user, and only Retry
+                        // fetches again.
+                        if (await UserDialogs.Instance.ConfirmAsync(
                                 new ConfirmConfig
                                     {Title = AppResources.Alert, Message = AppResources.ServiceFunctionFetchFailed, OkText = AppResources.RetryCaps, CancelText = AppResources.CancelCaps}))
                         {

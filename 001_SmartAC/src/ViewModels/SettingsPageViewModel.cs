@@ -3,7 +3,6 @@ using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
 using SmartAC.common;
-using SmartAC.Effect;
 using SmartAC.Helper;
 using SmartAC.Interfaces.AddAcServices;
 using SmartAC.Interfaces.LocalizationService;

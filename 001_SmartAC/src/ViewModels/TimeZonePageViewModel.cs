@@ -4,7 +4,7 @@ using Prism.Mvvm;
 using Prism.Navigation;
 using SmartAC.common;
 using SmartAC.Helper;
-using SmartAC.Models.TimeZoneServices;
+using static SmartAC.Models.TimeZoneServices;
 using SmartAC.Models.Userservices;
 using SmartAC.Resx;
 using SmartAC.Services.UserServices;
@@ -190,7 +190,7 @@ namespace SmartAC.ViewModels
 
                     if (confirmResult)
                     {
-                        await _navigationService.NavigateAsync("DateandTimePageViewModel");
+                        await _navigationService.NavigateAsync("DateandTimePage");
                     }
                 }
                 Device.BeginInvokeOnMainThread(() => BasePageModel.HideProgressbar());

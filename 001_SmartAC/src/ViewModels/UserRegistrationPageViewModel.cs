@@ -31,7 +31,7 @@ namespace SmartAC.ViewModels
         private List<KeyValuePair<string, int>> countryList = new List<KeyValuePair<string, int>>();        
         private bool isEnabled = true;
         private bool isDisabled = true;
-        private string emailaddress = "Enter Email Address";
+        private string emailaddress = AppResources.EnterEmailAddress;
         private string username = AppResources.EnterUserName;
         private string password = AppResources.EnterPassword;
         private string countryName = AppResources.Pleaseselectcountry;
@@ -235,7 +235,7 @@ namespace SmartAC.ViewModels
                 if (isvalidCountry == true)
                 {
                     // Registration also requires UserDecision to differ from the decline text.
-                    if (EmailAddress != AppResources.EnterEmail && Password != AppResources.EnterPassword && UserName != AppResources.EnterUserName && UserDecision != AppResources.Idonotagree)
+                    if (EmailAddress != AppResources.EnterEmailAddress && Password != AppResources.EnterPassword && UserName != AppResources.EnterUserName && UserDecision != AppResources.Idonotagree)
                     {
 
 

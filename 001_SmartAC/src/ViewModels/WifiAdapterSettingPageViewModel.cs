@@ -11,11 +11,9 @@ using SmartAC.Services.ACServices;
 using SmartAC.Models.MQTTServices;
 using SmartAC.Services.MQTTServices;
 using SmartAC.Helper;
-using SmartAC.Services.CloudServices;
 using Acr.UserDialogs;
 using SmartAC.Services.RESTServices;
 using Xamarin.Essentials;
-using SmartAC.ApplicationConstants;
 using SmartAC.Models.EstiaModels;
 using SmartAC.Services.EstiaServices;
 using SmartAC.Views;
@@ -335,7 +333,7 @@ namespace SmartAC.ViewModels
             MessagingCenter.Unsubscribe<MQTTServices, MQTTSendCommandStatusModel>(this, "MQTTSendCommandStatus");
             MessagingCenter.Unsubscribe<MQTTServices, List<string>>(this, "OTAUpdateFailure");
             MessagingCenter.Unsubscribe<MQTTServices, bool>(this, "OTAUpdateSuccessful");
-            MessagingCenter.Unsubscribe<WifiAdapterSettingPageViewModel, CurrentACStateModel.CurrentAcInformation>(this, "NewFirmwareAvailable");
+            MessagingCenter.Unsubscribe<Services.FirmwareServices.FirmwareServiceManager, CurrentACStateModel.CurrentAcInformation>(this, "NewFirmwareAvailable");
             parameters.Add("FirmwareUpgradeStatus", UpdateStatus);
         }
 
@@ -350,7 +348,7 @@ namespace SmartAC.ViewModels
             MessagingCenter.Subscribe<MQTTServices, List<string>>(this, "OTAUpdateFailure", OnOTAUpdateFailure);
             // The NewFirmwareAvailable handler assumes selectedAcData was already set from
             // navigation parameters.
-            MessagingCenter.Subscribe<WifiAdapterSettingPageViewModel, CurrentACStateModel.CurrentAcInformation>(this, "NewFirmwareAvailable", (arg1, arg2) =>
+            MessagingCenter.Subscribe<Services.FirmwareServices.FirmwareServiceManager, CurrentACStateModel.CurrentAcInformation>(this, "NewFirmwareAvailable", (arg1, arg2) =>
             {
                 var msgobj = arg2;
                 if (msgobj != null)

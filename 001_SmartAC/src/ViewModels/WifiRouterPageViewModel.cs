@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using SmartAC.Models.ACServices;
 using Xamarin.Essentials;
 using System;
-using SmartAC.Services.NativeServices;
 
 namespace SmartAC.ViewModels
 {

@@ -5,8 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SmartAC.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/ACOperationSettingsPage.xaml")]
     public partial class ACOperationSettingsPage : ContentPage
     {
         /// <summary>

@@ -1,9 +1,7 @@
-using Microsoft.Azure.Devices.Shared;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Rg.Plugins.Popup.Services;
 using SmartAC.common;
-using SmartAC.CustomViews;
 using SmartAC.Helper;
 using SmartAC.Models;
 using SmartAC.Models.ACServices;

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using SmartAC.common;
 using SmartAC.Interfaces.ACServices;
-using SmartAC.Models.ACServices.DeviceConfigModel;
+using static SmartAC.Models.ACServices.DeviceConfigModel;
 using SmartAC.Services.ACServices;
 using SmartAC.ViewModels;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using Prism.Navigation;
 using SmartAC.Resx;
-using SmartAC.Services.Interfaces;
 using SmartAC.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -14,7 +13,7 @@ namespace SmartAC.Views
             InitializeComponent();
             NavigationPage.SetHasBackButton(this, true);
             NavigationPage.SetBackButtonTitle(this, "");
-            Title = AppResources.EnergyMonitoring;
+            Title = AppResources.ServiceFunction;
         }
     }
 }

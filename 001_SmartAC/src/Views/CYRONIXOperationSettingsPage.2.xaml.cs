@@ -16,7 +16,7 @@ namespace SmartAC.Views
         /// Handles a set-point message from the view model: rebuilds the 17–30 list and highlights
         /// the value in args. Values outside 17–30 leave the list as it was.
         /// </summary>
-        void OnMessageRecievedCallback(CYRONIXOperationSettingsPageViewModel sender , string args)
+        void OnMessageRecievedCallback(ACOperationSettingsPageViewModel sender , string args)
         {
             // List and selection changes must run on the UI thread, and the message may arrive on
             // another thread.
@@ -181,12 +181,12 @@ namespace SmartAC.Views
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            MessagingCenter.Unsubscribe<CYRONIXOperationSettingsPageViewModel>(this, "FanModeDataSource");
-            MessagingCenter.Unsubscribe<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceived");
-            MessagingCenter.Unsubscribe<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceived8C");
-            MessagingCenter.Unsubscribe<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceivedFullHeatRange");
+            MessagingCenter.Unsubscribe<ACOperationSettingsPageViewModel>(this, "FanModeDataSource");
+            MessagingCenter.Unsubscribe<ACOperationSettingsPageViewModel, string>(this, "MessageReceived");
+            MessagingCenter.Unsubscribe<ACOperationSettingsPageViewModel, string>(this, "MessageReceived8C");
+            MessagingCenter.Unsubscribe<ACOperationSettingsPageViewModel, string>(this, "MessageReceivedFullHeatRange");
             MessagingCenter.Unsubscribe<CYRONIXOperationSettingsPageViewModel, Models.ACServices.OperationSettingsLookUpModel>(this, "TemperatureSet");
-            MessagingCenter.Unsubscribe<CYRONIXOperationSettingsPageViewModel>(this, "SwingCommandClicked");
+            MessagingCenter.Unsubscribe<ACOperationSettingsPageViewModel>(this, "SwingCommandClicked");
         }
 
         /// <summary>

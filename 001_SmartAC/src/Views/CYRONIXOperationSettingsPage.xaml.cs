@@ -8,13 +8,12 @@ using Xamarin.Forms.Xaml;
 using SmartAC.common;
 using SmartAC.Helper;
 using SmartAC.Resx;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.PlatformConfiguration;
 using Microsoft.AppCenter.Analytics;
 using Polly;
 using SmartAC.Models;
 using SmartAC.Models.MQTTServices;
-using SmartAC.Models.MQTTServices.Response;
+using MqttACCommandModel = SmartAC.Models.MQTTServices.MqttACCommandModel;
 using Acr.UserDialogs;
 using SmartAC.Models.ACServices;
 
@@ -286,12 +285,15 @@ namespace SmartAC.Views
                     Utility.ShowAlertMessageAysnc(AppResources.Alert, AppResources.DeviceisofflinePleasecheckinternetconnectivity);
                 }
 
-                MessagingCenter.Subscribe<CYRONIXOperationSettingsPageViewModel>(this, "FanModeDataSource", FanModeDataSourceCallback);
+                // The view model sends under its base type (the base class sends most of these), so
+                // the page listens under that type, to its own view model only.
+                var vm = BindingContext as ACOperationSettingsPageViewModel;
+                MessagingCenter.Subscribe<ACOperationSettingsPageViewModel>(this, "FanModeDataSource", FanModeDataSourceCallback, vm);
                 MessagingCenter.Subscribe<CYRONIXOperationSettingsPageViewModel, OperationSettingsLookUpModel>(this, "TemperatureSet", OnTemperatureSetCallback);
-                MessagingCenter.Subscribe<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceivedFullHeatRange", OnMessageRecievedFullHeatRangeCallback);
-                MessagingCenter.Subscribe<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceived8C", OnMessageRecieved8CCallback);
-                MessagingCenter.Subscribe<CYRONIXOperationSettingsPageViewModel, string>(this, "MessageReceived", OnMessageRecievedCallback);
-                MessagingCenter.Subscribe<CYRONIXOperationSettingsPageViewModel>(this, "SwingCommandClicked", OnSwingCommandClickedCallback);
+                MessagingCenter.Subscribe<ACOperationSettingsPageViewModel, string>(this, "MessageReceivedFullHeatRange", OnMessageRecievedFullHeatRangeCallback, vm);
+                MessagingCenter.Subscribe<ACOperationSettingsPageViewModel, string>(this, "MessageReceived8C", OnMessageRecieved8CCallback, vm);
+                MessagingCenter.Subscribe<ACOperationSettingsPageViewModel, string>(this, "MessageReceived", OnMessageRecievedCallback, vm);
+                MessagingCenter.Subscribe<ACOperationSettingsPageViewModel>(this, "SwingCommandClicked", OnSwingCommandClickedCallback, vm);
             }
             catch (Exception ex)
             {
@@ -309,7 +311,7 @@ namespace SmartAC.Views
         /// Hides the setpoint list while fan-mode options are shown. The UI work is posted to the
         /// main thread because the message may arrive from a background thread.
         /// </summary>
-        private void FanModeDataSourceCallback(CYRONIXOperationSettingsPageViewModel sender)
+        private void FanModeDataSourceCallback(ACOperationSettingsPageViewModel sender)
         {
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -376,7 +378,7 @@ namespace SmartAC.Views
         /// list as it is. A non-number makes int.Parse throw, which the catch logs without an
         /// alert. Values outside 5..30 are ignored.
         /// </summary>
-        private void OnMessageRecievedFullHeatRangeCallback(CYRONIXOperationSettingsPageViewModel sender, string args)
+        private void OnMessageRecievedFullHeatRangeCallback(ACOperationSettingsPageViewModel sender, string args)
         {
 
             Device.BeginInvokeOnMainThread(() =>
@@ -492,7 +494,7 @@ namespace SmartAC.Views
         /// taken as offset by 16. Example: "24" becomes 8, and "29" becomes 13. A value from 14 to
         /// 20 becomes negative and is ignored, and so is any value under 5.
         /// </summary>
-        private void OnMessageRecieved8CCallback(CYRONIXOperationSettingsPageViewModel sender, string args)
+        private void OnMessageRecieved8CCallback(ACOperationSettingsPageViewModel sender, string args)
         {
             Device.BeginInvokeOnMainThread(() =>
             {

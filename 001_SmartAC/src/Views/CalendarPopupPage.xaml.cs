@@ -79,7 +79,7 @@ namespace SmartAC.Views
         {
             return false;
         }
-        private void Calendar_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void Calendar_SelectionChanged(object sender, Syncfusion.SfCalendar.XForms.SelectionChangedEventArgs e)
         {
             // The constructor stores the view model in a local that shadows this field. The field
             // therefore stays null until the first selection, when it is taken from the calendar's

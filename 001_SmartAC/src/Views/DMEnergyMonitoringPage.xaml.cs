@@ -1,7 +1,6 @@
 using Syncfusion.SfChart.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Syncfusion.SfPicker.XForms;
 
 namespace SmartAC.Views
 {

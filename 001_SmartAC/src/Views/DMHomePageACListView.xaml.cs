@@ -11,7 +11,6 @@ using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SmartAC.Models.ACServices;
-using SmartAC.ViewModels.Dashboard;
 using System.Windows.Input;
 using SmartAC.CustomControls;
 

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using SmartAC.Helper;
-using SmartAC.Model;
 using SmartAC.Services;
 using SmartAC.ViewModels;
 using System;

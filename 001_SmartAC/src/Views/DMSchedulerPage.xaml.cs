@@ -13,7 +13,6 @@ using SmartAC.ViewModels;
 using SmartAC.Services;
 using SmartAC.Helper;
 using Microsoft.AppCenter.Analytics;
-using Microsoft.AppCenter.Crashes;
 
 namespace SmartAC.Views
 {

@@ -1,5 +1,4 @@
 using SmartAC.Resx;
-using SmartAC.TabsView;
 using SmartAC.ViewModels;
 using System;
 using Xamarin.Essentials;

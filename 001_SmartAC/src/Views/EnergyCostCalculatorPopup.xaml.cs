@@ -18,7 +18,7 @@ namespace SmartAC.Views
             CultureInfo[] cultures = CultureInfo.GetCultures(CultureTypes.SpecificCultures);
             foreach (var culture in cultures)
             {
-                RegionInfo region = new RegionInfo(culture.LCID);
+                RegionInfo region = new RegionInfo(culture.Name);
                 string currencySymbol = region.ISOCurrencySymbol;
                 if (!currencies.Contains(currencySymbol))
                 {

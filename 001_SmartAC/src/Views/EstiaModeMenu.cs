@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SmartAC.Helpers;
 
 using SmartAC.Models.EstiaModels;
 
@@ -29,7 +28,7 @@ namespace SmartAC.Views
             // 144 is the four fixed 36-wide icon columns; the spare width is split by 4. Example:
             // a screen width of 360 gives (360 - 144) / 4 = 54, capped to 32 on a phone. A screen
             // narrower than 144 gives a negative spacing, which no branch clamps.
-            int paddingSize = (App.ScreenWidth - 144) / 4;
+            int paddingSize = (int)(App.ScreenWidth - 144) / 4;
             // Tablets may spread the icons up to 96 apart, while phones stop at 32 so the row
             // stays compact and centered.
             if (Device.Idiom == TargetIdiom.Tablet)

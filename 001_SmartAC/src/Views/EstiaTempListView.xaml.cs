@@ -3,7 +3,6 @@ using SmartAC.Helper;
 using SmartAC.Helper.ValueConverters;
 using SmartAC.Models.EstiaModels;
 using SmartAC.ViewModels;
-using Syncfusion.SfChart.XForms;
 using System;
 using System.Collections.ObjectModel;
 using Xamarin.Essentials;

@@ -1,8 +1,6 @@
 using System;
 using SmartAC.common;
-using SmartAC.Handler;
 using SmartAC.Helper;
-using SmartAC.Interface;
 using SmartAC.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SmartAC.Model;
 using Prism.Navigation;
 using Prism.Services;
 using SmartAC.Resx;

@@ -28,7 +28,7 @@ namespace SmartAC.Views
             base.OnAppearing();
             if (!Utility.IsNetworkAvilable())
             {
-                _ = Utility.ShowAlertMessageAysnc(AppResources.Alert, AppResources.DeviceisofflinePleasecheckinternetconnectivity);
+                Utility.ShowAlertMessageAysnc(AppResources.Alert, AppResources.DeviceisofflinePleasecheckinternetconnectivity);
             }
         }
     }

@@ -1,12 +1,9 @@
 using Acr.UserDialogs;
 using System;
 using System.Windows.Input;
-using Microsoft.AppCenter.Crashes;
 using Prism.Navigation;
 using SmartAC.Controls;
-using SmartAC.Helpers;
 using SmartAC.Models.SchedulerModels;
-using SmartAC.Resources;
 using SmartAC.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,7 @@
 using System;
+using SmartAC.CustomControls;
+using SmartAC.Helper;
+using SmartAC.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -72,6 +75,30 @@ namespace SmartAC.Views
             CheckBoxGrid2Width.Width = new GridLength(0.06, GridUnitType.Star);
             CheckBoxGrid3Width.Width = new GridLength(0.06, GridUnitType.Star);
             CheckBoxGrid4Width.Width = new GridLength(0.06, GridUnitType.Star);
+        }
+
+        /// <summary>
+        /// Opening a slot's time picker lets the view model listen for one "sortTime" message.
+        /// </summary>
+        void OnTimePickerFocused(object sender, FocusEventArgs e)
+        {
+            if (BindingContext is SchedulerEstiaSlotsPageViewModel viewModel)
+            {
+                viewModel.TimePickerFocused = true;
+            }
+        }
+
+        /// <summary>
+        /// Closing it sends "sortTime" with the slot's name, so the view model checks the new time
+        /// against the other slots and re-sorts them.
+        /// </summary>
+        void OnTimePickerUnfocused(object sender, FocusEventArgs e)
+        {
+            if (BindingContext is SchedulerEstiaSlotsPageViewModel viewModel)
+            {
+                viewModel.TimePickerFocused = false;
+            }
+            MessagingCenter.Send(new Global(), "sortTime", (sender as CustomTimePicker)?.ControlName);
         }
 
         protected override void OnDisappearing()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SmartAC.common;
+using SmartAC.CustomControls;
 using SmartAC.Helper;
 using SmartAC.Models.SchedulerModels;
 using SmartAC.ViewModels;
@@ -74,6 +75,30 @@ namespace SmartAC.Views
         }
         void StackChanged(System.Object sender, System.EventArgs e)
         {
+        }
+
+        /// <summary>
+        /// Opening a slot's time picker lets the view model listen for one "sortTime" message.
+        /// </summary>
+        void OnTimePickerFocused(object sender, FocusEventArgs e)
+        {
+            if (BindingContext is SchedulerSlotsPageViewModel viewModel)
+            {
+                viewModel.TimePickerFocused = true;
+            }
+        }
+
+        /// <summary>
+        /// Closing it sends "sortTime" with the slot's name, so the view model checks the new time
+        /// against the other slots and re-sorts them.
+        /// </summary>
+        void OnTimePickerUnfocused(object sender, FocusEventArgs e)
+        {
+            if (BindingContext is SchedulerSlotsPageViewModel viewModel)
+            {
+                viewModel.TimePickerFocused = false;
+            }
+            MessagingCenter.Send(new Global(), "sortTime", (sender as CustomTimePicker)?.ControlName);
         }
         void CheckBoxTapped(System.Object sender, System.EventArgs e)
         {

@@ -3,16 +3,6 @@ using SmartAC.Controls;
 using SmartAC.Helper;
 using SmartAC.Interfaces.UserServices;
 using SmartAC.Resx;
-using SmartAC.ViewModels.Child;
-using SmartAC.ViewModels.Dashboard;
-using SmartAC.ViewModels.Localization;
-using SmartAC.ViewModels.Login;
-using SmartAC.ViewModels.Logout;
-using SmartAC.ViewModels.Navigation;
-using SmartAC.ViewModels.Notification;
-using SmartAC.ViewModels.Room;
-using SmartAC.ViewModels.Schedule;
-using SmartAC.ViewModels.TimeZone;
 using Prism.Services;
 using System;
 
@@ -25,7 +15,6 @@ using System.Security.Cryptography.X509Certificates;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
-using SmartAC.common.PopUp;
 
 namespace SmartAC.Views
 {

@@ -7,9 +7,9 @@
 using SmartAC.common;
 using SmartAC.Models.ACServices;
 using static SmartAC.Models.ACServices.CurrentACStateModel;
-using SmartAC.Models.ACServices.DeleteAcMappingModel;
-using SmartAC.Models.ACServices.DeviceConfigModel;
-using SmartAC.Models.ACServices.RegisterMobileDeviceModel;
+using static SmartAC.Models.ACServices.DeleteAcMappingModel;
+using static SmartAC.Models.ACServices.DeviceConfigModel;
+using static SmartAC.Models.ACServices.RegisterMobileDeviceModel;
 using SmartAC.ViewModels;
 using System.Net.Http;
 using System.Threading;

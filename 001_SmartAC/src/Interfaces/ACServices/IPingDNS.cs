@@ -5,6 +5,6 @@ namespace SmartAC.Interfaces.ACServices
 {
     public interface IPingDNS
     {
-        void StartPing(bool forceIPv4, bool forceIPv6);
+        void StartPing(bool forceIPv4, bool forceIPv6 = false);
     }
 }

@@ -3,7 +3,7 @@
  * consumer ID, and saving settings.
  */
 using System.Threading.Tasks;
-using SmartAC.Models.Userservices.UserSettingsModel;
+using static SmartAC.Models.Userservices.UserSettingsModel;
 
 namespace SmartAC.Interfaces.SettingsServices
 {

@@ -1539,7 +1539,7 @@ namespace SmartAC.Models.EstiaModels
         /// first value is the request raised to zone 2's minimum. The second value is what to
         /// record when the request sits under zone 2's set point. The flag reports that limit.
         /// </summary>
-        public (string, string, bool) LimitZone1SetTempWhenWaterHeatMode(string intString)
+        public (string LimitedValue, string SyncedValue, bool HasToUpdateZone2IfRoomTemp) LimitZone1SetTempWhenWaterHeatMode(string intString)
         {
             string retValueZoneTemp = intString;
             string retValueZone1LatestRecordTemp = intString;

@@ -478,7 +478,7 @@ namespace SmartAC.Services.EnergyServices
                 // value.
                 DateTime fromUtcTime = DateTime.Now;
                 DateTime toUtcTime = DateTime.Now;
-                if (selectedTab == EnergyTabEnum.Date)
+                if (selectedTab == EnergyTabEnum.Day)
                 {
                     var tempYear = 0;
                     // A failed TryParse leaves 0, and new DateTime with year or day 0 throws

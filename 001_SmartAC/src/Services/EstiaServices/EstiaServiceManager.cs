@@ -11,7 +11,6 @@ using SmartAC.Helper;
 using SmartAC.Resx;
 using static SmartAC.common.Constants;
 using System.Globalization;
-using SmartAC.Helper.Enums;
 
 namespace SmartAC.Services.EstiaServices
 {
@@ -550,9 +549,9 @@ namespace SmartAC.Services.EstiaServices
 
                         if (modeButton.IsActive)
                         {
-                            // Hot water on/off always carries DISABLE_SET_TEMP alongside the on or
-                            // off flag.
-                            estiaOperationItem.EstiaState.DHW_OnOff = ((int)(ESTIA_MODE_STATUS.ON | ESTIA_MODE_STATUS.DISABLE_SET_TEMP)).ToString("X2");
+                            // Hot water on/off uses its own bytes (ESTIA_DHW_MODE: 0x0C on, 0x08
+                            // off).
+                            estiaOperationItem.EstiaState.DHW_OnOff = ((int)ESTIA_DHW_MODE.ON).ToString("X2");
                             string newSetTemp = estiaOperationItem.GetLatestRecordedDHW_SetTemp();
                             if (newSetTemp.ToLower() != "ff")
                             {
@@ -564,7 +563,7 @@ namespace SmartAC.Services.EstiaServices
                         }
                         else
                         {
-                            estiaOperationItem.EstiaState.DHW_OnOff = ((int)(ESTIA_MODE_STATUS.OFF | ESTIA_MODE_STATUS.DISABLE_SET_TEMP)).ToString("X2");
+                            estiaOperationItem.EstiaState.DHW_OnOff = ((int)ESTIA_DHW_MODE.OFF).ToString("X2");
                         }
                     }
                     break;
@@ -613,9 +612,9 @@ namespace SmartAC.Services.EstiaServices
                                 // Water heating limits zone 1 against zone 2. If the limit moved
                                 // zone 2, zone 2's new value is sent along with zone 1's.
                                 var tempValues = estiaItem.LimitZone1SetTempWhenWaterHeatMode(setTemp.ToString());
-                                var zone1SetTemp = tempValues.minRangeTemp;
-                                var zone2SetTemp = tempValues.maxRangeTemp;
-                                if (tempValues.isChanged && int.TryParse(zone2SetTemp, NumberStyles.Integer, CultureInfo.InvariantCulture, out int intZone2SetTemp))
+                                var zone1SetTemp = tempValues.LimitedValue;
+                                var zone2SetTemp = tempValues.SyncedValue;
+                                if (tempValues.HasToUpdateZone2IfRoomTemp && int.TryParse(zone2SetTemp, NumberStyles.Integer, CultureInfo.InvariantCulture, out int intZone2SetTemp))
                                 {
                                     payload.Zone2_HeatWaterTemp = this.InvertSetTempConversion(intZone2SetTemp);
                                 }
@@ -877,11 +876,11 @@ namespace SmartAC.Services.EstiaServices
                                     }
                                     if (modeButton.IsActive)
                                     {
-                                        payload.DHW_OnOff = ((int)(ESTIA_MODE_STATUS.ON | ESTIA_MODE_STATUS.DISABLE_SET_TEMP)).ToString("x2");
+                                        payload.DHW_OnOff = ((int)ESTIA_DHW_MODE.ON).ToString("x2");
                                     }
                                     else
                                     {
-                                        payload.DHW_OnOff = ((int)(ESTIA_MODE_STATUS.OFF | ESTIA_MODE_STATUS.DISABLE_SET_TEMP)).ToString("x2");
+                                        payload.DHW_OnOff = ((int)ESTIA_DHW_MODE.OFF).ToString("x2");
                                     }
                                     estiaItem.EstiaState.DHW_OnOff = payload.DHW_OnOff;
                                     break;
@@ -967,8 +966,8 @@ namespace SmartAC.Services.EstiaServices
         }
 
         /// <summary>
-        /// True if any zone present in Control reports on. Hot water counts only when both ON and
-        /// DISABLE_SET_TEMP are set, the pair that mode commands write for hot water on.
+        /// True if any zone present in Control reports on. Hot water counts when its byte has the
+        /// ESTIA_DHW_MODE.ON bits (0x0C).
         /// </summary>
         private bool IsAnyZonePowerOn(EstiaListItemModel item)
         {
@@ -995,7 +994,7 @@ namespace SmartAC.Services.EstiaServices
                 if (((statusValue & (int)ESTIA_MERIT.DHW) == (int)ESTIA_MERIT.DHW)
                     && !string.IsNullOrEmpty(item.EstiaState.DHW_OnOff)
                     && int.TryParse(item.EstiaState.DHW_OnOff, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out int result3)
-                    && ((result3 & (int)(ESTIA_MODE_STATUS.ON | ESTIA_MODE_STATUS.DISABLE_SET_TEMP)) == (int)(ESTIA_MODE_STATUS.ON | ESTIA_MODE_STATUS.DISABLE_SET_TEMP)))
+                    && ((result3 & (int)ESTIA_DHW_MODE.ON) == (int)ESTIA_DHW_MODE.ON))
                 {
                     result |= true;
                 }
@@ -1267,7 +1266,7 @@ namespace SmartAC.Services.EstiaServices
                     if (!string.IsNullOrEmpty(item.MeritFeature))
                     {
                         zone.Temp = item.GetZoneSetTemp(ESTIA_ZONE.DHW, true, isUseLatestTemp);
-                        zone.SetTemp = item.GetZoneSetTemp(ESTIA_ZONE.DHW, isUseLatestTemp: isUseLatestTemp);
+                        zone.SetTemp = item.GetZoneSetTemp(ESTIA_ZONE.DHW, useLatest: isUseLatestTemp);
                         if (item.AcDeviceState != AcDeviceState.Connected)
                         {
                             zone.Mode = EstiaModeTextDictionary[ESTIA_ZONE_MODE.OFFLINE];
@@ -1666,7 +1665,7 @@ namespace SmartAC.Services.EstiaServices
                     }
                   
                     estiaZone.Temp = item.GetZone1_2SetTemp(zone, "", true, isUseLatestTemp);
-                    estiaZone.SetTemp = item.GetZone1_2SetTemp(zone, "", isUseLatestTemp: isUseLatestTemp);
+                    estiaZone.SetTemp = item.GetZone1_2SetTemp(zone, "", useLatest: isUseLatestTemp);
                     if (item.AcDeviceState != AcDeviceState.Connected)
                     {
                         estiaZone.Mode = EstiaModeTextDictionary[ESTIA_ZONE_MODE.OFFLINE];

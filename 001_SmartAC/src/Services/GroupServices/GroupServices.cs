@@ -4,7 +4,6 @@ using SmartAC.Models.ACServices;
 using SmartAC.Services.LoggerServices;
 using SmartAC.Services.RESTServices;
 using SmartAC.Interfaces.GroupServices;
-using SmartAC.Models.ACAdmin;
 using SmartAC.common;
 using SmartAC.Resx;
 using System;

@@ -189,15 +189,15 @@ namespace SmartAC.Services.MQTTServices
                     if (methodRequest != null && methodRequest.DataAsJson != null)
                     {
                         _mQTTReciveJson = JsonConvert.DeserializeObject<MQTTReciveModel>(methodRequest.DataAsJson);
-                        if (_mQTTReciveJson == null) return null;
+                        if (_mQTTReciveJson == null) return Task.FromResult(new MethodResponse(200));
 
                         messageid = Convert.ToString(_mQTTReciveJson.messageId);
                         cmdType = Convert.ToString(_mQTTReciveJson.cmd);
-                        if (!FCUData.Equals("ffffffffffffffffffffffffffffffffffffff") && cmdType.Equals("CMD_FCU_FROM_AC"))
+                        if (cmdType.Equals("CMD_FCU_FROM_AC"))
                         {
                             FCUData = Convert.ToString(_mQTTReciveJson.payload["data"]);
                             logger.LogEvent(Interfaces.LoggingService.EventLevel.SendorReceive, "command recieved1", messageid + "-" + FCUData + "-DeviceID : " + Constants.userName.ToLower() + "_" + Plugin.DeviceInfo.CrossDeviceInfo.Current.Id + "*** DeviceName : " + Plugin.DeviceInfo.CrossDeviceInfo.Current.DeviceName);
-                            if (string.IsNullOrEmpty(FCUData)) return null;
+                            if (string.IsNullOrEmpty(FCUData) || FCUData.Equals("ffffffffffffffffffffffffffffffffffffff")) return Task.FromResult(new MethodResponse(200));
 
                             // A messageId of 18 or more characters whose characters 3 to 17 match
                             // this phone's model id is taken as a reply to this phone's own
@@ -209,7 +209,7 @@ namespace SmartAC.Services.MQTTServices
                                 // The timer check runs before parsing because a null result means
                                 // the message must be dropped, not shown.
                                 string checkTimerMsgReceived = CheckPowerOnWhenOnTimerSet(FCUData);
-                                if (checkTimerMsgReceived == null) return null;
+                                if (checkTimerMsgReceived == null) return Task.FromResult(new MethodResponse(200));
                                 else FCUData = checkTimerMsgReceived;
                                 _receivedFCUData = _mqttParseJasonData.PopulateFCUAcCommandModel(FCUData);
                                 if (_receivedFCUData != null)
@@ -217,12 +217,12 @@ namespace SmartAC.Services.MQTTServices
                                     _receivedFCUData.acID = _mQTTReciveJson.sourceId;
                                     MessagingCenter.Send(this, "NewFCUCommandHomeScreen", _receivedFCUData);
                                 }
-                                return null;
+                                return Task.FromResult(new MethodResponse(200));
                             }
                             else
                             {
                                 string checkTimerMsgReceived = CheckPowerOnWhenOnTimerSet(FCUData);
-                                if (checkTimerMsgReceived == null) return null;
+                                if (checkTimerMsgReceived == null) return Task.FromResult(new MethodResponse(200));
                                 else FCUData = checkTimerMsgReceived;
                                 _receivedFCUData = _mqttParseJasonData.PopulateFCUAcCommandModel(FCUData);
 
@@ -247,12 +247,12 @@ namespace SmartAC.Services.MQTTServices
                         }
                         else if (cmdType.Equals("CMD_HEARTBEAT"))
                         {
-                            return null;
+                            return Task.FromResult(new MethodResponse(200));
                         }
                         else if (_mQTTReciveJson?.cmd == "CMD_SET_SCHEDULE_FROM_AC")
                         {
 
-                            return null;
+                            return Task.FromResult(new MethodResponse(200));
                         }
                         else if (_mQTTReciveJson?.cmd == "CMD_OTA_AVAILABLE")
                         {
@@ -275,19 +275,19 @@ namespace SmartAC.Services.MQTTServices
                             }
                             else
                             {
-                                BasePageModel.ShowToast(Resx.AppResources.UpdatedSuccessfully);
+                                Device.BeginInvokeOnMainThread(() => BasePageModel.ShowToast(Resx.AppResources.UpdatedSuccessfully));
                                 MessagingCenter.Send(this, "OTAUpdateSuccessful", Constants.ledversionstatus);
                             }
                         }
                         else if (_mQTTReciveJson?.cmd == "CMD_ENERGY_CLEAR_FROM_AC")
                         {
-                            BasePageModel.ShowToast("Successfully clear energy data");
+                            Device.BeginInvokeOnMainThread(() => BasePageModel.ShowToast("Successfully clear energy data"));
                         }
                         else if (_mQTTReciveJson?.cmd == "CMD_HDU_FROM_ESTIA")
                         {
                             FCUData = Convert.ToString(_mQTTReciveJson.payload["data"]);
                             logger.LogEvent(Interfaces.LoggingService.EventLevel.SendorReceive, "command recieved1", messageid + "-" + FCUData + "-DeviceID : " + Constants.userName.ToLower() + "_" + Plugin.DeviceInfo.CrossDeviceInfo.Current.Id + "*** DeviceName : " + Plugin.DeviceInfo.CrossDeviceInfo.Current.DeviceName);
-                            if (string.IsNullOrEmpty(FCUData)) return null;
+                            if (string.IsNullOrEmpty(FCUData)) return Task.FromResult(new MethodResponse(200));
 
                             EstiaListItemModel estiaData = new EstiaListItemModel();
                             estiaData.DeviceUniqueId = _mQTTReciveJson.sourceId;
@@ -300,7 +300,7 @@ namespace SmartAC.Services.MQTTServices
                             // mark the message as this phone's own.
                             if (string.IsNullOrEmpty(_mQTTReciveJson.messageId) || (_mQTTReciveJson.messageId.Length >= 18 && _mQTTReciveJson.messageId.Substring(3, 15) == MQTTServicesManager._deviceModelId))
                             {
-                                return null;
+                                return Task.FromResult(new MethodResponse(200));
                             }
                             MessagingCenter.Send(this, "NewEstiaCommand", estiaData);
                         }
@@ -396,7 +396,7 @@ namespace SmartAC.Services.MQTTServices
             {
                 UserDialogs.Instance.ShowLoading(Resx.AppResources.SendingDots, MaskType.Black);
 
-                var acState = await RestServices.GetDeviceState(saveSchedule.TargetId);
+                var acState = await RestServices.GetDeviceState(saveSchedule.TargetId.ToList());
                 if (acState != null && acState.IsSuccess && acState.ResObj != null && acState.ResObj.Length != 0)
                 {
                     for (int i = 0; i < acState.ResObj.Length; i++)
@@ -706,7 +706,7 @@ namespace SmartAC.Services.MQTTServices
                 UserDialogs.Instance.ShowLoading(Resx.AppResources.SendingDots, MaskType.Black);
 
 
-                var acState = await RestServices.GetDeviceState(mQTTClearEnergyCommand.TargetId);
+                var acState = await RestServices.GetDeviceState(mQTTClearEnergyCommand.TargetId.ToList());
                 if (acState != null && acState.IsSuccess && acState.ResObj != null && acState.ResObj.Length != 0)
                 {
                     for (int i = 0; i < acState.ResObj.Length; i++)
@@ -779,7 +779,7 @@ namespace SmartAC.Services.MQTTServices
 
                 MQTTCommandJsonModel model = (MQTTCommandJsonModel)mQTTCommandData;
 
-                var acState = await RestServices.GetDeviceState(model.targetId);
+                var acState = await RestServices.GetDeviceState(model.targetId.ToList());
                 if (acState != null && acState.IsSuccess && acState.ResObj != null && acState.ResObj.Length != 0)
                 {
                     for (int i = 0; i < acState.ResObj.Length; i++)
@@ -814,6 +814,12 @@ namespace SmartAC.Services.MQTTServices
                         MessagingCenter.Send(this, "MQTTSendCommandStatus", mqttSendCommandStatus);
                         logger.LogEvent(Interfaces.LoggingService.EventLevel.SendorReceive, "command send1", " " + (string)_savedmessageId + " - " + (string)model.payload.data + "- TimeStamp" + (string)model.timeStamp + " -DeviceID : " + Constants.userName.ToLower() + "_" + Plugin.DeviceInfo.CrossDeviceInfo.Current.Id + "*** DeviceName : " + Plugin.DeviceInfo.CrossDeviceInfo.Current.DeviceName);
                     }
+                    else
+                    {
+                        // Without a hub connection the command cannot go out.
+                        mqttSendCommandStatus.sendCommandStatus = MqttSendCommandStatus.Failed;
+                        MessagingCenter.Send(this, "MQTTSendCommandStatus", mqttSendCommandStatus);
+                    }
                 }
             }
             catch (Exception ex)
@@ -847,7 +853,7 @@ namespace SmartAC.Services.MQTTServices
 
                 MQTTCommandJsonModel model = (MQTTCommandJsonModel)mQTTCommandData;
 
-                var acState = await RestServices.GetDeviceState(model.targetId);
+                var acState = await RestServices.GetDeviceState(model.targetId.ToList());
                 if (acState != null && acState.IsSuccess && acState.ResObj != null && acState.ResObj.Length != 0)
                 {
                     for (int i = 0; i < acState.ResObj.Length; i++)
@@ -895,7 +901,7 @@ namespace SmartAC.Services.MQTTServices
             {
                 UserDialogs.Instance.ShowLoading(Resx.AppResources.SendingDots, MaskType.Black);
 
-                var acState = await RestServices.GetDeviceState(saveSchedule.TargetId);
+                var acState = await RestServices.GetDeviceState(saveSchedule.TargetId.ToList());
                 if (acState != null && acState.IsSuccess && acState.ResObj != null && acState.ResObj.Length != 0)
                 {
                     for (int i = 0; i < acState.ResObj.Length; i++)

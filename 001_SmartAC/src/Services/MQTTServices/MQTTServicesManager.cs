@@ -251,9 +251,13 @@ namespace SmartAC.Services.MQTTServices
                     return;
                 // The send is skipped when the payload equals this fixed string. The same string
                 // is written back after each send, so an elapse with no new payload does not
-                // resend the old one.
+                // resend the old one. A success status still goes out, so a page waiting for one
+                // takes pushed status again.
                 if (_mQTTCommandJsonModel.payload.data == "ffffffffffffffffffffffffffffffffffffff")
+                {
+                    MessagingCenter.Send(MQTTServices.GetInstance, "MQTTSendCommandStatus", new MQTTSendCommandStatusModel());
                     return;
+                }
                 // Subscribers to "ResetAcConfiguration" are notified before the publish is
                 // awaited, not after it completes.
                 Xamarin.Forms.MessagingCenter.Send(new object(), "ResetAcConfiguration");
@@ -279,7 +283,7 @@ namespace SmartAC.Services.MQTTServices
             _operationStatus = acConfiguration.Power != null ? (acConfiguration.Power.CurrentValue == null ? _operationStatus : acConfiguration.Power.CurrentValue) : "ff";
             _mode = acConfiguration.Mode != null ? GetModeValue(acConfiguration.Mode.CurrentValue) : "ff";
             _fanSpeed = acConfiguration.AcFanModeData != null ? GetFanspeedValue(acConfiguration.AcFanModeData.CurrentValue) : "ff";
-            _meritFeature = acConfiguration.SelectedMeritFeature != null ? acConfiguration.SelectedMeritFeature.CurrentValue : "ff";
+            _meritFeature = acConfiguration.SelectedMeritFeature != null ? acConfiguration.SelectedMeritFeature.CurrentValue ?? _meritFeature : "ff";
             _airSwing = acConfiguration.Swing != null ? acConfiguration.Swing.CurrentValue == null ? _airSwing : acConfiguration.Swing.CurrentValue : "ff";
             _powerSelection = acConfiguration.PowerSelection != null ? (acConfiguration.PowerSelection.CurrentValue == null ? _powerSelection : acConfiguration.PowerSelection.CurrentValue) : "ff";
             _pure = acConfiguration.Pure != null ? (acConfiguration.Pure.CurrentValue == null ? _pure : acConfiguration.Pure.CurrentValue) : "ff";

@@ -182,7 +182,7 @@ namespace SmartAC.Services.MQTTServices
             _operationStatus = acConfiguration.Power != null ? (acConfiguration.Power.CurrentValue != null ? acConfiguration.Power.CurrentValue : this._operationStatus) : "ff";
             _mode = acConfiguration.Mode != null ? GetModeValue(acConfiguration.Mode.CurrentValue) : "ff";
             _fanSpeed = acConfiguration.AcFanModeData != null ? GetFanspeedValue(acConfiguration.AcFanModeData.CurrentValue) : "ff";
-            _meritFeature = acConfiguration.SelectedMeritFeature != null ? acConfiguration.SelectedMeritFeature.CurrentValue : "ff";
+            _meritFeature = acConfiguration.SelectedMeritFeature != null ? acConfiguration.SelectedMeritFeature.CurrentValue ?? _meritFeature : "ff";
 
             _airSwing = acConfiguration.Swing != null ? (acConfiguration.Swing.CurrentValue != null ? acConfiguration.Swing.CurrentValue : _airSwing) : "ff";
             _powerSelection = acConfiguration.PowerSelection != null ? (acConfiguration.PowerSelection.CurrentValue != null ? acConfiguration.PowerSelection.CurrentValue : _powerSelection) : "ff";

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using SmartAC.Models.ACServices.DeviceConfigModel;
+using static SmartAC.Models.ACServices.DeviceConfigModel;
 using Xamarin.Auth;
 using System.Net.Http;
 using Newtonsoft.Json;
@@ -20,7 +20,7 @@ namespace SmartAC.Services.RESTServices
             CERTSetup cert_data = null, PROVISIONSetup prov_data = null)
         {
             DeviceConfigPostResponse response = new DeviceConfigPostResponse();
-            Uri uri = new Uri("http://192.168.1.1/device_info");
+            Uri uri = new Uri(AdapterUri.GetAdapterUrl() + "/device_info");
             bool result = false;
             if (ota_data == null && cert_data == null && prov_data == null)
                 result = await Services.RestAPIservices.Request<object, bool>.SetCredentialsOnAC(uri, config);
@@ -42,7 +42,7 @@ namespace SmartAC.Services.RESTServices
             DeviceConfigGetResponse response = null;
             try
             {
-                Uri uri = new Uri("http://192.168.1.1/device_info");
+                Uri uri = new Uri(AdapterUri.GetAdapterUrl() + "/device_info");
                 response = await Services.RestAPIservices.Request<object, DeviceConfigGetResponse>.ExecuteGet(uri,false);
             }
             catch (Exception ex)
@@ -62,7 +62,7 @@ namespace SmartAC.Services.RESTServices
             WPSAckResponse wpsResponse = null;
             try
             {
-                Uri uri = new Uri("http://192.168.1.1/wps_info");
+                Uri uri = new Uri(AdapterUri.GetAdapterUrl() + "/wps_info");
                 if (ota_data == null && cert_data == null && prov_data == null)
                 {
                     WPSRequest wpsContent = new WPSRequest();

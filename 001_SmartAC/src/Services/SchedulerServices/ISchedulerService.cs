@@ -1,4 +1,3 @@
-using SmartAC.Models.AcModels;
 using SmartAC.Models.SchedulerModels;
 using SmartAC.Models.SchedulerModels.ResponseModel;
 

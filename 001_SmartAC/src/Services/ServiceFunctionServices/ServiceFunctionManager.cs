@@ -16,7 +16,6 @@ using SmartAC.Models;
 using SmartAC.Helper;
 using SmartAC.Resx;
 using SmartAC.ViewModels;
-using SmartAC.Models.CommonModels;
 using SmartAC.Services.ServiceFunctionServices;
 using SmartAC.Models.ServiceFunctionModels;
 
@@ -70,7 +69,7 @@ namespace SmartAC.Services.ServiceFunctionServices
             {
                 _policyCTS.Cancel();
             }
-            _policyCTS = Utility.GetTimeoutTokenSource();
+            var policyCTS = _policyCTS = Utility.GetTimeoutTokenSource();
             var serviceResponse = new ServiceItemsResponse();
             try
             {
@@ -92,7 +91,9 @@ namespace SmartAC.Services.ServiceFunctionServices
             }
             finally
             {
-                _policyCTS = null;
+                // A newer fetch keeps its own source.
+                if (_policyCTS == policyCTS)
+                    _policyCTS = null;
             }
             return serviceResponse;
         }

@@ -3,27 +3,16 @@ using Microsoft.WindowsAzure.MobileServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prism.Navigation;
-using Plugin.DeviceInfo;
 using SmartAC.common;
-using SmartAC.Helpers.Snackbar;
-using SmartAC.Interfaces.CommonServices;
-using SmartAC.Interfaces.DBServices;
 using SmartAC.Interfaces.LoggingService;
 using SmartAC.Interfaces.SettingsServices;
-using SmartAC.Models.AdminServices;
-using SmartAC.Models.Common;
-using SmartAC.Models.Commonservices.Chat;
 using SmartAC.Models.Userservices;
-using SmartAC.Models.Userservices.UserSettingsModel;
-using SmartAC.Models.Userservices.UserTrackModel;
-using SmartAC.Services.CommonServices;
+using static SmartAC.Models.Userservices.UserSettingsModel;
 
 using SmartAC.Services.LoggerServices;
 using SmartAC.Services.RESTServices;
-using SmartAC.Services.SmartAC_Lifecycle;
 
 using SmartAC.ViewModels;
-using Polly;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -37,10 +26,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 
 using SmartAC.Resx;
-using SmartAC.Models.UserOrgServices;
 
-using FFImageLoading;
-using Microsoft.AppCenter.Crashes;
 
 namespace SmartAC.Services.UserServices
 {

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using Rg.Plugins.Popup.Pages;
+using SmartAC.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SmartAC.Views
+{
+    /// <summary>
+    /// Popup for choosing the year, month and day of the energy view; the columns shown follow the view model's PickerType.
+    /// </summary>
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CustomDatePickerPopupPage : PopupPage
+    {
+        private CustomDatePickerPopupPageViewModel viewModel;
+        private bool isShowingSelectedDate;
+
+        public CustomDatePickerPopupPage()
+        {
+            InitializeComponent();
+            YearPicker.ItemsSource = Enumerable.Range(DateTime.Now.Year - 10, 11).Select(year => year.ToString()).ToList();
+            MonthPicker.ItemsSource = Enum.GetNames(typeof(EnergyMonthEnum));
+            DayPicker.ItemsSource = Enumerable.Range(1, 31).Select(day => day.ToString("00")).ToList();
+            ShowSelectedDate();
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            if (viewModel != null)
+            {
+                viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            }
+            viewModel = BindingContext as CustomDatePickerPopupPageViewModel;
+            if (viewModel != null)
+            {
+                viewModel.PropertyChanged += ViewModel_PropertyChanged;
+            }
+            ShowSelectedDate();
+        }
+
+        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(CustomDatePickerPopupPageViewModel.SelectedDate))
+            {
+                ShowSelectedDate();
+            }
+        }
+
+        /// <summary>
+        /// Shows the view model's date parts (year, "Jan".."Dec", "01".."31") in the pickers.
+        /// </summary>
+        private void ShowSelectedDate()
+        {
+            var selectedDate = viewModel?.SelectedDate;
+            if (selectedDate == null || YearPicker?.ItemsSource == null)
+            {
+                return;
+            }
+            isShowingSelectedDate = true;
+            Picker[] pickers = { YearPicker, MonthPicker, DayPicker };
+            for (int i = 0; i < pickers.Length && i < selectedDate.Count; i++)
+            {
+                pickers[i].SelectedItem = selectedDate[i]?.ToString();
+            }
+            isShowingSelectedDate = false;
+        }
+
+        /// <summary>
+        /// A pick gives the view model a new date with one part for each column shown; a part not in the list keeps its value.
+        /// </summary>
+        private void Picker_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (isShowingSelectedDate || viewModel?.SelectedDate == null)
+            {
+                return;
+            }
+            var selectedDate = new ObservableCollection<object>();
+            Picker[] pickers = { YearPicker, MonthPicker, DayPicker };
+            for (int i = 0; i < pickers.Length && pickers[i].IsVisible; i++)
+            {
+                selectedDate.Add(pickers[i].SelectedItem ?? (i < viewModel.SelectedDate.Count ? viewModel.SelectedDate[i] : null));
+            }
+            viewModel.SelectedDate = selectedDate;
+        }
+    }
+}
