@@ -87,6 +87,11 @@ namespace Host
             var operations = _loop.Operations;
             _loop.Invoke(() =>
             {
+                // A new phone shows no popup of an earlier one.
+                if (PopupNavigation.Instance.PopupStack.Count > 0)
+                {
+                    PopupNavigation.Instance.PopAllAsync(false);
+                }
                 App = createApp();
                 App.DescendantAdded += (sender, e) => { Enable(e.Element); WatchWebView(e.Element); };
                 App.SendStart();

@@ -158,6 +158,8 @@ namespace Host
                     {
                         properties[entry.Key] = type == typeof(DateTime)
                             ? DateTime.Parse(entry.Value[1], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind)
+                            : type == typeof(byte[])
+                            ? Convert.FromBase64String(entry.Value[1])
                             : TypeDescriptor.GetConverter(type).ConvertFromInvariantString(entry.Value[1]);
                     }
                 }
@@ -173,7 +175,9 @@ namespace Host
                 if (entry.Value != null)
                 {
                     var type = entry.Value.GetType();
-                    var text = entry.Value is DateTime time ? time.ToString("o") : TypeDescriptor.GetConverter(type).ConvertToInvariantString(entry.Value);
+                    var text = entry.Value is DateTime time ? time.ToString("o")
+                        : entry.Value is byte[] bytes ? Convert.ToBase64String(bytes)
+                        : TypeDescriptor.GetConverter(type).ConvertToInvariantString(entry.Value);
                     saved[entry.Key] = new[] { type.Assembly == typeof(object).Assembly ? type.FullName : type.AssemblyQualifiedName, text };
                 }
             }

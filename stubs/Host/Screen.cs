@@ -164,7 +164,7 @@ namespace Host
                     }
                     return;
                 case Button button:
-                    Add(depth, "button: " + Clean(button.Text), button, () => ((IButtonController)button).SendClicked());
+                    Add(depth, "button: " + (string.IsNullOrEmpty(button.Text) && button.ImageSource != null ? "image " + SourceOf(button.ImageSource) : Clean(button.Text)), button, () => ((IButtonController)button).SendClicked());
                     return;
                 case ImageButton imageButton:
                     Add(depth, "image button: " + SourceOf(imageButton.Source), imageButton, () => ((IButtonController)imageButton).SendClicked());
@@ -268,6 +268,10 @@ namespace Host
                 {
                     var group = cells.GetGroup(g);
                     Line(depth, "group: " + CellText(group.HeaderContent));
+                    if (group.HeaderContent is ViewCell headerCell && headerCell.View != null)
+                    {
+                        Walk(headerCell.View, depth + 1, true);
+                    }
                     for (var i = 0; i < group.Count; i++)
                     {
                         var (groupIndex, index, cell) = (g, i, group[i]);

@@ -1,22 +1,77 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.IO;
+using System.Linq;
 using Host;
+using Server;
 
 namespace SmartAC.Tests
 {
     /// <summary>
-    /// Starts the app in the phone stand-in with its own empty Properties file, as a fresh install.
+    /// Starts the app in the phone stand-in with its own empty Properties and account store, as a fresh install,
+    /// against a cloud stand-in of its own; touches name items by their text, as a person reads the screen.
     /// </summary>
     public abstract class PhoneTest : IDisposable
     {
+        static readonly Dictionary<FieldInfo, object> InitialStatics = new[] { typeof(common.Constants), typeof(App) }
+            .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            .Where(field => !field.IsLiteral && !field.IsInitOnly)
+            .ToDictionary(field => field, field => field.GetValue(null));
+
         protected readonly Phone Phone = new Phone { Output = TextWriter.Null };
+        protected CloudServer Cloud;
+        readonly string _folder = Path.Combine(Path.GetTempPath(), "smartac-tests", Guid.NewGuid().ToString());
 
         protected void StartApp()
         {
-            Phone.PropertiesPath = Path.Combine(Path.GetTempPath(), "smartac-tests", Guid.NewGuid() + ".json");
+            // A fresh process: the app's static state starts over.
+            foreach (var field in InitialStatics)
+            {
+                field.Key.SetValue(null, field.Value);
+            }
+            Environment.SetEnvironmentVariable("SMARTAC_ACCOUNTSTORE", Path.Combine(_folder, "accounts.json"));
+            Phone.PropertiesPath = Path.Combine(_folder, "properties.json");
             Phone.Start(() => new App());
         }
 
-        public void Dispose() => Phone.Dispose();
+        protected void StartCloud()
+        {
+            Cloud = CloudServer.Start();
+            Cloud.Log = TextWriter.Null;
+            Environment.SetEnvironmentVariable(Net.BaseUri.CloudUrlSetting, Cloud.BaseUrl);
+        }
+
+        /// <summary>The number of the first item on the screen whose line holds the text.</summary>
+        protected string Item(string text, double seconds = 10)
+        {
+            var line = Phone.WaitFor(text, seconds).Split('\n').FirstOrDefault(l => l.Contains(text) && l.TrimStart().StartsWith("[") && !l.TrimStart().StartsWith("[-]"));
+            if (line == null)
+            {
+                throw new InvalidOperationException("no item shows " + text + ":\n" + Phone.Screen());
+            }
+            return line.Trim().Substring(1, line.Trim().IndexOf(']') - 1);
+        }
+
+        protected void Tap(string text) => Phone.Do("tap " + Item(text));
+
+        protected void Type(string placeholder, string text) => Phone.Do("type " + Item("(" + placeholder + ")") + " " + text);
+
+        protected void LogIn(string userName, string password)
+        {
+            Tap("button: " + Resx.AppResources.Login);
+            Type(Resx.AppResources.EnterUserName, userName);
+            Tap("button: " + Resx.AppResources.next);
+            Type(Resx.AppResources.EnterPassword, password);
+            Tap("button: " + Resx.AppResources.next);
+            Tap("button: " + Resx.AppResources.Login);
+        }
+
+        public void Dispose()
+        {
+            Phone.Dispose();
+            Cloud?.Dispose();
+            Environment.SetEnvironmentVariable(Net.BaseUri.CloudUrlSetting, null);
+        }
     }
 }
