@@ -102,6 +102,7 @@ namespace SmartAC
             containerRegistry.RegisterForNavigation<AddAcByModePage>();
             containerRegistry.RegisterForNavigation<CYRONIXOperationSettingsPage>();
             containerRegistry.RegisterForNavigation<ChangePasswordPage>();
+            containerRegistry.RegisterForNavigation<DeleteUserAccountPage>();
             containerRegistry.RegisterForNavigation<ChildLockPage>();
             containerRegistry.RegisterForNavigation<ChooseScanOptionPage>();
             containerRegistry.RegisterForNavigation<ConfirmationPopUpPage>();

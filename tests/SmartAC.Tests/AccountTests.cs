@@ -7,18 +7,14 @@ namespace SmartAC.Tests
 {
     public class AccountTests : PhoneTest
     {
-        void AcceptTermsIfAsked()
+        /// <summary>Opens a page from the side menu; an alert the page shows on opening is answered.</summary>
+        void OpenFromMenu(string title)
         {
-            var screen = Phone.WaitFor("===");
-            for (var i = 0; i < 20 && !screen.Contains("ConsumerConsentPage") && !screen.Contains("=== HomePage"); i++)
+            Tap("menu button");
+            Tap("tap: " + title);
+            if (Phone.Screen().Contains("*** alert"))
             {
-                Phone.Do("wait 0.2");
-                screen = Phone.Screen();
-            }
-            if (screen.Contains("ConsumerConsentPage"))
-            {
-                Tap("image: uncheck");
-                Tap("button: " + AppResources.next);
+                Phone.Do("answer " + AppResources.Ok);
             }
         }
 
@@ -29,10 +25,9 @@ namespace SmartAC.Tests
             Cloud.AddUser("carol1", "carol@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
             StartApp();
 
-            LogIn("carol1", "Passw0rd!");
-            AcceptTermsIfAsked();
+            LogInToHome("carol1", "Passw0rd!");
 
-            Assert.Contains("row 1: " + AppResources.allACs, Phone.WaitFor("=== HomePage"));
+            Assert.Contains("row 1: " + AppResources.allACs, Phone.Screen());
         }
 
         [Fact]
@@ -88,6 +83,69 @@ namespace SmartAC.Tests
 
             Assert.All(popups.Take(3), popup => Assert.Contains("The user name or password is incorrect", popup));
             Phone.WaitFor("ForgotPasswordPage");
+        }
+    
+
+        [Fact]
+        public void ChangedPasswordIsTheOneThatLogsInAfterLogout()
+        {
+            StartCloud();
+            Cloud.AddUser("frank1", "frank@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            StartApp();
+            LogInToHome("frank1", "Passw0rd!");
+
+            OpenFromMenu(AppResources.settings);
+            Tap("tap: " + AppResources.ChangePassword);
+            Type(AppResources.EnterNewPassword, "Newpass1!");
+            Type(AppResources.EnterConfirmNewPassword, "Newpass1!");
+            Tap("button: " + AppResources.ChangePassword);
+            Phone.WaitFor("*** alert");
+            Phone.Do("answer " + AppResources.Ok);
+            OpenFromMenu(AppResources.Logout);
+            Phone.Do("answer " + AppResources.ConfirmCaps);
+            Phone.WaitFor("=== SolvimexLoginPage");
+            LogInToHome("frank1", "Newpass1!");
+
+            Assert.Equal("Newpass1!", Cloud.Users["frank1"].Password);
+        }
+
+        [Fact]
+        public void DeletingTheAccountRemovesItAndLogsOut()
+        {
+            StartCloud();
+            Cloud.AddUser("gina01", "gina@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            StartApp();
+            LogInToHome("gina01", "Passw0rd!");
+
+            OpenFromMenu(AppResources.settings);
+            Tap("tap: " + AppResources.UserInformation);
+            Phone.WaitFor("label: Germany");
+            Tap("button: " + AppResources.DeleteUser);
+            Type(AppResources.EnterEmail, "gina@example.org");
+            Type(AppResources.EnterPassword, "Passw0rd!");
+            Tap("button: " + AppResources.DeleteUser);
+            Tap("image: uncheck");
+            Tap("button: " + AppResources.Delete);
+            Phone.WaitFor("*** alert");
+            Phone.Do("answer " + AppResources.Ok);
+
+            Phone.WaitFor("=== SolvimexLoginPage");
+            Assert.False(Cloud.Users.ContainsKey("gina01"));
+        }
+
+        [Fact]
+        public void ExpiredTokenReturnsToTheStartPage()
+        {
+            StartCloud();
+            Cloud.AddUser("hank01", "hank@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            Cloud.TokenLifetimeSeconds = 2;
+            StartApp();
+            LogInToHome("hank01", "Passw0rd!");
+            Phone.Do("wait 2.5");
+
+            OpenFromMenu(AppResources.Home);
+
+            Phone.WaitFor("=== SolvimexLoginPage");
         }
     }
 }

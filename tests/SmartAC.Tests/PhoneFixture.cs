@@ -67,6 +67,24 @@ namespace SmartAC.Tests
             Tap("button: " + Resx.AppResources.Login);
         }
 
+        /// <summary>Logs in, accepts the terms when the app asks, and waits for home.</summary>
+        protected void LogInToHome(string userName, string password)
+        {
+            LogIn(userName, password);
+            var screen = Phone.WaitFor("===");
+            for (var i = 0; i < 20 && !screen.Contains("ConsumerConsentPage") && !screen.Contains("=== HomePage"); i++)
+            {
+                Phone.Do("wait 0.2");
+                screen = Phone.Screen();
+            }
+            if (screen.Contains("ConsumerConsentPage"))
+            {
+                Tap("image: uncheck");
+                Tap("button: " + Resx.AppResources.next);
+            }
+            Phone.WaitFor("=== HomePage");
+        }
+
         public void Dispose()
         {
             Phone.Dispose();

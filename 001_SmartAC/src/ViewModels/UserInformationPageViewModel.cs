@@ -32,6 +32,7 @@ namespace SmartAC.ViewModels
 
         async void LoadCountryName()
         {
+            new UserServices().Initialize();
             var countries = await UserServices.GetCountryList();
             CountryName = countries?.ResObj?.FirstOrDefault(country => country.Id.ToString() == Constants.countryId)?.Name;
         }
