@@ -147,5 +147,23 @@ namespace SmartAC.Tests
 
             Phone.WaitFor("=== SolvimexLoginPage");
         }
+    
+
+        [Fact]
+        public void ForgotPasswordSendsANewOneToTheUsersEmail()
+        {
+            StartCloud();
+            Cloud.AddUser("jane01", "jane@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            StartApp();
+
+            Tap("button: " + AppResources.ForgotPassword);
+            Type(AppResources.UserName, "jane01");
+            Type(AppResources.EmailAddress, "jane@example.org");
+            Tap("button: " + AppResources.ResetPassword);
+
+            Phone.WaitFor("=== SolvimexLoginPage");
+            Assert.Equal("jane@example.org", Cloud.SentMails.Single().To);
+            Assert.Contains(Cloud.Users["jane01"].Password, Cloud.SentMails.Single().Text);
+        }
     }
 }
