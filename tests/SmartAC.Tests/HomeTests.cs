@@ -33,5 +33,54 @@ namespace SmartAC.Tests
             var after = Phone.WaitFor("on_40_24").Split('\n').ToList();
             Assert.Contains("on_40_24", after[after.FindIndex(l => l.Contains("Living room")) + 1]);
         }
+    
+
+        /// <summary>Opens the action sheet of a list row (its "more" image) and picks an action.</summary>
+        void RowAction(string row, string action)
+        {
+            var lines = Phone.WaitFor(row).Split('\n').ToList();
+            var more = lines.Skip(lines.FindIndex(l => l.Contains(row)) + 1).First(l => l.Contains("more_vert"));
+            Phone.Do("tap " + more.Trim().Substring(1, more.Trim().IndexOf(']') - 1));
+            Phone.Do("answer " + action);
+        }
+
+        [Fact]
+        public void GroupsAndUnitsAreAddedRenamedAndDeleted()
+        {
+            StartCloud();
+            Cloud.AddUser("kate01", "kate@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            var living = Cloud.AddAirConditioner("kate01", "Living room");
+            var bedroom = Cloud.AddAirConditioner("kate01", "Bedroom");
+            StartApp();
+            LogInToHome("kate01", "Passw0rd!");
+
+            RowAction(Resx.AppResources.allACs, Resx.AppResources.AddgroupMenuOption);
+            Tap("button: OK");
+            Assert.Contains("*** alert", Phone.Screen());
+            Phone.Do("answer OK");
+            Phone.Do("type " + Item("entry ()") + " Upstairs");
+            Tap("button: OK");
+            RowAction("row 2: Upstairs", "Select ACs");
+            Phone.Do("tap " + Item("image uncheck"));
+            Tap("button: CONFIRM");
+            Phone.WaitFor("row 2: Upstairs");
+            RowAction("Bedroom", "Change name");
+            Phone.Do("type " + Item("entry (): Bedroom") + " Guest room");
+            Tap("button: OK");
+            Phone.WaitFor("Guest room");
+            RowAction("Guest room", "Delete AC");
+            Tap("button: DELETE");
+            Phone.WaitFor("DeleteACPopupPage");
+            Tap("button: DELETE");
+            for (var i = 0; i < 50 && bedroom.UserName != null; i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+
+            var upstairs = Cloud.Groups.Single(g => g.Name == "Upstairs");
+            Assert.Equal(upstairs.GroupId, living.GroupId);
+            Assert.Equal("Guest room", bedroom.Name);
+            Assert.Null(bedroom.UserName);
+        }
     }
 }
