@@ -81,6 +81,20 @@ namespace SmartAC.Tests
             Assert.Equal(upstairs.GroupId, living.GroupId);
             Assert.Equal("Guest room", bedroom.Name);
             Assert.Null(bedroom.UserName);
+
+            RowAction("row 2: Upstairs", "Change name");
+            Phone.Do("type " + Item("entry (): Upstairs") + " First floor");
+            Tap("button: OK");
+            Phone.WaitFor("row 2: First floor");
+            RowAction(Resx.AppResources.allACs, "Delete group");
+            Phone.Do("tap " + Item("image uncheck"));
+            Tap("button: CONFIRM");
+            for (var i = 0; i < 50 && Cloud.Groups.Contains(upstairs); i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            Assert.DoesNotContain(upstairs, Cloud.Groups);
+            Assert.Equal(Cloud.Groups.Single(g => g.UserName == "kate01").GroupId, living.GroupId);
         }
     }
 }
