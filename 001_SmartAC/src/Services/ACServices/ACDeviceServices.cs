@@ -55,7 +55,7 @@ namespace SmartAC.Services.ACServices
             httpClient.Timeout = TimeSpan.FromSeconds(5);
             try
             {
-                string data = await httpClient.GetStringAsync(@"http://192.168.1.1/device_info");
+                string data = await httpClient.GetStringAsync(SmartAC.Net.AdapterUri.GetAdapterUrl() + "/device_info");
                 if (data != null)
                 {
                     return true;
