@@ -100,6 +100,7 @@ namespace Server
             server.StartHub();
             server.MapHub(app);
             server.MapAirConditioners(app);
+            server.MapSettingsAndMessages(app);
             app.StartAsync().GetAwaiter().GetResult();
             server._app = app;
             server.BaseUrl = app.Services.GetRequiredService<IServer>().Features
@@ -217,14 +218,17 @@ namespace Server
         public static int Main(string[] args)
         {
             // --urls URL (default http://127.0.0.1:5080), --token-lifetime SECONDS (default 3600),
-            // --units USER:N (N simulated air conditioners that belong to USER once USER registers)
+            // --units USER:N (N simulated air conditioners that belong to USER once USER registers),
+            // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion)
             string url = "http://127.0.0.1:5080", lifetime = null;
             var units = new List<string>();
+            var messages = new List<string>();
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls") url = args[++i];
                 else if (args[i] == "--token-lifetime") lifetime = args[++i];
                 else if (args[i] == "--units") units.Add(args[++i]);
+                else if (args[i] == "--message") messages.Add(args[++i]);
             }
             using var server = Start(url.Split(';')[0]);
             if (lifetime != null) server.TokenLifetimeSeconds = int.Parse(lifetime);
@@ -232,6 +236,11 @@ namespace Server
             {
                 var parts = unit.Split(':');
                 for (int n = 1; n <= int.Parse(parts[1]); n++) server.AddAirConditioner(parts[0], "Unit " + n);
+            }
+            foreach (var message in messages)
+            {
+                var parts = message.Split(':', 3);
+                server.AddMessage(int.Parse(parts[0]), parts[1], parts[2]);
             }
             Console.WriteLine("Cloud stand-in listening on " + server.BaseUrl + " (Ctrl+C to stop)");
             server._app.WaitForShutdownAsync().GetAwaiter().GetResult();
