@@ -10,7 +10,7 @@ namespace SmartAC.Tests
         /// <summary>Opens a page from the side menu; an alert the page shows on opening is answered.</summary>
         void OpenFromMenu(string title)
         {
-            Tap("menu button");
+            OpenMenu();
             Tap("tap: " + title);
             if (Phone.Screen().Contains("*** alert"))
             {

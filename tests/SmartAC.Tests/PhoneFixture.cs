@@ -16,7 +16,7 @@ namespace SmartAC.Tests
     {
         static readonly Dictionary<FieldInfo, object> InitialStatics = new[] { typeof(common.Constants), typeof(App) }
             .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-            .Where(field => !field.IsLiteral && !field.IsInitOnly)
+            .Where(field => !field.IsLiteral && !field.IsInitOnly && field.Name != nameof(App.CmsDatabase))
             .ToDictionary(field => field, field => field.GetValue(null));
 
         protected readonly Phone Phone = new Phone { Output = TextWriter.Null };
@@ -31,6 +31,7 @@ namespace SmartAC.Tests
                 field.Key.SetValue(null, field.Value);
             }
             Environment.SetEnvironmentVariable("SMARTAC_ACCOUNTSTORE", Path.Combine(_folder, "accounts.json"));
+            App.CmsDatabase = new Services.CmsServices.CmsItemDatabase(Path.Combine(_folder, "cms.db3"));
             Phone.PropertiesPath = Path.Combine(_folder, "properties.json");
             Phone.Start(() => new App());
         }
@@ -54,6 +55,16 @@ namespace SmartAC.Tests
         }
 
         protected void Tap(string text) => Phone.Do("tap " + Item(text));
+
+        /// <summary>Opens the side menu (again, when the page closed it while it was loading).</summary>
+        protected void OpenMenu()
+        {
+            for (var i = 0; i < 5 && !Phone.Screen().Contains("tap: " + Resx.AppResources.Logout); i++)
+            {
+                Tap("menu button");
+                Phone.Do("wait 0.5");
+            }
+        }
 
         protected void Type(string placeholder, string text) => Phone.Do("type " + Item("(" + placeholder + ")") + " " + text);
 
