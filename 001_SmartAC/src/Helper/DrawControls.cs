@@ -210,7 +210,7 @@ namespace SmartAC.Helper
         /// <summary>
         /// Modes without a listed colour fall back to gray.
         /// </summary>
-        Color FillAcModeColor(AcMode mode)
+        internal static Color FillAcModeColor(AcMode mode)
         {
             switch (mode)
             {
