@@ -52,5 +52,23 @@ namespace SmartAC.Tests
 
             Assert.Equal(1, App.CmsDatabase.CountUnreadItemsAsync().Result);
         }
+    
+
+        [Fact]
+        public void ChildLockSwitchesOnAndIsKept()
+        {
+            StartCloud();
+            Cloud.AddUser("paul01", "paul@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            StartApp();
+            LogInToHome("paul01", "Passw0rd!");
+            OpenSettings();
+            Tap("tap: " + AppResources.Childlock);
+
+            Phone.Do("toggle " + Item("switch: off"));
+            Phone.Do("back");
+
+            Assert.Contains("tap: " + AppResources.Childlock + " | " + AppResources.On, Phone.WaitFor(AppResources.Childlock + " | " + AppResources.On));
+            Assert.Equal(true, Phone.Invoke(() => Xamarin.Forms.Application.Current.Properties["ChildLockStatus"]));
+        }
     }
 }

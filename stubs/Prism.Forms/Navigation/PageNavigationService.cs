@@ -158,7 +158,15 @@ namespace Prism.Navigation
             {
                 if (navigation.CurrentPage == page)
                 {
-                    await navigation.PopAsync(false);
+                    _goingBack = true;
+                    try
+                    {
+                        await navigation.PopAsync(false);
+                    }
+                    finally
+                    {
+                        _goingBack = false;
+                    }
                 }
                 else
                 {
@@ -265,6 +273,26 @@ namespace Prism.Navigation
             return viewModel;
         }
 
+        static bool _goingBack;
+
+        /// <summary>
+        /// The back button popped a page (not GoBackAsync): the pages and view models hear of it as they do of
+        /// GoBackAsync.
+        /// </summary>
+        static void OnSystemBack(object sender, NavigationEventArgs e)
+        {
+            if (_goingBack)
+            {
+                return;
+            }
+            var parameters = new NavigationParameters();
+            ((IPageController)e.Page).SendDisappearing();
+            ForViewAndViewModel<INavigatedAware>(e.Page, a => a.OnNavigatedFrom(parameters));
+            var current = ((NavigationPage)sender).CurrentPage;
+            ((IPageController)current).SendAppearing();
+            ForViewAndViewModel<INavigatedAware>(current, a => a.OnNavigatedTo(parameters));
+        }
+
         Page CreatePage(string name, INavigationParameters parameters)
         {
             var type = _app.Registry.GetPageType(name)
@@ -280,6 +308,10 @@ namespace Prism.Navigation
             {
                 ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
                 throw;
+            }
+            if (page is NavigationPage navigationPage)
+            {
+                navigationPage.Popped += OnSystemBack;
             }
             if (!(page is NavigationPage) && ViewModelLocator.GetAutowireViewModel(page) == null)
             {
