@@ -115,12 +115,9 @@ namespace SmartAC.Services.MQTTServices
         {
             try
             {
-                // In demo mode no Elapsed handler is attached, so the timer can still run but its
-                // ticks never send anything.
-                if (!Constants.IsDemoMode)
-                {
-                    RegisterSendCommandTimerEvent();
-                }
+                // Registered in demo mode too: the one instance outlives the demo, and the demo
+                // pages start no send.
+                RegisterSendCommandTimerEvent();
             }
             catch (System.Exception ex)
             {
