@@ -13,7 +13,7 @@ using Newtonsoft.Json.Linq;
 namespace Server
 {
     /// <summary>A simulated air conditioner with its Wi-Fi adapter.</summary>
-    public class SimulatedAc
+    public partial class SimulatedAc
     {
         public string Id { get; set; }
         public string DeviceUniqueId { get; set; }
@@ -32,6 +32,7 @@ namespace Server
         /// <summary>Takes each field of a command that is not "ff".</summary>
         public void Merge(string command)
         {
+            Settle();
             var state = State.ToCharArray();
             for (int i = 0; i + 1 < command.Length && i + 1 < state.Length; i += 2)
             {
@@ -186,7 +187,7 @@ namespace Server
                 {
                     g.GroupId,
                     GroupName = g.Name,
-                    TimeZone = "",
+                    TimeZone = TimeZoneOf(user.UserName),
                     user.ConsumerId,
                     user.ConsumerMasterId,
                     ACList = UnitsOf(user.UserName).Where(ac => ac.GroupId == g.GroupId).Select(AcRow).ToList(),

@@ -101,6 +101,7 @@ namespace Server
             server.MapHub(app);
             server.MapAirConditioners(app);
             server.MapSettingsAndMessages(app);
+            server.MapEnergy(app);
             app.StartAsync().GetAwaiter().GetResult();
             server._app = app;
             server.BaseUrl = app.Services.GetRequiredService<IServer>().Features
@@ -219,16 +220,19 @@ namespace Server
         {
             // --urls URL (default http://127.0.0.1:5080), --token-lifetime SECONDS (default 3600),
             // --units USER:N (N simulated air conditioners that belong to USER once USER registers),
-            // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion)
+            // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion),
+            // --ran USER:HOURS (USER's units ran, on, for the last HOURS hours)
             string url = "http://127.0.0.1:5080", lifetime = null;
             var units = new List<string>();
             var messages = new List<string>();
+            var ran = new List<string>();
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls") url = args[++i];
                 else if (args[i] == "--token-lifetime") lifetime = args[++i];
                 else if (args[i] == "--units") units.Add(args[++i]);
                 else if (args[i] == "--message") messages.Add(args[++i]);
+                else if (args[i] == "--ran") ran.Add(args[++i]);
             }
             using var server = Start(url.Split(';')[0]);
             if (lifetime != null) server.TokenLifetimeSeconds = int.Parse(lifetime);
@@ -236,6 +240,11 @@ namespace Server
             {
                 var parts = unit.Split(':');
                 for (int n = 1; n <= int.Parse(parts[1]); n++) server.AddAirConditioner(parts[0], "Unit " + n);
+            }
+            foreach (var parts in ran.Select(r => r.Split(':')))
+            {
+                foreach (var ac in server.AirConditioners.Values.Where(ac => SameText(ac.UserName, parts[0])).ToList())
+                    server.RunAirConditioner(ac, DateTime.UtcNow.AddHours(-double.Parse(parts[1])), TimeSpan.FromHours(double.Parse(parts[1])));
             }
             foreach (var message in messages)
             {

@@ -65,6 +65,7 @@ namespace Server
                     try
                     {
                         OnDeviceEvent(e.ClientId, JObject.Parse(text));
+                        OnEnergyEvent(JObject.Parse(text));
                     }
                     catch (Exception ex)
                     {

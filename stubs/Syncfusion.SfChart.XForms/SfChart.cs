@@ -50,7 +50,7 @@ namespace Syncfusion.SfChart.XForms
         }
 
         /// <summary>
-        /// One label per series: its number and the X=Y of its points.
+        /// One label per series: its number, its kind and the X=Y of its points.
         /// </summary>
         void ShowSeries()
         {
@@ -59,7 +59,7 @@ namespace Syncfusion.SfChart.XForms
             for (var i = 0; series != null && i < series.Count; i++)
             {
                 var points = (series[i] as XyDataSeries)?.GetDataPoints().Select(p => p.XValue + "=" + p.YValue.ToString(CultureInfo.InvariantCulture));
-                lines.Children.Add(new Label { Text = "series " + (i + 1) + ": " + string.Join(", ", points ?? Enumerable.Empty<string>()) });
+                lines.Children.Add(new Label { Text = "series " + (i + 1) + " (" + series[i].GetType().Name + "): " + string.Join(", ", points ?? Enumerable.Empty<string>()) });
             }
             Content = lines;
         }
