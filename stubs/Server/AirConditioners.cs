@@ -26,8 +26,12 @@ namespace Server
         public string FirmwareVersion { get; set; } = "0.1.00";
         public bool Connected { get; set; } = true;
         /// <summary>Off, cool, 24 °C, fan auto, swing stopped, 100 %, no merit, pure off, 25 °C in, 30 °C out, no error,
-        /// no timer, self-clean off, LED on.</summary>
-        public string State { get; set; } = "314218413164001019" + "1e000000001001ffffff";
+        /// no timer, self-clean off, LED on, scheduler off.</summary>
+        public string State { get; set; } = "314218413164001019" + "1e00000000100102ffff";
+
+        /// <summary>The set temperature (hex) the unit keeps for each mode, by the mode's code; a mode chosen
+        /// without a temperature takes its own.</summary>
+        public Dictionary<string, string> ModeTemperatures { get; } = new[] { "41", "42", "43", "44", "45" }.ToDictionary(m => m, m => "18");
 
         /// <summary>Takes each field of a command that is not "ff".</summary>
         public void Merge(string command)
@@ -35,14 +39,25 @@ namespace Server
             var state = State.ToCharArray();
             for (int i = 0; i + 1 < command.Length && i + 1 < state.Length; i += 2)
             {
-                if (!string.Equals(command.Substring(i, 2), "ff", StringComparison.OrdinalIgnoreCase))
+                if (!IsUnchanged(command.Substring(i, 2)))
                 {
                     state[i] = char.ToLowerInvariant(command[i]);
                     state[i + 1] = char.ToLowerInvariant(command[i + 1]);
                 }
             }
             State = new string(state);
+            var mode = State.Substring(2, 2);
+            if (command.Length >= 6 && IsUnchanged(command.Substring(4, 2)) && !IsUnchanged(command.Substring(2, 2)) && ModeTemperatures.TryGetValue(mode, out var kept))
+            {
+                State = State.Substring(0, 4) + kept + State.Substring(6);
+            }
+            ModeTemperatures[mode] = State.Substring(4, 2);
         }
+
+        private static bool IsUnchanged(string field) => string.Equals(field, "ff", StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>The modes' set temperatures as the REST state reads report them.</summary>
+        public List<object> ModeValues() => ModeTemperatures.Select(p => (object)new { Mode = int.Parse(p.Key), Temp = p.Value }).ToList();
 
         public bool IsOn => State.StartsWith("30");
     }
@@ -103,7 +118,7 @@ namespace Server
         private SimulatedAc UnitOf(CloudUser user, string idOrUniqueId) =>
             UnitsOf(user.UserName).FirstOrDefault(ac => ac.Id == idOrUniqueId || SameText(ac.DeviceUniqueId, idOrUniqueId));
 
-        private static object AcRow(SimulatedAc ac) => new
+        private object AcRow(SimulatedAc ac) => new
         {
             ac.Id,
             ac.DeviceUniqueId,
@@ -113,12 +128,13 @@ namespace Server
             AdapterType = "0",
             ac.FirmwareCode,
             ac.FirmwareVersion,
-            FirmwareUpgradeStatus = "1",
+            FirmwareUpgradeStatus = FirmwareStatus(ac),
             ACStateData = ac.State,
             On = ac.IsOn ? 1 : 0,
+            ModeValues = ac.ModeValues(),
         };
 
-        private static object AcState(SimulatedAc ac) => new
+        private object AcState(SimulatedAc ac) => new
         {
             Id = Guid.NewGuid(),
             ACId = ac.Id,
@@ -128,10 +144,14 @@ namespace Server
             AdapterType = "0",
             ac.FirmwareCode,
             ac.FirmwareVersion,
-            FirmwareUpgradeStatus = "1",
+            FirmwareUpgradeStatus = FirmwareStatus(ac),
             ac.MeritFeature,
             Model = ac.ModelId,
             Led = ac.State.Substring(30, 2),
+            modeValues = ac.ModeValues(),
+            URL = NewerFirmware(ac.FirmwareCode, ac.FirmwareVersion) != null ? FirmwareUrl : null,
+            File = NewerFirmware(ac.FirmwareCode, ac.FirmwareVersion)?.FileName,
+            NewFirmwareVersion = NewerFirmware(ac.FirmwareCode, ac.FirmwareVersion)?.Version,
             UpdatedDate = DateTime.UtcNow,
         };
 
@@ -151,6 +171,11 @@ namespace Server
                         var data = (string)message["payload"]?["data"];
                         if (string.IsNullOrEmpty(data) || data.Length != 38) continue;
                         ac.Merge(data);
+                    }
+                    else if (cmd == "CMD_OTA_UPDATE")
+                    {
+                        StartOta(ac, message);
+                        continue;
                     }
                     else if (cmd != "CMD_GET_STATUS")
                     {

@@ -100,6 +100,7 @@ namespace Server
             server.StartHub();
             server.MapHub(app);
             server.MapAirConditioners(app);
+            server.MapFirmware(app);
             server.MapSettingsAndMessages(app);
             app.StartAsync().GetAwaiter().GetResult();
             server._app = app;
@@ -220,15 +221,18 @@ namespace Server
             // --urls URL (default http://127.0.0.1:5080), --token-lifetime SECONDS (default 3600),
             // --units USER:N (N simulated air conditioners that belong to USER once USER registers),
             // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion)
+            // --firmware CODE:VERSION (an adapter firmware the service publishes for a firmware code)
             string url = "http://127.0.0.1:5080", lifetime = null;
             var units = new List<string>();
             var messages = new List<string>();
+            var firmwares = new List<string>();
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls") url = args[++i];
                 else if (args[i] == "--token-lifetime") lifetime = args[++i];
                 else if (args[i] == "--units") units.Add(args[++i]);
                 else if (args[i] == "--message") messages.Add(args[++i]);
+                else if (args[i] == "--firmware") firmwares.Add(args[++i]);
             }
             using var server = Start(url.Split(';')[0]);
             if (lifetime != null) server.TokenLifetimeSeconds = int.Parse(lifetime);
@@ -242,6 +246,7 @@ namespace Server
                 var parts = message.Split(':', 3);
                 server.AddMessage(int.Parse(parts[0]), parts[1], parts[2]);
             }
+            foreach (var firmware in firmwares) server.PublishFirmware(firmware.Split(':')[0], firmware.Split(':')[1]);
             Console.WriteLine("Cloud stand-in listening on " + server.BaseUrl + " (Ctrl+C to stop)");
             server._app.WaitForShutdownAsync().GetAwaiter().GetResult();
             return 0;
