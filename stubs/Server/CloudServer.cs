@@ -101,6 +101,8 @@ namespace Server
             server.MapHub(app);
             server.MapAirConditioners(app);
             server.MapSettingsAndMessages(app);
+            server.MapServiceFunctions(app);
+            server.MapPushNotices(app);
             app.StartAsync().GetAwaiter().GetResult();
             server._app = app;
             server.BaseUrl = app.Services.GetRequiredService<IServer>().Features
@@ -219,16 +221,22 @@ namespace Server
         {
             // --urls URL (default http://127.0.0.1:5080), --token-lifetime SECONDS (default 3600),
             // --units USER:N (N simulated air conditioners that belong to USER once USER registers),
-            // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion)
+            // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion),
+            // --service COUNTRYID:TITLE[:APPID] (a service card: a web page, or the app APPID to launch),
+            // --push TYPE:SUBJECT:BODY (a push notice for every country; TYPE maintenance or information)
             string url = "http://127.0.0.1:5080", lifetime = null;
             var units = new List<string>();
             var messages = new List<string>();
+            var services = new List<string>();
+            var pushes = new List<string>();
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls") url = args[++i];
                 else if (args[i] == "--token-lifetime") lifetime = args[++i];
                 else if (args[i] == "--units") units.Add(args[++i]);
                 else if (args[i] == "--message") messages.Add(args[++i]);
+                else if (args[i] == "--service") services.Add(args[++i]);
+                else if (args[i] == "--push") pushes.Add(args[++i]);
             }
             using var server = Start(url.Split(';')[0]);
             if (lifetime != null) server.TokenLifetimeSeconds = int.Parse(lifetime);
@@ -241,6 +249,16 @@ namespace Server
             {
                 var parts = message.Split(':', 3);
                 server.AddMessage(int.Parse(parts[0]), parts[1], parts[2]);
+            }
+            foreach (var service in services)
+            {
+                var parts = service.Split(':', 3);
+                server.AddServiceItem(int.Parse(parts[0]), parts[1], parts.Length > 2 ? parts[2] : null);
+            }
+            foreach (var push in pushes)
+            {
+                var parts = push.Split(':', 3);
+                server.AddPushItem(parts[0], parts[1], parts[2]);
             }
             Console.WriteLine("Cloud stand-in listening on " + server.BaseUrl + " (Ctrl+C to stop)");
             server._app.WaitForShutdownAsync().GetAwaiter().GetResult();
