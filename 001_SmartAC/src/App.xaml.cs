@@ -1,7 +1,9 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using Prism;
 using Prism.Ioc;
+using Prism.Navigation;
 using Prism.Unity;
 using SmartAC.common;
 using SmartAC.Helper;
@@ -10,6 +12,7 @@ using SmartAC.Interfaces.MQTTServices;
 using SmartAC.Resx;
 using SmartAC.Services.CmsServices;
 using SmartAC.Services.MQTTServices;
+using SmartAC.Services.PushServices;
 using SmartAC.Services.SchedulerServices;
 using SmartAC.Views;
 using Xamarin.Essentials;
@@ -92,6 +95,35 @@ namespace SmartAC
             else
             {
                 await NavigationService.NavigateAsync("/NavigationPage/SolvimexLoginPage");
+            }
+            CheckPushNotices();
+        }
+
+        /// <summary>
+        /// The push notices at start: a maintenance notice (its button exits the app), else an
+        /// information notice other than the one the user ticked not to see again. Demo mode runs
+        /// with no connection at all, so it shows none.
+        /// </summary>
+        async void CheckPushNotices()
+        {
+            try
+            {
+                IRestService restService = new RestService();
+                var maintenance = await restService.GetPushMaintenanceAsync();
+                if (maintenance?.Count > 0)
+                {
+                    if (!Constants.IsDemoMode)
+                        await NavigationService.NavigateAsync("PushNotificationPopup", new NavigationParameters { { "PushMaintenance", maintenance } });
+                    return;
+                }
+                Properties.TryGetValue("PushNotificationCheckbox", out object hiddenId);
+                var information = (await restService.GetPushInformationAsync())?.Where(item => item._id != hiddenId as string).ToList();
+                if (information?.Count > 0 && !Constants.IsDemoMode)
+                    await NavigationService.NavigateAsync("PushNotificationPopup", new NavigationParameters { { "PushInformation", information } });
+            }
+            catch (Exception ex)
+            {
+                Utility.HandleExceptionWithoutAlert(ex);
             }
         }
 

@@ -5,7 +5,8 @@ namespace SmartAC.Net
 {
     /// <summary>
     /// The cloud service and content roots. The setting SMARTAC_CLOUD_URL, when given, points both at
-    /// another host (the content root is its "content/" folder); otherwise the brand's roots apply.
+    /// another host (the content root is its "content/" folder), and the push-notice servers too;
+    /// otherwise the brand's roots apply.
     /// </summary>
     public static class BaseUri
     {
@@ -19,6 +20,15 @@ namespace SmartAC.Net
                 return cloudUrl.TrimEnd('/');
             }
             return AppBrandingClass.GetBrandUrl(AppBrandingClass.EnumBarndUrl.SMARTAC_ROOT_URL_WAF_PROD);
+        }
+
+        /// <summary>
+        /// A push-notice server root: the setting's host when given, else the server named.
+        /// </summary>
+        public static string GetPushBaseUrl(string pushUrl)
+        {
+            var cloudUrl = Environment.GetEnvironmentVariable(CloudUrlSetting);
+            return string.IsNullOrEmpty(cloudUrl) ? pushUrl : cloudUrl.TrimEnd('/');
         }
 
         public static string GetContentBaseUrl(string environment)

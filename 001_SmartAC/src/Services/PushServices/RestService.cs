@@ -9,6 +9,7 @@ using Polly.Timeout;
 using System.Threading.Tasks;
 using SmartAC.Models.PushServices;
 using SmartAC.common;
+using SmartAC.Net;
 using SmartAC.Interfaces.LoggingService;
 using SmartAC.Services.LoggerServices;
 
@@ -40,8 +41,8 @@ namespace SmartAC.Services.PushServices
         {
             _client = new HttpClient();
 
-            PushBasedUrl = "https://push-primary.example";
-            PushBasedBackupUrl = "https://push-backup.example";
+            PushBasedUrl = BaseUri.GetPushBaseUrl("https://push-primary.example");
+            PushBasedBackupUrl = BaseUri.GetPushBaseUrl("https://push-backup.example");
 
             PushMaintenanceItemsUrl = PushBasedUrl + "/api/GetPushItems?type=maintenance";
             PushInformationItemsUrl = PushBasedUrl + "/api/GetPushItems?type=information";
