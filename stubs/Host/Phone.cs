@@ -64,6 +64,7 @@ namespace Host
                 Current.Dispose();
             }
             Current = this;
+            Closed = false;
             _loop = new MainLoop(Crashed, Idle);
             Device.PlatformServices = new PlatformServices(_loop);
             Device.SetIdiom(TargetIdiom.Phone);
