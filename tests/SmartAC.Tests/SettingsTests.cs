@@ -70,5 +70,86 @@ namespace SmartAC.Tests
             Assert.Contains("tap: " + AppResources.Childlock + " | " + AppResources.On, Phone.WaitFor(AppResources.Childlock + " | " + AppResources.On));
             Assert.Equal(true, Phone.Invoke(() => Xamarin.Forms.Application.Current.Properties["ChildLockStatus"]));
         }
+            [Fact]
+        public void ChosenLanguageChangesTheAppCultureAndIsKept()
+        {
+            StartCloud();
+            Cloud.AddUser("rita01", "rita@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            StartApp();
+            LogInToHome("rita01", "Passw0rd!");
+            OpenSettings();
+            Tap("tap: " + AppResources.Languages);
+
+            Tap(AppResources.Deutsch);
+            Phone.Do("answer " + AppResources.Ok);
+
+            Phone.WaitFor("=== HomePage");
+            Assert.Equal("de", Phone.Invoke(() => System.Globalization.CultureInfo.CurrentUICulture.Name));
+            Assert.Equal("de", Phone.Invoke(() => Xamarin.Forms.Application.Current.Properties["LanguageCultureCode"]));
+            OpenSettings();
+            Assert.Contains("tap: " + AppResources.Languages + " | " + AppResources.Deutsch, Phone.WaitFor(AppResources.Languages + " | " + AppResources.Deutsch));
+        }
+
+        [Fact]
+        public void GroupPowerAsksForConfirmationOnlyWhenSwitchedOn()
+        {
+            StartCloud();
+            Cloud.AddUser("sam001", "sam@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            var unit = Cloud.AddAirConditioner("sam001", "Living room");
+            StartApp();
+            LogInToHome("sam001", "Passw0rd!");
+            Phone.WaitFor("Living room");
+            Tap("button: image off_40");
+            for (var i = 0; i < 50 && !unit.IsOn; i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            Assert.True(unit.IsOn);
+
+            OpenSettings();
+            Tap("tap: " + AppResources.Confirmationpopup);
+            Phone.Do("toggle " + Item("switch: off"));
+            Phone.Do("back");
+            Phone.Do("back");
+            Tap("button: image on_40");
+
+            Assert.Contains(AppResources.GroupSettings, Phone.WaitFor("*** confirm"));
+            Phone.Do("answer " + AppResources.CancelCaps);
+            Phone.Do("wait 1");
+            Assert.True(unit.IsOn);
+            Assert.Equal(true, Phone.Invoke(() => Xamarin.Forms.Application.Current.Properties["ConfirmationStatus"]));
+        }
+
+        [Fact]
+        public void MaintenanceNoticeAtStartOffersOnlyTheExit()
+        {
+            StartCloud();
+            Cloud.AddPushItem("maintenance", "Service down tonight", "The service is down from 22:00.");
+            Cloud.AddPushItem("information", "Not shown", "A maintenance notice comes first.");
+            StartApp();
+
+            var popup = Phone.WaitFor("Service down tonight");
+            Assert.Contains("button: Exit App", popup);
+            Assert.DoesNotContain("checkbox", popup);
+            Assert.DoesNotContain("Not shown", popup);
+        }
+
+        [Fact]
+        public void InformationNoticeContinuesAndATickedOneIsNotShownAgain()
+        {
+            StartCloud();
+            Cloud.AddPushItem("information", "New features", "Schedules now repeat weekly.");
+            StartApp();
+            Phone.WaitFor("New features");
+            Phone.Do("toggle " + Item("checkbox: off"));
+            Tap("button: Continue");
+            Assert.DoesNotContain("New features", Phone.Screen());
+
+            Phone.Do("quit");
+            StartApp();
+            Phone.Do("wait 2");
+
+            Assert.DoesNotContain("New features", Phone.Screen());
+        }
     }
 }
