@@ -101,7 +101,7 @@ namespace Server
             AirConditioners.Values.Where(ac => SameText(ac.UserName, userName)).OrderBy(ac => int.Parse(ac.Id)).ToList();
 
         private SimulatedAc UnitOf(CloudUser user, string idOrUniqueId) =>
-            UnitsOf(user.UserName).FirstOrDefault(ac => ac.Id == idOrUniqueId || SameText(ac.DeviceUniqueId, idOrUniqueId));
+            UnitsOf(user.UserName).FirstOrDefault(ac => ac.Id == idOrUniqueId || SameText(ac.DeviceUniqueId, idOrUniqueId)) ?? EstiaOf(user, idOrUniqueId);
 
         private static object AcRow(SimulatedAc ac) => new
         {
@@ -139,6 +139,7 @@ namespace Server
         private void OnDeviceEvent(string phoneId, JObject message)
         {
             var cmd = (string)message["cmd"];
+            if (OnEstiaEvent(message)) return;
             var targets = message["targetId"]?.Select(t => (string)t).ToList() ?? new List<string>();
             foreach (var target in targets)
             {
@@ -194,8 +195,8 @@ namespace Server
             }));
             app.MapGet("/api/AC/GetConsumerACMappingCount", context => WithUser(context, user =>
             {
-                var count = UnitsOf(user.UserName).Count;
-                return Ok("Success", new { TotalCount = count, TotalAC = count, TotalEstia = 0 });
+                int count = UnitsOf(user.UserName).Count, estias = EstiasOf(user.UserName).Count;
+                return Ok("Success", new { TotalCount = count + estias, TotalAC = count, TotalEstia = estias });
             }));
             app.MapGet("/api/AC/GetCurrentACStateByUniqueDeviceId", context => WithUser(context, user =>
             {
@@ -216,7 +217,7 @@ namespace Server
                     states = ids.Select(id => new
                     {
                         DeviceId = id,
-                        ConnectionState = AirConditioners.TryGetValue(id, out var ac) && ac.Connected ? "Connected" : "Disconnected",
+                        ConnectionState = (AirConditioners.TryGetValue(id, out var ac) ? ac : EstiaUnits.GetValueOrDefault(id))?.Connected == true ? "Connected" : "Disconnected",
                     }).ToList();
                 await Ok("Success", states).ExecuteAsync(context);
             });

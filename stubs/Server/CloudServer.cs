@@ -100,6 +100,7 @@ namespace Server
             server.StartHub();
             server.MapHub(app);
             server.MapAirConditioners(app);
+            server.MapEstia(app);
             server.MapSettingsAndMessages(app);
             app.StartAsync().GetAwaiter().GetResult();
             server._app = app;
@@ -219,15 +220,18 @@ namespace Server
         {
             // --urls URL (default http://127.0.0.1:5080), --token-lifetime SECONDS (default 3600),
             // --units USER:N (N simulated air conditioners that belong to USER once USER registers),
-            // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion)
+            // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion),
+            // --estia USER:N (N simulated Estia heat pumps that belong to USER)
             string url = "http://127.0.0.1:5080", lifetime = null;
             var units = new List<string>();
             var messages = new List<string>();
+            var estias = new List<string>();
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls") url = args[++i];
                 else if (args[i] == "--token-lifetime") lifetime = args[++i];
                 else if (args[i] == "--units") units.Add(args[++i]);
+                else if (args[i] == "--estia") estias.Add(args[++i]);
                 else if (args[i] == "--message") messages.Add(args[++i]);
             }
             using var server = Start(url.Split(';')[0]);
@@ -236,6 +240,11 @@ namespace Server
             {
                 var parts = unit.Split(':');
                 for (int n = 1; n <= int.Parse(parts[1]); n++) server.AddAirConditioner(parts[0], "Unit " + n);
+            }
+            foreach (var estia in estias)
+            {
+                var parts = estia.Split(':');
+                for (int n = 1; n <= int.Parse(parts[1]); n++) server.AddEstia(parts[0], "Heat pump " + n);
             }
             foreach (var message in messages)
             {
