@@ -374,8 +374,19 @@ namespace Host
                 _newItems.Add(item);
                 number = _newItems.Count.ToString();
             }
-            _screen.AppendLine($"{new string(' ', depth * 2)}[{number}] {text}{(item.Enabled ? "" : " (disabled)")}");
+            _screen.AppendLine($"{new string(' ', depth * 2)}[{number}] {text}{(item.Enabled ? "" : " (disabled)")}{Faded(target)}");
             return item;
+        }
+
+        /// <summary>How a see-through item looks: " (faded)" when partly, " (invisible)" when fully transparent.</summary>
+        static string Faded(Element element)
+        {
+            var opacity = 1.0;
+            for (var e = element; e != null; e = e.Parent)
+            {
+                opacity *= (e as VisualElement)?.Opacity ?? 1;
+            }
+            return opacity >= 1 ? "" : opacity <= 0 ? " (invisible)" : " (faded)";
         }
 
         void Line(int depth, string text) => _screen.AppendLine($"{new string(' ', depth * 2)}    {text}");
