@@ -101,6 +101,7 @@ namespace Server
             server.MapHub(app);
             server.MapAirConditioners(app);
             server.MapFirmware(app);
+            server.MapEstia(app);
             server.MapSettingsAndMessages(app);
             server.MapEnergy(app);
             server.MapServiceFunctions(app);
@@ -223,6 +224,7 @@ namespace Server
         {
             // --urls URL (default http://127.0.0.1:5080), --token-lifetime SECONDS (default 3600),
             // --units USER:N (N simulated air conditioners that belong to USER once USER registers),
+            // --estia USER:N (N simulated Estia heat pumps that belong to USER),
             // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion),
             // --ran USER:HOURS (USER's units ran, on, for the last HOURS hours),
             // --firmware CODE:VERSION (an adapter firmware the service publishes for a firmware code),
@@ -235,11 +237,13 @@ namespace Server
             var firmwares = new List<string>();
             var services = new List<string>();
             var pushes = new List<string>();
+            var estias = new List<string>();
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls") url = args[++i];
                 else if (args[i] == "--token-lifetime") lifetime = args[++i];
                 else if (args[i] == "--units") units.Add(args[++i]);
+                else if (args[i] == "--estia") estias.Add(args[++i]);
                 else if (args[i] == "--message") messages.Add(args[++i]);
                 else if (args[i] == "--ran") ran.Add(args[++i]);
                 else if (args[i] == "--firmware") firmwares.Add(args[++i]);
@@ -252,6 +256,11 @@ namespace Server
             {
                 var parts = unit.Split(':');
                 for (int n = 1; n <= int.Parse(parts[1]); n++) server.AddAirConditioner(parts[0], "Unit " + n);
+            }
+            foreach (var estia in estias)
+            {
+                var parts = estia.Split(':');
+                for (int n = 1; n <= int.Parse(parts[1]); n++) server.AddEstia(parts[0], "Heat pump " + n);
             }
             foreach (var parts in ran.Select(r => r.Split(':')))
             {
