@@ -133,6 +133,10 @@ namespace Host
 
         void WalkPage(Page page)
         {
+            if (NavigationPage.GetTitleView(page) is View titleView)
+            {
+                Walk(titleView, 0, false);
+            }
             Walk(page, 0, false);
             foreach (var toolbarItem in page.ToolbarItems)
             {

@@ -138,6 +138,7 @@ namespace Server
         /// <summary>A phone's event: commands to the units it names.</summary>
         private void OnDeviceEvent(string phoneId, JObject message)
         {
+            if (OnScheduleEvent(message)) return;
             var cmd = (string)message["cmd"];
             var targets = message["targetId"]?.Select(t => (string)t).ToList() ?? new List<string>();
             foreach (var target in targets)

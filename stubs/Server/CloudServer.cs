@@ -101,6 +101,7 @@ namespace Server
             server.MapHub(app);
             server.MapAirConditioners(app);
             server.MapSettingsAndMessages(app);
+            server.MapSchedules(app);
             app.StartAsync().GetAwaiter().GetResult();
             server._app = app;
             server.BaseUrl = app.Services.GetRequiredService<IServer>().Features

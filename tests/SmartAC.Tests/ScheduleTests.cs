@@ -1,0 +1,110 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using SmartAC.common;
+using SmartAC.Resx;
+using Xunit;
+
+namespace SmartAC.Tests
+{
+    public class ScheduleTests : PhoneTest
+    {
+        static readonly string[] Days = { "Sunday", "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday" };
+
+        /// <summary>The number of the n-th item (from 0) whose line holds the text.</summary>
+        string NthItem(string text, int n) =>
+            Phone.WaitFor(text).Split('\n').Where(l => l.Contains(text)).ElementAt(n).Trim().Split(']')[0].TrimStart('[');
+
+        /// <summary>The line right after the list row that shows the text: the row's schedule switch.</summary>
+        string RowButton(string row)
+        {
+            var lines = Phone.WaitFor(row).Split('\n').ToList();
+            return lines[lines.FindIndex(l => l.Contains("row") && l.Contains(row)) + 1];
+        }
+
+        [Fact]
+        public void WeekIsEditedRepeatedSavedAndFoundAfterReopening()
+        {
+            StartCloud();
+            Cloud.AddUser("sara01", "sara@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            var living = Cloud.AddAirConditioner("sara01", "Living room");
+            var bedroom = Cloud.AddAirConditioner("sara01", "Bedroom");
+            StartApp();
+            LogInToHome("sara01", "Passw0rd!");
+            Tap("header_schedule_on");
+            var today = Array.IndexOf(Days, DateTime.UtcNow.ToString("dddd", CultureInfo.InvariantCulture));
+            string day = Days[(today + 1) % 7], second = Days[(today + 2) % 7], third = Days[(today + 4) % 7];
+            Phone.WaitFor("label: " + Days[today]);
+            Tap("right_24");
+            Phone.WaitFor("label: " + day);
+
+            // The bedroom's schedule switched on through the hub.
+            Phone.Do("tap " + RowButton("Bedroom").Trim().Split(']')[0].TrimStart('['));
+            for (var i = 0; i < 50 && bedroom.State.Substring(32, 2) != "01"; i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            Assert.Equal("01", bedroom.State.Substring(32, 2));
+
+            // Two programs of the day, a clashing time refused, the first one cooling at 23 °C.
+            Tap("Living room");
+            Phone.WaitFor(day + " [SchedulerSlotsPage]");
+            Phone.Do("tap " + NthItem("uncheck.png", 0));
+            Phone.Do("type " + NthItem("time picker", 0) + " 06:30");
+            Phone.Do("type " + NthItem("time picker", 1) + " 06:30");
+            Assert.Contains(AppResources.SameProgramTimeConflict_Error, Phone.Screen());
+            Phone.Do("answer " + AppResources.Ok);
+            Phone.Do("type " + NthItem("time picker", 1) + " 18:00");
+            Phone.Do("tap " + NthItem("uncheck.png", 0));
+            Tap("setting_24");
+            Tap("AcPowerIconOff.png");
+            Tap("slideup_whitearrow.png");
+            Tap("cool_off_48.png");
+            Tap("row 8: 23");
+            Phone.Do("back");
+
+            // Repeated on two more days, saved on leaving.
+            Tap("button: Repeat schedule");
+            Phone.Do("toggle " + Item("switch: off"));
+            Tap("row " + (Array.IndexOf(Days, second) + 1) + ": ");
+            Tap("row " + (Array.IndexOf(Days, third) + 1) + ": ");
+            Phone.Do("back");
+            Phone.WaitFor("[SchedulerSlotsPage]");
+            Phone.Do("back");
+            Phone.WaitFor("=== SchedulerPage");
+            for (var i = 0; i < 50 && living.State.Substring(32, 2) != "01"; i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            Assert.Equal("01", living.State.Substring(32, 2));
+            lock (Cloud.Sync)
+            {
+                var week = Cloud.SavedPrograms[living.DeviceUniqueId];
+                Assert.StartsWith("0630", (string)week[day]["P1"]);
+                Assert.StartsWith("1800", (string)week[day]["P2"]);
+                foreach (var d in Days)
+                {
+                    Assert.Equal(d == day || d == second || d == third ? week[day].ToString() : "", d == day || d == second || d == third ? week[d].ToString() : (string)week[d]["P1"]);
+                }
+            }
+
+            // The app opened again shows the saved programs and their days.
+            Phone.Dispose();
+            StartApp();
+            Phone.WaitFor("=== HomePage");
+            Tap("header_schedule_on");
+            Phone.WaitFor("label: " + Days[today]);
+            Tap("right_24");
+            Phone.WaitFor("label: " + day);
+            Assert.Contains("on_40_24", RowButton("Living room"));
+            Tap("Living room");
+            var slots = Phone.WaitFor("18:00");
+            Assert.Contains("time picker: 06:30", slots);
+            Assert.Contains("label: Cool", slots);
+            Assert.Contains("23°C", slots);
+            Assert.Equal(2, slots.Split('\n').Count(l => l.Contains("image button: check.png")));
+            // The repeat label: the day first, then the days with the same programs.
+            Assert.Contains("label: " + string.Join(",", Days.Where(d => d == second || d == third).Prepend(day).Select(d => d.Substring(0, 3))), slots);
+        }
+    }
+}
