@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using SmartAC.common;
+using SmartAC.Helper;
 using SmartAC.Resx;
 using Xunit;
 
@@ -20,6 +21,16 @@ namespace SmartAC.Tests
         {
             var lines = Phone.WaitFor(row).Split('\n').ToList();
             return lines[lines.FindIndex(l => l.Contains("row") && l.Contains(row)) + 1];
+        }
+
+        [Fact]
+        public void EstiaProgramOfAnEarlyHourKeepsItsTwentyFourCharacters()
+        {
+            var program = new EstiaProgramsParser().GetParsedProgram("06300c7a03026affffffffff");
+            program.CheckBoxIcon = "check";
+            program.SlotTime = "6.30";
+
+            Assert.Equal("06300c7a03026affffffffff", new EstiaReverseParseProgramData().GetConvertedProgramToStringData(program));
         }
 
         [Fact]
@@ -46,15 +57,15 @@ namespace SmartAC.Tests
             }
             Assert.Equal("01", bedroom.State.Substring(32, 2));
 
-            // Two programs of the day, a clashing time refused, the first one cooling at 23 °C.
+            // Two programs of the day, a clashing time refused, the evening one cooling at 23 °C.
             Tap("Living room");
             Phone.WaitFor(day + " [SchedulerSlotsPage]");
             Phone.Do("tap " + NthItem("uncheck.png", 0));
-            Phone.Do("type " + NthItem("time picker", 0) + " 06:30");
-            Phone.Do("type " + NthItem("time picker", 1) + " 06:30");
+            Phone.Do("type " + NthItem("time picker", 0) + " 18:00");
+            Phone.Do("type " + NthItem("time picker", 1) + " 18:00");
             Assert.Contains(AppResources.SameProgramTimeConflict_Error, Phone.Screen());
             Phone.Do("answer " + AppResources.Ok);
-            Phone.Do("type " + NthItem("time picker", 1) + " 18:00");
+            Phone.Do("type " + NthItem("time picker", 1) + " 06:30");
             Phone.Do("tap " + NthItem("uncheck.png", 0));
             Tap("setting_24");
             Tap("AcPowerIconOff.png");
@@ -64,7 +75,7 @@ namespace SmartAC.Tests
             Phone.Do("back");
 
             // Repeated on two more days, saved on leaving.
-            Tap("button: Repeat schedule");
+            Tap("button: " + AppResources.RepeatSchedule);
             Phone.Do("toggle " + Item("switch: off"));
             Tap("row " + (Array.IndexOf(Days, second) + 1) + ": ");
             Tap("row " + (Array.IndexOf(Days, third) + 1) + ": ");
@@ -82,10 +93,8 @@ namespace SmartAC.Tests
                 var week = Cloud.SavedPrograms[living.DeviceUniqueId];
                 Assert.StartsWith("0630", (string)week[day]["P1"]);
                 Assert.StartsWith("1800", (string)week[day]["P2"]);
-                foreach (var d in Days)
-                {
-                    Assert.Equal(d == day || d == second || d == third ? week[day].ToString() : "", d == day || d == second || d == third ? week[d].ToString() : (string)week[d]["P1"]);
-                }
+                var repeated = new[] { day, second, third };
+                Assert.Equal(Days.Select(d => repeated.Contains(d) ? (string)week[day]["P1"] + week[day]["P2"] : ""), Days.Select(d => (string)week[d]["P1"] + week[d]["P2"]));
             }
 
             // The app opened again shows the saved programs and their days.
@@ -99,9 +108,7 @@ namespace SmartAC.Tests
             Assert.Contains("on_40_24", RowButton("Living room"));
             Tap("Living room");
             var slots = Phone.WaitFor("18:00");
-            Assert.Contains("time picker: 06:30", slots);
-            Assert.Contains("label: Cool", slots);
-            Assert.Contains("23°C", slots);
+            Assert.Matches(@"(?s)time picker: 06:30.*time picker: 18:00\s+\S+ label: Cool\s+\S+ label: 23°C", slots);
             Assert.Equal(2, slots.Split('\n').Count(l => l.Contains("image button: check.png")));
             // The repeat label: the day first, then the days with the same programs.
             Assert.Contains("label: " + string.Join(",", Days.Where(d => d == second || d == third).Prepend(day).Select(d => d.Substring(0, 3))), slots);
