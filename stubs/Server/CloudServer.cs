@@ -106,6 +106,7 @@ namespace Server
             server.MapEnergy(app);
             server.MapServiceFunctions(app);
             server.MapPushNotices(app);
+            server.MapSchedules(app);
             app.StartAsync().GetAwaiter().GetResult();
             server._app = app;
             server.BaseUrl = app.Services.GetRequiredService<IServer>().Features
