@@ -132,6 +132,7 @@ namespace Server
             ac.MeritFeature,
             Model = ac.ModelId,
             Led = ac.State.Substring(30, 2),
+            VersionInfo = ac.FirmwareCode + "-" + ac.FirmwareVersion,
             UpdatedDate = DateTime.UtcNow,
         };
 

@@ -74,11 +74,12 @@ namespace Server
         /// <summary>E-mails the service would have sent (to, text), e.g. a reset password; also printed to Log.</summary>
         public List<(string To, string Text)> SentMails { get; } = new List<(string, string)>();
 
-        /// <summary>Starts the server on a loopback URL; port 0 picks a free port (see BaseUrl).</summary>
-        public static CloudServer Start(string url = "http://127.0.0.1:0")
+        /// <summary>Starts the server on a loopback URL, and the adapters' local API on another; port 0 picks a free port
+        /// (see BaseUrl, AdapterUrl).</summary>
+        public static CloudServer Start(string url = "http://127.0.0.1:0", string adapterUrl = "http://127.0.0.1:0")
         {
             var uri = new Uri(url);
-            if (!uri.IsLoopback)
+            if (!uri.IsLoopback || !new Uri(adapterUrl).IsLoopback)
                 throw new ArgumentException("The cloud stand-in binds to a loopback address only: " + url);
             var server = new CloudServer();
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions
@@ -101,6 +102,8 @@ namespace Server
             server.MapHub(app);
             server.MapAirConditioners(app);
             server.MapSettingsAndMessages(app);
+            server.MapAddUnit(app);
+            server.StartAdapter(adapterUrl);
             app.StartAsync().GetAwaiter().GetResult();
             server._app = app;
             server.BaseUrl = app.Services.GetRequiredService<IServer>().Features
@@ -114,6 +117,7 @@ namespace Server
             _app = null;
             if (app == null) return;
             StopHub();
+            StopAdapter();
             app.StopAsync().GetAwaiter().GetResult();
             app.DisposeAsync().AsTask().GetAwaiter().GetResult();
         }
@@ -219,18 +223,26 @@ namespace Server
         {
             // --urls URL (default http://127.0.0.1:5080), --token-lifetime SECONDS (default 3600),
             // --units USER:N (N simulated air conditioners that belong to USER once USER registers),
-            // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion)
-            string url = "http://127.0.0.1:5080", lifetime = null;
+            // --message COUNTRYID:TYPE:TITLE (a message the service publishes; TYPE News or Promotion),
+            // --adapter-urls URL (the adapters' local API, default http://127.0.0.1:5081), --router SSID:PASSWORD (a Wi-Fi
+            // router in range), --adapter SSID:PASSWORD[:wps[:USER]] (an adapter in access-point mode: a new unit's, or
+            // with USER the adapter of that user's last unit, to point it at another router)
+            string url = "http://127.0.0.1:5080", lifetime = null, adapterUrl = "http://127.0.0.1:5081";
             var units = new List<string>();
             var messages = new List<string>();
+            var routers = new List<string>();
+            var adapters = new List<string>();
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls") url = args[++i];
                 else if (args[i] == "--token-lifetime") lifetime = args[++i];
                 else if (args[i] == "--units") units.Add(args[++i]);
                 else if (args[i] == "--message") messages.Add(args[++i]);
+                else if (args[i] == "--adapter-urls") adapterUrl = args[++i];
+                else if (args[i] == "--router") routers.Add(args[++i]);
+                else if (args[i] == "--adapter") adapters.Add(args[++i]);
             }
-            using var server = Start(url.Split(';')[0]);
+            using var server = Start(url.Split(';')[0], adapterUrl.Split(';')[0]);
             if (lifetime != null) server.TokenLifetimeSeconds = int.Parse(lifetime);
             foreach (var unit in units)
             {
@@ -242,7 +254,18 @@ namespace Server
                 var parts = message.Split(':', 3);
                 server.AddMessage(int.Parse(parts[0]), parts[1], parts[2]);
             }
-            Console.WriteLine("Cloud stand-in listening on " + server.BaseUrl + " (Ctrl+C to stop)");
+            foreach (var router in routers)
+            {
+                var parts = router.Split(':', 2);
+                server.AddRouter(parts[0], parts[1]);
+            }
+            foreach (var adapter in adapters)
+            {
+                var parts = adapter.Split(':');
+                var unit = parts.Length > 3 ? server.AirConditioners.Values.LastOrDefault(ac => SameText(ac.UserName, parts[3])) : null;
+                server.AddAdapter(parts[0], parts[1], parts.Length > 2 && parts[2] == "wps", unit);
+            }
+            Console.WriteLine("Cloud stand-in listening on " + server.BaseUrl + ", the adapters on " + server.AdapterUrl + " (Ctrl+C to stop)");
             server._app.WaitForShutdownAsync().GetAwaiter().GetResult();
             return 0;
         }
