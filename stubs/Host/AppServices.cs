@@ -19,6 +19,7 @@ namespace Host
             var phoneServices = new PhoneServices(phone);
             DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.IWifiSetting>(phoneServices);
             DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.IRemoveAdapter>(phoneServices);
+            DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.IConnectAdapter>(phoneServices);
             DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.ICameraPermission>(phoneServices);
             DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.ILocationPermission>(phoneServices);
             DependencyService.RegisterSingleton<SmartAC.Interfaces.ACServices.IPingDNS>(phoneServices);

@@ -73,6 +73,11 @@ namespace Prism.Navigation
             var before = Chain(VisibleRootPage(_app));
             ForViewAndViewModel<INavigatedAware>(previous, a => a.OnNavigatedFrom(parameters ?? new NavigationParameters()));
 
+            // As the popup plugin does: a page pushed from under open popups closes them first.
+            if (!(first.Page is PopupPage) && PopupNavigation.Instance.PopupStack.Count > 0)
+            {
+                await PopupNavigation.Instance.PopAllAsync(false);
+            }
             var rootPlaced = !absolute && _app.MainPage != null;
             for (var i = 0; i < created.Count; i++)
             {
