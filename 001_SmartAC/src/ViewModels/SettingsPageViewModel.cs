@@ -81,6 +81,10 @@ namespace SmartAC.ViewModels
         /// </summary>
         public DelegateCommand AddAdapter { get; set; }
         /// <summary>
+        /// Delegate command that has the page open the adapter pop-up (point the adapter at a router).
+        /// </summary>
+        public DelegateCommand ConfigureAdapter { get; set; }
+        /// <summary>
         /// Delegate command for Open Update Firmware Page.
         /// </summary>
         public DelegateCommand UpdateFirmwareTapped { get; set; }
@@ -296,6 +300,7 @@ namespace SmartAC.ViewModels
             // Dispose would leave handlers that navigate more than once.
             UpdateUI();
             AddAdapter = new DelegateCommand(OpenAddAdapterPage);
+            ConfigureAdapter = new DelegateCommand(() => MessagingCenter.Send(this, "AddAdapterPopUP"));
             OpenUserInfoPageTapped = new DelegateCommand(GoToUserInformationPage);
 
             DateandTimePageTapped = new DelegateCommand(GoToDateandTimePage);
