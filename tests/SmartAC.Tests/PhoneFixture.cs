@@ -41,6 +41,7 @@ namespace SmartAC.Tests
             Cloud = CloudServer.Start();
             Cloud.Log = TextWriter.Null;
             Environment.SetEnvironmentVariable(Net.BaseUri.CloudUrlSetting, Cloud.BaseUrl);
+            Environment.SetEnvironmentVariable(Net.AdapterUri.AdapterUrlSetting, Cloud.AdapterUrl);
         }
 
         /// <summary>The number of the first item on the screen whose line holds the text.</summary>
@@ -101,6 +102,7 @@ namespace SmartAC.Tests
             Phone.Dispose();
             Cloud?.Dispose();
             Environment.SetEnvironmentVariable(Net.BaseUri.CloudUrlSetting, null);
+            Environment.SetEnvironmentVariable(Net.AdapterUri.AdapterUrlSetting, null);
         }
     }
 }
