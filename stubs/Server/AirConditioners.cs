@@ -153,6 +153,7 @@ namespace Server
             URL = NewerFirmware(ac.FirmwareCode, ac.FirmwareVersion) != null ? FirmwareUrl : null,
             File = NewerFirmware(ac.FirmwareCode, ac.FirmwareVersion)?.FileName,
             NewFirmwareVersion = NewerFirmware(ac.FirmwareCode, ac.FirmwareVersion)?.Version,
+            VersionInfo = ac.FirmwareCode + "-" + ac.FirmwareVersion,
             UpdatedDate = DateTime.UtcNow,
         };
 
