@@ -77,9 +77,7 @@ namespace SmartAC.Tests
             var unit = Cloud.AirConditioners[adapter.DeviceId];
             Assert.Equal("ivan01", unit.UserName);
             Assert.Equal(firmware.Version, unit.FirmwareVersion);
-            var lines = Phone.WaitFor(adapter.Name).Split('\n').ToList();
-            var power = lines.Skip(lines.FindIndex(l => l.Contains(adapter.Name)) + 1).First(l => l.Contains("button: image"));
-            Phone.Do("tap " + power.Trim().Substring(1, power.Trim().IndexOf(']') - 1));
+            TapAfter(adapter.Name, "button: image");
             for (var i = 0; i < 50 && !unit.IsOn; i++)
             {
                 Phone.Do("wait 0.1");

@@ -14,15 +14,6 @@ namespace SmartAC.Tests
             Phone.WaitFor("Living Room");
         }
 
-        /// <summary>Opens the action sheet of a list row (its "more" image) and picks an action.</summary>
-        void RowAction(string row, string action)
-        {
-            var lines = Phone.WaitFor(row).Split('\n').ToList();
-            var more = lines.Skip(lines.FindIndex(l => l.Contains(row)) + 1).First(l => l.Contains("more_vert"));
-            Phone.Do("tap " + more.Trim().Substring(1, more.Trim().IndexOf(']') - 1));
-            Phone.Do("answer " + action);
-        }
-
         [Fact]
         public void DemoShowsSampleUnitsAndAUnitsPageChangesTemperatureAndMode()
         {

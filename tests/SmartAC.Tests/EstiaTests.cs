@@ -42,14 +42,6 @@ namespace SmartAC.Tests
             Assert.Equal(value, pump.Field(field));
         }
 
-        /// <summary>Taps the first item after the line with the text whose line holds what.</summary>
-        void TapAfter(string text, string what)
-        {
-            var lines = Phone.WaitFor(text).Split('\n').ToList();
-            var line = lines.Skip(lines.FindIndex(l => l.Contains(text)) + 1).First(l => l.Contains(what)).Trim();
-            Phone.Do("tap " + line.Substring(1, line.IndexOf(']') - 1));
-        }
-
         /// <summary>A change made at the unit itself, reported to the phones.</summary>
         void ChangeAtUnit(SimulatedEstia pump, string command)
         {

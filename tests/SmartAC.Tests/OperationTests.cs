@@ -110,8 +110,13 @@ namespace SmartAC.Tests
             Until(() => Field(living, 12) + Field(living, 13) == "0000");
             Assert.Contains(AppResources.TimerCleared, Phone.Screen());
 
-            // A change made at the unit itself comes back to the page.
-            Cloud.PressRemote(living, "31" + new string('f', 36));
+            // A change made at the unit itself comes back to the page (pressed again while the page, still
+            // sending, drops what arrives).
+            for (var i = 0; i < 10 && !Phone.Screen().Contains("AcPowerIconOff.png"); i++)
+            {
+                Cloud.PressRemote(living, "31" + new string('f', 36));
+                Phone.Do("wait 1");
+            }
             Phone.WaitFor("AcPowerIconOff.png");
             Assert.Contains("label: " + AppResources.Off, Phone.Screen());
         }

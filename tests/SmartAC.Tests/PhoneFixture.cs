@@ -72,6 +72,21 @@ namespace SmartAC.Tests
             }
         }
 
+        /// <summary>Taps the first item after the line with the text whose line holds what.</summary>
+        protected void TapAfter(string text, string what)
+        {
+            var lines = Phone.WaitFor(text).Split('\n').ToList();
+            var line = lines.Skip(lines.FindIndex(l => l.Contains(text)) + 1).First(l => l.Contains(what)).Trim();
+            Phone.Do("tap " + line.Substring(1, line.IndexOf(']') - 1));
+        }
+
+        /// <summary>Opens the action sheet of a list row (its "more" image) and picks an action.</summary>
+        protected void RowAction(string row, string action)
+        {
+            TapAfter(row, "more_vert");
+            Phone.Do("answer " + action);
+        }
+
         protected void Type(string placeholder, string text) => Phone.Do("type " + Item("(" + placeholder + ")") + " " + text);
 
         protected void LogIn(string userName, string password)
