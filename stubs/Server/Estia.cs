@@ -173,6 +173,33 @@ namespace Server
 
         private void MapEstia(WebApplication app)
         {
+            // The weekly schedules list the heat pumps as the mapping groups them; a schedule command's status goes into field 28.
+            EstiaScheduleGroups = userName =>
+            {
+                var all = AllGroup(userName);
+                var estias = EstiasOf(userName);
+                return Groups.Where(g => g == all || (SameText(g.UserName, userName) && estias.Any(e => e.GroupId == g.GroupId)))
+                    .OrderBy(g => g != all).Select(g => new ScheduleGroup
+                    {
+                        GroupId = g.GroupId,
+                        Name = g.Name,
+                        Units = estias.Where(e => e.GroupId == g.GroupId).Select(e => new ScheduleUnit
+                        {
+                            Id = e.Id, UniqueId = e.DeviceUniqueId, Name = e.Name, Model = e.ModelId, MeritFeature = e.MeritFeature,
+                            State = e.State, Switch = e.Field(28),
+                        }).ToList(),
+                    }).ToList();
+            };
+            EstiaScheduleSwitch = (uniqueId, status) =>
+            {
+                SimulatedEstia estia;
+                lock (Sync)
+                {
+                    if (!EstiaUnits.TryGetValue(uniqueId, out estia) || !estia.Connected) return;
+                    estia.Apply(new string('f', 22) + status + "ffff");
+                }
+                ReportEstia(estia);
+            };
             app.MapGet("/api/Estia/GetConsumerEstiaMapping", context => WithUser(context, user =>
             {
                 var all = AllGroup(user.UserName);
