@@ -89,6 +89,9 @@ namespace SmartAC.Tests
             StartOnEstiaTab();
             Tap("row 2: Heat pump 1");
             Phone.WaitFor("EstiaOperationSettingsPage");
+            // The scheduler switch in the title bar.
+            Tap("header_schedule_off");
+            Until(_pump1, 28, "01");
 
             Tap(": 47");
             Until(_pump1, 7, "7e");
@@ -132,6 +135,7 @@ namespace SmartAC.Tests
                 Tap("image " + image);
                 Until(_pump1, 19, "00");
             }
+            Assert.Contains("header_schedule_on", Phone.Screen());
         }
 
         [Fact]

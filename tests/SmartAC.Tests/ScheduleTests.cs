@@ -113,5 +113,91 @@ namespace SmartAC.Tests
             // The repeat label: the day first, then the days with the same programs.
             Assert.Contains("label: " + string.Join(",", Days.Where(d => d == second || d == third).Prepend(day).Select(d => d.Substring(0, 3))), slots);
         }
+
+        [Fact]
+        public void HeatPumpWeekIsEditedRepeatedSavedAndFoundAfterReopening()
+        {
+            StartCloud();
+            Cloud.AddUser("fred01", "fred@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            Cloud.AddAirConditioner("fred01", "Living room");
+            var pump = Cloud.AddEstia("fred01", "Heat pump 1");
+            Cloud.AddEstia("fred01", "Heat pump 2");
+            StartApp();
+            LogInToHome("fred01", "Passw0rd!");
+            Tap("label: ESTIA");
+            Phone.WaitFor("Heat pump 2");
+            Tap("header_schedule_on");
+            var today = Array.IndexOf(Days, DateTime.UtcNow.ToString("dddd", CultureInfo.InvariantCulture));
+            string day = Days[(today + 1) % 7], second = Days[(today + 2) % 7], third = Days[(today + 4) % 7];
+            Phone.WaitFor("=== SchedulerEstiaPage");
+            Phone.WaitFor("label: " + Days[today]);
+            Tap("right_24");
+            Phone.WaitFor("label: " + day);
+
+            // The heat pump's schedule switched on through the hub: its state's schedule field.
+            Phone.Do("tap " + RowButton("Heat pump 1").Trim().Split(']')[0].TrimStart('['));
+            for (var i = 0; i < 50 && pump.Field(28) != "01"; i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            Assert.Equal("01", pump.Field(28));
+
+            // Two programs, a clashing time refused, the evening one heating the zones at 40 °C.
+            Tap("Heat pump 1");
+            Phone.WaitFor(day + " [SchedulerEstiaSlotsPage]");
+            Phone.Do("tap " + NthItem("uncheck.png", 0));
+            Phone.Do("type " + NthItem("time picker", 0) + " 18:00");
+            Phone.Do("type " + NthItem("time picker", 1) + " 18:00");
+            Assert.Contains(AppResources.SameProgramTimeConflict_Error, Phone.Screen());
+            Phone.Do("answer " + AppResources.Ok);
+            Phone.Do("type " + NthItem("time picker", 1) + " 06:30");
+            Phone.Do("tap " + NthItem("uncheck.png", 0));
+            Tap("setting_24");
+            Tap("off_on_48_ESTIA_off");
+            Tap(": 40");
+            Phone.WaitFor("ZONE 1 | 40 | Heat");
+            Phone.Do("back");
+
+            // Repeated on two more days, saved on leaving.
+            Tap("button: " + AppResources.RepeatSchedule);
+            Phone.Do("toggle " + Item("switch: off"));
+            Tap("row " + (Array.IndexOf(Days, second) + 1) + ": ");
+            Tap("row " + (Array.IndexOf(Days, third) + 1) + ": ");
+            Phone.Do("back");
+            Phone.WaitFor("[SchedulerEstiaSlotsPage]");
+            Phone.Do("back");
+            Phone.WaitFor("=== SchedulerEstiaPage");
+            bool Saved() { lock (Cloud.Sync) return Cloud.SavedPrograms.ContainsKey(pump.DeviceUniqueId); }
+            for (var i = 0; i < 50 && !Saved(); i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            lock (Cloud.Sync)
+            {
+                var week = Cloud.SavedPrograms[pump.DeviceUniqueId];
+                Assert.StartsWith("0630", (string)week[day]["P1"]);
+                // 18:00, hot water off, zones on in heat at 40 °C (0x70).
+                Assert.Equal("180008ff03027070ffffffff", (string)week[day]["P2"]);
+                var repeated = new[] { day, second, third };
+                Assert.Equal(Days.Select(d => repeated.Contains(d) ? (string)week[day]["P1"] + week[day]["P2"] : ""), Days.Select(d => (string)week[d]["P1"] + week[d]["P2"]));
+            }
+
+            // The app opened again shows the saved programs and their days.
+            Phone.Dispose();
+            StartApp();
+            Phone.WaitFor("=== HomePage");
+            Tap("label: ESTIA");
+            Phone.WaitFor("Heat pump 2");
+            Tap("header_schedule_on");
+            Phone.WaitFor("=== SchedulerEstiaPage");
+            Tap("right_24");
+            Phone.WaitFor("label: " + day);
+            Assert.Contains("on_40_24", RowButton("Heat pump 1"));
+            Tap("Heat pump 1");
+            var slots = Phone.WaitFor("18:00");
+            Assert.Matches(@"(?s)time picker: 06:30.*time picker: 18:00.*label: 40°C", slots);
+            Assert.Equal(2, slots.Split('\n').Count(l => l.Contains("image button: check.png")));
+            Assert.Contains("label: " + string.Join(",", Days.Where(d => d == second || d == third).Prepend(day).Select(d => d.Substring(0, 3))), slots);
+        }
     }
 }
