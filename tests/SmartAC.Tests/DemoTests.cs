@@ -64,7 +64,7 @@ namespace SmartAC.Tests
             Assert.Contains("row 5: Living Room", Phone.WaitFor("=== Weekly schedule [DMSchedulerPage]"));
             Tap("toolbar: Home");
             Tap("tap: Energy Monitoring");
-            var energy = Phone.WaitFor("series 1:");
+            var energy = Phone.WaitFor("series 1 (");
             Assert.Contains("label: Study Room", energy);
             Phone.Do("back");
             Tap("label: ESTIA");
