@@ -71,6 +71,8 @@ namespace Host
             Device.info = new PhoneDeviceInfo();
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResources());
             DependencyService.RegisterSingleton<IDeserializer>(new PropertiesFile(PropertiesPath));
+            // A new process: no page or view model of an earlier app still hears the app's messages.
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             _dialogs = new Dialogs(this);
             UserDialogs.Instance = _dialogs;
             Xamarin.Essentials.StandIn.Print = Print;
