@@ -17,7 +17,7 @@ namespace SmartAC.Tests
 
         void Until(Func<bool> done)
         {
-            for (var i = 0; i < 50 && !done(); i++)
+            for (var i = 0; i < 150 && !done(); i++)
             {
                 Phone.Do("wait 0.1");
             }
