@@ -31,6 +31,13 @@ namespace SmartAC.Tests
 
             Assert.Contains("tap: " + AppResources.timeZone + " | (UTC+02:00) Athens", Phone.WaitFor("| (UTC+02:00) Athens"));
             Assert.Equal("GTB Standard Time", Cloud.UserTimeZones["mike01"]);
+
+            // Restarted, the app shows the saved zone.
+            Phone.Dispose();
+            StartApp();
+            Phone.WaitFor("=== HomePage");
+            OpenSettings();
+            Phone.WaitFor("(UTC+02:00) Athens");
         }
 
         [Fact]
