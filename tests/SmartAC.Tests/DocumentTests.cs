@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Linq;
-using Server;
 using Xunit;
 
 namespace SmartAC.Tests
@@ -11,33 +8,22 @@ namespace SmartAC.Tests
         [Fact]
         public void HowToAddAcOpensTheGuideFromTheContentStore()
         {
-            using (var cloud = CloudServer.Start())
+            StartCloud();
+            StartApp();
+            var start = Phone.WaitFor(Resx.AppResources.HowtoaddAC);
+            var item = start.Split('\n').First(line => line.Contains("button: " + Resx.AppResources.HowtoaddAC)).Split(']')[0].TrimStart('[');
+
+            Phone.Do("tap " + item);
+
+            Phone.WaitFor("PdfViewerPage");
+            var shown = Phone.Printed.FirstOrDefault(line => line.StartsWith("[web] "));
+            for (var i = 0; shown == null && i < 50; i++)
             {
-                cloud.Log = TextWriter.Null;
-                Environment.SetEnvironmentVariable(Net.BaseUri.CloudUrlSetting, cloud.BaseUrl);
-                try
-                {
-                    StartApp();
-                    var start = Phone.WaitFor(Resx.AppResources.HowtoaddAC);
-                    var item = start.Split('\n').First(line => line.Contains("button: " + Resx.AppResources.HowtoaddAC)).Split(']')[0].TrimStart('[');
-
-                    Phone.Do("tap " + item);
-
-                    Phone.WaitFor("PdfViewerPage");
-                    var shown = Phone.Printed.FirstOrDefault(line => line.StartsWith("[web] "));
-                    for (var i = 0; shown == null && i < 50; i++)
-                    {
-                        Phone.Do("wait 0.2");
-                        shown = Phone.Printed.FirstOrDefault(line => line.StartsWith("[web] "));
-                    }
-                    Assert.Equal("[web] " + cloud.BaseUrl + "/content/help/HowToAddAC_english.pdf -> 200 application/pdf", shown);
-                    Assert.DoesNotContain("(busy)", Phone.Screen());
-                }
-                finally
-                {
-                    Environment.SetEnvironmentVariable(Net.BaseUri.CloudUrlSetting, null);
-                }
+                Phone.Do("wait 0.2");
+                shown = Phone.Printed.FirstOrDefault(line => line.StartsWith("[web] "));
             }
+            Assert.Equal("[web] " + Cloud.BaseUrl + "/content/help/HowToAddAC_english.pdf -> 200 application/pdf", shown);
+            Assert.DoesNotContain("(busy)", Phone.Screen());
         }
     }
 }

@@ -24,6 +24,20 @@ namespace SmartAC.Tests
             Assert.True(done(), Phone.Screen());
         }
 
+        /// <summary>Taps a control of the page's lower panel, opening the panel again where the page has folded it.</summary>
+        void TapInPanel(string control)
+        {
+            for (var i = 0; i < 100 && !Phone.Screen().Contains(control); i++)
+            {
+                if (Phone.Screen().Contains("slideup_whitearrow.png"))
+                {
+                    Tap("slideup_whitearrow.png");
+                }
+                Phone.Do("wait 0.1");
+            }
+            Tap(control);
+        }
+
         (SimulatedAc, SimulatedAc) StartWithTwoUnits(string user)
         {
             StartCloud();
@@ -83,19 +97,18 @@ namespace SmartAC.Tests
             Until(() => Field(living, 1) == "43");
             Tap("row 5: 26");
             Until(() => Field(living, 2) == "1a");
-            Tap("slideup_whitearrow.png");
-            Tap("flow_5");
+            TapInPanel("flow_5");
             Until(() => Field(living, 3) == "32");
-            Tap("func_icon_pwsel_100.png");
+            TapInPanel("func_icon_pwsel_100.png");
             Until(() => Field(living, 5) == "4b");
-            Tap("func_icon_pure.png");
+            TapInPanel("func_icon_pure.png");
             Until(() => Field(living, 7) == "18");
-            Tap("func_icon_eco.png");
+            TapInPanel("func_icon_eco.png");
             Until(() => Field(living, 6) == "03");
             // 8 °C heating sends its set point raised by 16.
-            Tap("func_icon_8c.png");
+            TapInPanel("func_icon_8c.png");
             Until(() => Field(living, 6) == "04" && Field(living, 2) == "15");
-            Tap("swing_stop_48.png");
+            TapInPanel("swing_stop_48.png");
             Tap("swing_3_48.png");
             Until(() => Field(living, 4) == "52");
             Tap("header_schedule_off.png");

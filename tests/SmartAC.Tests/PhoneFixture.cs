@@ -30,10 +30,11 @@ namespace SmartAC.Tests
             {
                 field.Key.SetValue(null, field.Value);
             }
-            // Without a cloud stand-in the cloud and push addresses point at a loopback port nothing listens on.
+            // Without a cloud stand-in the cloud, push and adapter addresses point at a loopback port nothing listens on.
             if (Environment.GetEnvironmentVariable(Net.BaseUri.CloudUrlSetting) == null)
             {
                 Environment.SetEnvironmentVariable(Net.BaseUri.CloudUrlSetting, "http://127.0.0.1:9");
+                Environment.SetEnvironmentVariable(Net.AdapterUri.AdapterUrlSetting, "http://127.0.0.1:9");
             }
             Environment.SetEnvironmentVariable("SMARTAC_ACCOUNTSTORE", Path.Combine(_folder, "accounts.json"));
             App.CmsDatabase = new Services.CmsServices.CmsItemDatabase(Path.Combine(_folder, "cms.db3"));
