@@ -15,8 +15,9 @@ namespace SmartAC.Tests
             Cloud.AddAirConditioner("ivan01", "Bedroom");
             StartApp();
             LogInToHome("ivan01", "Passw0rd!");
-            var home = Phone.WaitFor("Living room");
-            Assert.Contains("Bedroom", home);
+            // The units' live state (set point and room temperature) comes with home's first status request.
+            Phone.WaitFor("Bedroom | 24/25°C");
+            var home = Phone.WaitFor("Living room | 24/25°C");
 
             // The power button sits in the unit's row, right after it.
             var lines = home.Split('\n').ToList();

@@ -4,7 +4,8 @@
 //   Connection   MQTT 5 over plain TCP to the connection string's HostName ("host" or "host:port"; no port = 1883).
 //                Client id = DeviceId, user name = DeviceId, password = SharedAccessKey. Clean start, keep-alive 30 s.
 //                The TransportType asked for is ignored.
-//   Open         After CONNACK the device subscribes to "$iothub/methods/POST/#" (QoS 1).
+//   Open         After CONNACK the device subscribes to "$iothub/methods/POST/#" (QoS 1). A send or a method
+//                registration before OpenAsync opens the connection itself; a second open while one is under way waits for it.
 //   D2C event    SendEventAsync publishes (QoS 1, waits for the PUBACK) to "devices/{deviceId}/messages/events":
 //                payload = the Message body; MQTT 5 user properties = every Message.Properties entry (name/value as is),
 //                then "$.ct" = ContentType and "$.ce" = ContentEncoding when set.
@@ -48,6 +49,7 @@ namespace Microsoft.Azure.Devices.Client
         private IRetryPolicy _retryPolicy = new ExponentialBackoff(5, TimeSpan.FromMilliseconds(100), TimeSpan.FromSeconds(10), TimeSpan.FromMilliseconds(100));
         private ConnectionStatusChangesHandler _statusHandler;
         private Task _dispatchTail = Task.CompletedTask;
+        private Task _opening;
 
         private DeviceClient(string host, int port, string deviceId, string sharedAccessKey)
         {
@@ -81,13 +83,19 @@ namespace Microsoft.Azure.Devices.Client
             return new DeviceClient(host, port, Required("DeviceId"), Required("SharedAccessKey"));
         }
 
-        public async Task OpenAsync()
+        public Task OpenAsync()
         {
             lock (_sync)
             {
                 ThrowIfDisposed();
-                if (_state == State.Open || _state == State.Retrying) return;
+                if (_state == State.Open || _state == State.Retrying) return Task.CompletedTask;
+                if (_opening == null || _opening.IsCompleted) _opening = OpenLinkAsync();
+                return _opening;
             }
+        }
+
+        private async Task OpenLinkAsync()
+        {
             var link = await ConnectLinkAsync().ConfigureAwait(false);
             lock (_sync)
             {
@@ -132,6 +140,7 @@ namespace Microsoft.Azure.Devices.Client
         public async Task SendEventAsync(Message message)
         {
             if (message == null) throw new ArgumentNullException(nameof(message));
+            await OpenIfCreated().ConfigureAwait(false);
             MqttLink link;
             lock (_sync)
             {
@@ -157,7 +166,12 @@ namespace Microsoft.Azure.Devices.Client
                 if (methodHandler == null) _methods.Remove(methodName);
                 else _methods[methodName] = new KeyValuePair<MethodCallback, object>(methodHandler, userContext);
             }
-            return Task.CompletedTask;
+            return methodHandler == null ? Task.CompletedTask : OpenIfCreated();
+        }
+
+        private Task OpenIfCreated()
+        {
+            lock (_sync) return _state == State.Created ? OpenAsync() : Task.CompletedTask;
         }
 
         /// <summary>Sets (or with null removes) the handler told of every connection status change.</summary>
