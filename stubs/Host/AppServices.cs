@@ -24,6 +24,7 @@ namespace Host
             DependencyService.RegisterSingleton<SmartAC.Interfaces.AddAcServices.ILocationPermission>(phoneServices);
             DependencyService.RegisterSingleton<SmartAC.Interfaces.ACServices.IPingDNS>(phoneServices);
             DependencyService.RegisterSingleton<SmartAC.Interfaces.ExternalServices.IOpenAppService>(phoneServices);
+            DependencyService.RegisterSingleton<SmartAC.Helper.IHandleBackButton>(phoneServices);
         }
     }
 

@@ -28,6 +28,7 @@ namespace Host
         volatile bool _dirty;
         long _seenWork;
         DateTime _rendered;
+        volatile bool _closing;
 
         public static Phone Current { get; private set; }
 
@@ -64,7 +65,7 @@ namespace Host
                 Current.Dispose();
             }
             Current = this;
-            Closed = false;
+            Closed = _closing = false;
             _loop = new MainLoop(Crashed, Idle);
             Device.PlatformServices = new PlatformServices(_loop);
             Device.SetIdiom(TargetIdiom.Phone);
@@ -144,12 +145,20 @@ namespace Host
                     break;
             }
             Settle(operations);
+            if (_closing)
+            {
+                Quit();
+                return;
+            }
             Show(false);
             if (Interlocked.Read(ref _printCount) == printCount)
             {
                 Print("(screen unchanged)");
             }
         }
+
+        /// <summary>The app ends itself: the phone closes it once the touch that asked for it is done.</summary>
+        internal void CloseApp() => _closing = true;
 
         public string WaitFor(string text, double seconds = 10)
         {

@@ -1,6 +1,7 @@
 // Stand-in for the phone's side of the app's Wi-Fi, permission and app-launch interfaces: what the phone OS would do,
 // against this machine (the phone is on its home Wi-Fi; joining an adapter's Wi-Fi asks the adapter stand-in at the
-// adapter address, whose access point checks the name and key; permissions are granted; launching another app is printed).
+// adapter address, whose access point checks the name and key; permissions are granted; launching another app is printed;
+// the app closing itself closes it on the phone).
 using System;
 using System.Net.Http;
 using System.Text;
@@ -12,7 +13,7 @@ using SmartAC.Interfaces.ExternalServices;
 
 namespace Host
 {
-    sealed class PhoneServices : IWifiSetting, IRemoveAdapter, IConnectAdapter, ICameraPermission, ILocationPermission, IPingDNS, IOpenAppService
+    sealed class PhoneServices : IWifiSetting, IRemoveAdapter, IConnectAdapter, ICameraPermission, ILocationPermission, IPingDNS, IOpenAppService, SmartAC.Helper.IHandleBackButton
     {
         /// <summary>The Wi-Fi network the phone is on.</summary>
         public const string HomeWifi = "HomeWiFi";
@@ -78,5 +79,7 @@ namespace Host
             _phone.Print("[phone] opens the app " + appId + " (" + stringUri + ")");
             return Task.FromResult(true);
         }
+
+        public void CloseApp() => _phone.CloseApp();
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the cloud service's weekly schedules ("program settings") of air conditioners and heat pumps: each unit's
 // and each group's week as the phones saved it, read back per user; and CMD_SET_SCHEDULE_TO_AC / CMD_SET_SCHEDULE_TO_ESTIA
-// through the hub: the service records the week sent to each unit, and the schedule switch in the unit's state takes the
-// command's status.
+// through the hub: the service records the week sent to each unit, the unit keeps it, and the schedule switch in the unit's
+// state takes the command's status.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,6 +40,9 @@ namespace Server
 
         /// <summary>The scheduler status saved with each unit's week ("01" some program, "00" none), by unique id.</summary>
         public Dictionary<string, string> SavedSchedulerStatus { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The weeks the units hold, as the last schedule command through the hub carried them, by unique id.</summary>
+        public Dictionary<string, JObject> UnitPrograms { get; } = new Dictionary<string, JObject>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>A user's heat-pump groups with their units; the heat pumps' stand-in sets it (none until then).</summary>
         public Func<string, List<ScheduleGroup>> EstiaScheduleGroups { get; set; } = userName => new List<ScheduleGroup>();
@@ -130,7 +133,7 @@ namespace Server
                         if (!AirConditioners.TryGetValue(target, out ac) || !ac.Connected) continue;
                         ac.State = ac.State.Substring(0, 32) + status.ToLowerInvariant() + ac.State.Substring(34);
                     }
-                    SavedPrograms[target] = week;
+                    SavedPrograms[target] = UnitPrograms[target] = week;
                     SavedSchedulerStatus[target] = status;
                 }
                 if (ac != null) ReportState(ac, (string)message["messageId"]);

@@ -89,6 +89,30 @@ namespace SmartAC.Tests
         }
 
         [Fact]
+        public void DatePickerOffersTheDaysOfTheChosenMonth()
+        {
+            var (living, _) = StartWithUnits();
+            var lastYear = Today.Year - 1;
+            var february = DateTime.DaysInMonth(lastYear, 2);
+            Cloud.RunAirConditioner(living, new DateTime(lastYear, 2, february), TimeSpan.FromHours(1));
+            OpenEnergy();
+            Tap("button: image header_schedule_on");
+            Phone.Do("pick " + Item("picker (Year)") + " 9");
+            Phone.Do("pick " + Item("picker (Month)") + " 0");
+            Phone.Do("pick " + Item("picker (Day)") + " 30");
+
+            // From 31 January to February: its last day, and only its days.
+            Phone.Do("pick " + Item("picker (Month)") + " 1");
+            var day = Phone.Screen().Split('\n').Single(l => l.Contains("picker (Day)"));
+            Assert.EndsWith($"picker (Day): {february}  [0: 01, 1: 02, 2: 03, 3: 04, 4: 05, 5: 06, 6: 07, 7: 08, 8: 09, 9: 10, 10: 11, 11: 12, 12: 13, 13: 14, 14: 15, 15: 16, 16: 17, 17: 18, 18: 19, 19: 20, 20: 21, 21: 22, 22: 23, 23: 24, 24: 25, 25: 26, 26: 27, 27: 28{(february == 29 ? ", 28: 29" : "")}]", day);
+            Tap("button: OK");
+            Phone.WaitFor($"{lastYear}/02/{february}");
+            Phone.WaitFor("(StackingColumnSeries): 00=1, 01=0,");
+            Tap("button: image left_24");
+            Phone.WaitFor($"{lastYear}/02/{february - 1}");
+        }
+
+        [Fact]
         public void SettingsSetTheCostAndStyleExportByMailAndClearTheData()
         {
             var (living, _) = StartWithUnits();

@@ -135,6 +135,21 @@ namespace SmartAC.Tests
         }
 
         [Fact]
+        public void TimerWithoutATimeAsksForOneAndSendsNothing()
+        {
+            var (living, _) = StartWithTwoUnits("tina01");
+            Tap("Living room");
+            Tap("AcPowerIconOff.png");
+            Until(() => living.IsOn);
+            Tap("button: " + AppResources.Timer);
+            Tap("button: " + AppResources.Ok);
+
+            Phone.WaitFor(AppResources.PleaseSelectTime);
+            Phone.Do("wait 1");
+            Assert.Equal("000000", Field(living, 11) + Field(living, 12) + Field(living, 13));
+        }
+
+        [Fact]
         public void OperationPageSwitchesUnitsRefusesUnsupportedModesAndOperatesAllUnits()
         {
             var (living, bedroom) = StartWithTwoUnits("olga01");

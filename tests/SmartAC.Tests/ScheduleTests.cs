@@ -1,6 +1,9 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using SmartAC.common;
 using SmartAC.Helper;
 using SmartAC.Resx;
@@ -112,6 +115,74 @@ namespace SmartAC.Tests
             Assert.Equal(2, slots.Split('\n').Count(l => l.Contains("image button: check.png")));
             // The repeat label: the day first, then the days with the same programs.
             Assert.Contains("label: " + string.Join(",", Days.Where(d => d == second || d == third).Prepend(day).Select(d => d.Substring(0, 3))), slots);
+        }
+
+        [Fact]
+        public void GroupSaveSendsEachUnitItsOwnWeek()
+        {
+            StartCloud();
+            Cloud.AddUser("walt01", "walt@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            var living = Cloud.AddAirConditioner("walt01", "Living room");
+            var bedroom = Cloud.AddAirConditioner("walt01", "Bedroom");
+            lock (Cloud.Sync)
+            {
+                Cloud.SavedPrograms[living.DeviceUniqueId] = new JObject(Days.Select(d => new JProperty(d, new JObject { ["P1"] = d == "Monday" ? "0700ffffffffffff" : "", ["P2"] = "", ["P3"] = "", ["P4"] = "" })));
+            }
+            StartApp();
+            LogInToHome("walt01", "Passw0rd!");
+            Tap("header_schedule_on");
+            var day = DateTime.UtcNow.ToString("dddd", CultureInfo.InvariantCulture);
+            Phone.WaitFor("label: " + day);
+            if (day == "Monday")
+            {
+                Tap("right_24");
+                Phone.WaitFor("label: " + (day = "Tuesday"));
+            }
+            Tap("row 1: " + AppResources.allACs);
+            Phone.Do("tap " + NthItem("uncheck.png", 0));
+            Phone.Do("type " + NthItem("time picker", 0) + " 08:00");
+            Phone.Do("back");
+
+            for (var i = 0; i < 50 && Cloud.UnitPrograms.Count < 2; i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            lock (Cloud.Sync)
+            {
+                Assert.Equal("0700ffffffffffff", (string)Cloud.UnitPrograms[living.DeviceUniqueId]["Monday"]["P1"]);
+                Assert.Equal("", (string)Cloud.UnitPrograms[bedroom.DeviceUniqueId]["Monday"]["P1"]);
+                Assert.All(new[] { living, bedroom }, unit => Assert.StartsWith("0800", (string)Cloud.UnitPrograms[unit.DeviceUniqueId][day]["P1"]));
+            }
+        }
+
+        [Fact]
+        public void HomeFromTheScheduleIsTheMenuHomeAndALaterSaveGoesOutOnce()
+        {
+            StartCloud();
+            var hub = new StringWriter();
+            Cloud.Log = TextWriter.Synchronized(hub);
+            Cloud.AddUser("xena01", "xena@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            Cloud.AddAirConditioner("xena01", "Living room");
+            StartApp();
+            LogInToHome("xena01", "Passw0rd!");
+            for (var save = 1; save <= 2; save++)
+            {
+                Tap("header_schedule_on");
+                Tap("Living room");
+                Phone.Do("tap " + NthItem(save == 1 ? "uncheck.png" : "check.png", 0));
+                Phone.Do("back");
+                for (var i = 0; i < 50 && Regex.Matches(hub.ToString(), "CMD_SET_SCHEDULE_TO_AC").Count < save; i++)
+                {
+                    Phone.Do("wait 0.1");
+                }
+                Phone.Do("wait 2");
+                Assert.Equal(save, Regex.Matches(hub.ToString(), "CMD_SET_SCHEDULE_TO_AC").Count);
+                Tap("image button: Home");
+                Assert.Contains("menu button", Phone.WaitFor("=== HomePage"));
+                // The schedule page left behind is garbage now, and the phone's collector finds it.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+            }
         }
 
         [Fact]

@@ -76,6 +76,14 @@ namespace SmartAC.Tests
 
             Assert.Contains("tap: " + AppResources.Childlock + " | " + AppResources.On, Phone.WaitFor(AppResources.Childlock + " | " + AppResources.On));
             Assert.Equal(true, Phone.Invoke(() => Xamarin.Forms.Application.Current.Properties["ChildLockStatus"]));
+
+            // Restarted, both pages read the stored lock.
+            Phone.Dispose();
+            StartApp();
+            Phone.WaitFor("=== HomePage");
+            OpenSettings();
+            Tap("tap: " + AppResources.Childlock + " | " + AppResources.On);
+            Phone.WaitFor("switch: on");
         }
             [Fact]
         public void ChosenLanguageChangesTheAppCultureAndIsKept()

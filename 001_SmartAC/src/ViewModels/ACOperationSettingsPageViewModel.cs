@@ -126,7 +126,7 @@ namespace SmartAC.ViewModels
         /// </summary>
         public static bool _isTimerOnModeSet = false;
         private ObservableCollection<Helper.Grouping<string, RadioOption>> _timerList = new ObservableCollection<Helper.Grouping<string, RadioOption>>();
-        private RadioOption _TimerSelectedItemListView = new RadioOption(RadioCategory.CategoryA);
+        private RadioOption _TimerSelectedItemListView;
         private HomeAcBindableGroup _selectedItemListview;
         private List<HomeAcBindableGroup> _lstOfAcs = new List<HomeAcBindableGroup>();
         private bool _AcConfigurationLayoutInputTransparent;

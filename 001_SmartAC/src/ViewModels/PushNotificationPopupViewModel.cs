@@ -161,12 +161,11 @@ namespace SmartAC.ViewModels
 
         private async void OnNavigateBtnCommandExecuted()
         {
-            // Maintenance notices call CloseMainWindow and Close on the current process. Every
-            // other type returns to the previous page.
+            // Maintenance notices end the app through the platform. Every other type returns to
+            // the previous page.
             if (_pushType.Equals("maintenance"))
             {
-                System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
-                System.Diagnostics.Process.GetCurrentProcess().Close();
+                DependencyService.Get<IHandleBackButton>().CloseApp();
             }
             else // information or false or anything else stays here
             {

@@ -260,7 +260,7 @@ namespace SmartAC.ViewModels
         }
         private void GoToHomePage()
         {
-             _navigationServices.NavigateAsync("HomePage");
+             _navigationServices.NavigateAsync("/MenuPage/NavigationPage/HomePage");
         }
         /// <summary>
         /// Saves edited slots for the current day, or for the chosen repeat days, while a loading
@@ -784,8 +784,6 @@ namespace SmartAC.ViewModels
                             dayInfo.P4 = program4;
                         }
 
-                        // This is overwritten on each unit, so the command below carries the
-                        // status of the last unit processed.
                         schedulerStatus = GetWeeklySchedulerStatus(res.ProgramSetting);
                         res.SchedulerStatus = schedulerStatus;
                     }
@@ -804,14 +802,13 @@ namespace SmartAC.ViewModels
                     return;
                 }
 
-                // All unit ids across all groups are collected without removing duplicates.
-                var acuniqueIds = groupList.SelectMany(x => x.AcProgramSettingList.Select(q => q.AcUniqueId).ToList()).ToList();
-
-                // The command carries only the first group's ProgramSetting for every unit.
-                SaveScheduleCommand saveScheduleCommand = MQTTServicesManager.Instance.GetEstiaScheduleCommnadData(acuniqueIds, groupList.Select(x => x.ProgramSetting).FirstOrDefault(), schedulerStatus);
                 logger.LogEvent(EventLevel.Info, $"{"SaveEstiaSchedulerforgroup is called"}-{groupList?.ToString()}", string.Empty);
 
-                await SendEstiaSchedulerCommand(saveScheduleCommand);
+                // Each unit is sent its own week, as the POST below saves it.
+                foreach (var unitProgram in groupList.SelectMany(x => x.AcProgramSettingList))
+                {
+                    await SendEstiaSchedulerCommand(MQTTServicesManager.Instance.GetEstiaScheduleCommnadData(new List<string> { unitProgram.AcUniqueId }, unitProgram.ProgramSetting, unitProgram.SchedulerStatus));
+                }
 
                 var response = await _schedulerService.PostGroupProgramSettingsAsync(groupList);
 

@@ -369,7 +369,7 @@ namespace SmartAC.ViewModels
         }
         private void GoToHomePage()
         {
-            _navigationServices.NavigateAsync("HomePage");
+            _navigationServices.NavigateAsync("/MenuPage/NavigationPage/HomePage");
         }
 
         /// <summary>
@@ -958,7 +958,7 @@ namespace SmartAC.ViewModels
         }
         /// <summary>
         /// Applies the programs to every group in groupList and to every AC in those groups,
-        /// recomputing each AC's status. One command is then sent to all their unique ids.
+        /// recomputing each AC's status. Each AC is then sent its own week and status.
         /// </summary>
         protected virtual async Task SaveAllAcorGroupProgramsDataAsync(List<AcGroupProgramSettings> groupList, string program1, string program2, string program3, string program4, string dayName, bool[] repeatDays)
         {
@@ -1020,8 +1020,6 @@ namespace SmartAC.ViewModels
                             dayProgram.P4 = program4;
 
                         }
-                        // scheduleStatus ends up holding the status of the last AC processed, and
-                        // that single value goes into the group command.
                         scheduleStatus = GetWeeklySchedulerStatus(item1.ProgramSetting);
                         item1.SchedulerStatus = scheduleStatus;
                     }
@@ -1037,16 +1035,12 @@ namespace SmartAC.ViewModels
                     Utility.ShowAlertMessageAysnc(AppResources.Alert, AppResources.DeviceisofflinePleasecheckinternetconnectivity);
                     return;
                 }
-                // Unique ids from all the groups are combined into one target list. An id present
-                // in two groups appears twice.
-                List<string> acUniqueIdList = groupList.SelectMany(x => x.AcProgramSettingList.Select(q => q.AcUniqueId).ToList()).ToList();
-
-                //Build the schedule command for all ACs in the group
-                SaveScheduleCommand saveScheduleCommand = MQTTServicesManager.Instance.GetScheduleCommnadData(acUniqueIdList, groupList.Select(x => x.ProgramSetting).FirstOrDefault(), scheduleStatus);
-
-                //Send the command and post the saved schedule of the group to the server
+                //Send each AC of the group its own week, as the POST below saves it, and post the saved schedule of the group to the server
                 logger.LogEvent(EventLevel.Info, "SaveSchedulerforgroup is called-" + groupList?.ToString(), string.Empty);
-                await MQTTServicesManager.Instance.SendSchedulerCommand(saveScheduleCommand);
+                foreach (var acProgram in groupList.SelectMany(x => x.AcProgramSettingList))
+                {
+                    await MQTTServicesManager.Instance.SendSchedulerCommand(MQTTServicesManager.Instance.GetScheduleCommnadData(new List<string> { acProgram.AcUniqueId }, acProgram.ProgramSetting, acProgram.SchedulerStatus));
+                }
                 PostBaseResponse groupAcProgramSavedResult = await _schedulerService.PostGroupProgramSettingsAsync(groupList);
                 // Same single retry as for one AC: not awaited, and a null response is not
                 // retried.

@@ -66,11 +66,31 @@ namespace SmartAC.Views
             {
                 pickers[i].SelectedItem = selectedDate[i]?.ToString();
             }
+            ShowDaysOfMonth();
             isShowingSelectedDate = false;
         }
 
         /// <summary>
-        /// A pick gives the view model a new date with one part for each column shown; a part not in the list keeps its value.
+        /// Offers only the days of the chosen year and month; a day past the month's end becomes its last day.
+        /// </summary>
+        private void ShowDaysOfMonth()
+        {
+            if (!int.TryParse(YearPicker.SelectedItem as string, out int year) || !Enum.TryParse(MonthPicker.SelectedItem as string, out EnergyMonthEnum month))
+            {
+                return;
+            }
+            int days = DateTime.DaysInMonth(year, (int)month);
+            if (DayPicker.ItemsSource.Count != days)
+            {
+                var day = DayPicker.SelectedItem as string;
+                DayPicker.ItemsSource = Enumerable.Range(1, days).Select(d => d.ToString("00")).ToList();
+                DayPicker.SelectedItem = int.TryParse(day, out int chosen) ? Math.Min(chosen, days).ToString("00") : null;
+            }
+        }
+
+        /// <summary>
+        /// A pick gives the view model a new date of year, month and day, the hidden columns included, so that the view model
+        /// never fills a day from an earlier month; a part not in the list keeps its value.
         /// </summary>
         private void Picker_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -78,9 +98,12 @@ namespace SmartAC.Views
             {
                 return;
             }
+            isShowingSelectedDate = true;
+            ShowDaysOfMonth();
+            isShowingSelectedDate = false;
             var selectedDate = new ObservableCollection<object>();
             Picker[] pickers = { YearPicker, MonthPicker, DayPicker };
-            for (int i = 0; i < pickers.Length && pickers[i].IsVisible; i++)
+            for (int i = 0; i < pickers.Length; i++)
             {
                 selectedDate.Add(pickers[i].SelectedItem ?? (i < viewModel.SelectedDate.Count ? viewModel.SelectedDate[i] : null));
             }

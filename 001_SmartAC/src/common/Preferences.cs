@@ -80,7 +80,7 @@ namespace SmartAC.common
 
         /// <summary>
         /// Same pattern as ConfirmationPopUpStatus, reading the ChildLockStatus key into
-        /// Constants.Status_ChildLockPopUp.
+        /// Constants.Status_ChildLockPopUp and the status string the child lock pages read.
         /// </summary>
         public static void ChildLockPopUpStatus()
         {
@@ -88,6 +88,7 @@ namespace SmartAC.common
             if (status != null)
             {
                 Constants.Status_ChildLockPopUp = (bool)status;
+                Constants.checkStatus = Constants.checkStatusSwitch = Constants.Status_ChildLockPopUp ? "On" : "Off";
             }
         }
 
