@@ -86,7 +86,7 @@ namespace SmartAC.Tests
             Phone.WaitFor("switch: on");
         }
             [Fact]
-        public void ChosenLanguageChangesTheAppCultureAndIsKept()
+        public void ChosenLanguageChangesHomesTextsAndIsKept()
         {
             StartCloud();
             Cloud.AddUser("rita01", "rita@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
@@ -98,7 +98,7 @@ namespace SmartAC.Tests
             Tap(AppResources.Deutsch);
             Phone.Do("answer " + AppResources.Ok);
 
-            Phone.WaitFor("=== HomePage");
+            Assert.Contains("label: Startseite", Phone.WaitFor("row 1: Alle Klimageräte"));
             Assert.Equal("de", Phone.Invoke(() => System.Globalization.CultureInfo.CurrentUICulture.Name));
             Assert.Equal("de", Phone.Invoke(() => Xamarin.Forms.Application.Current.Properties["LanguageCultureCode"]));
             OpenSettings();

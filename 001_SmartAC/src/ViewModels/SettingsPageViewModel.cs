@@ -659,7 +659,7 @@ namespace SmartAC.ViewModels
             }
             // The child lock text is recalculated on each visit from the shared status, because
             // child lock pages can change it in the meantime.
-            if (Constants.checkStatus.Equals(AppResources.On))
+            if (Constants.checkStatus.Equals("On"))
             {
                 ChildLockStatusOnOff = AppResources.On;
 
