@@ -6,7 +6,6 @@ namespace SmartAC.Droid {
 	/// <summary>
 	///  Resource 
 	/// </summary>
-	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "12.2.8.165")]
 	public partial class Resource {
 		
 		public partial class Drawable {
