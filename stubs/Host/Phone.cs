@@ -16,7 +16,7 @@ namespace Host
 {
     public sealed partial class Phone : IDisposable
     {
-        const string Help = "commands: tap N | type N TEXT | toggle N | pick N I | row N | back | outside | answer TEXT | scan TEXT | wait S | screen | quit";
+        const string Help = "commands: tap N | type N TEXT | toggle N | pick N I | row N | back | arrow | outside | answer TEXT | scan TEXT | wait S | screen | quit";
         static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(150);
 
         readonly object _printLock = new object();
@@ -237,6 +237,18 @@ namespace Host
                     break;
                 case "back":
                     Back();
+                    break;
+                case "arrow":
+                    // The navigation bar's back arrow pops the page without asking it, unlike the phone's back button.
+                    VisiblePage(out _);
+                    if (_arrow == null || PopupNavigation.Instance.PopupStack.Count > 0)
+                    {
+                        Print("no back arrow on the screen");
+                    }
+                    else
+                    {
+                        _arrow.PopAsync();
+                    }
                     break;
                 case "outside":
                     var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();

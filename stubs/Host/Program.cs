@@ -8,6 +8,9 @@ namespace Host
         public static int Main()
         {
             var phone = new Phone();
+            // The app's messages store stays with this install, as its Properties do.
+            SmartAC.App.CmsDatabase = new SmartAC.Services.CmsServices.CmsItemDatabase(Environment.GetEnvironmentVariable("SMARTAC_CMSDATABASE")
+                ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "SmartAC", "cms.db3"));
             phone.Start(() => new SmartAC.App());
             string line;
             while (!phone.Closed && (line = Console.ReadLine()) != null)

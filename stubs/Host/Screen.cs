@@ -30,6 +30,7 @@ namespace Host
         List<Item> _newItems;
         List<Item> _newRows;
         bool _active;
+        NavigationPage _arrow;
 
         static readonly BindablePropertyKey IsFocusedKey = (BindablePropertyKey)typeof(VisualElement)
             .GetField("IsFocusedPropertyKey", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
@@ -59,6 +60,10 @@ namespace Host
             var page = VisiblePage(out var menu);
             _active = popups.Count == 0;
             _screen.AppendLine($"=== {Title(page)} ===");
+            if (_arrow != null && _active)
+            {
+                _screen.AppendLine("<- back arrow (arrow)");
+            }
             if (menu != null)
             {
                 Add(0, "menu button", menu, () => SetPresented(menu));
@@ -82,6 +87,7 @@ namespace Host
         Page VisiblePage(out FlyoutPage menu)
         {
             menu = null;
+            _arrow = null;
             var page = App?.MainPage;
             if (page == null)
             {
@@ -103,6 +109,7 @@ namespace Host
                         break;
                     case NavigationPage navigation:
                         page = navigation.CurrentPage;
+                        _arrow = navigation.Navigation.NavigationStack.Count > 1 && page != null && NavigationPage.GetHasNavigationBar(page) && NavigationPage.GetHasBackButton(page) ? navigation : null;
                         break;
                     case TabbedPage tabbed:
                         page = tabbed.CurrentPage;
@@ -372,14 +379,40 @@ namespace Host
         Item Add(int depth, string text, Element target, Action tap = null, Action<string> type = null, Action toggle = null, Action<int> pick = null)
         {
             var item = new Item { Text = text, Enabled = IsEnabled(target), Tap = tap, Type = type, Toggle = toggle, Pick = pick };
+            var cover = tap != null || type != null || toggle != null || pick != null ? CoverOf(target) : null;
+            if (cover != null)
+            {
+                // A touch reaches what lies over the item.
+                item = new Item { Text = text + " (covered)", Enabled = true, Tap = HasTap(cover) ? () => Tap(cover) : (Action)(() => { }) };
+            }
             var number = "-";
             if (_active)
             {
                 _newItems.Add(item);
                 number = _newItems.Count.ToString();
             }
-            _screen.AppendLine($"{new string(' ', depth * 2)}[{number}] {text}{(item.Enabled ? "" : " (disabled)")}{Faded(target)}");
+            _screen.AppendLine($"{new string(' ', depth * 2)}[{number}] {item.Text}{(item.Enabled ? "" : " (disabled)")}{Faded(target)}");
             return item;
+        }
+
+        /// <summary>A later, visible, input-taking sibling in a grid that fills the cells of the element or of one of its parents.</summary>
+        static View CoverOf(Element element)
+        {
+            for (var view = element as View; view?.Parent is View parent; view = parent)
+            {
+                if (parent is Grid grid)
+                {
+                    var cover = grid.Children.Skip(grid.Children.IndexOf(view) + 1).FirstOrDefault(sibling => sibling.IsVisible && !sibling.InputTransparent
+                        && sibling.HorizontalOptions.Alignment == LayoutAlignment.Fill && sibling.VerticalOptions.Alignment == LayoutAlignment.Fill
+                        && Grid.GetRow(sibling) <= Grid.GetRow(view) && Grid.GetRow(sibling) + Grid.GetRowSpan(sibling) >= Grid.GetRow(view) + Grid.GetRowSpan(view)
+                        && Grid.GetColumn(sibling) <= Grid.GetColumn(view) && Grid.GetColumn(sibling) + Grid.GetColumnSpan(sibling) >= Grid.GetColumn(view) + Grid.GetColumnSpan(view));
+                    if (cover != null)
+                    {
+                        return cover;
+                    }
+                }
+            }
+            return null;
         }
 
         /// <summary>How a see-through item looks: " (faded)" when partly, " (invisible)" when fully transparent.</summary>

@@ -37,6 +37,10 @@ namespace SmartAC.Tests
             StartApp();
             Tap("button: " + AppResources.Register);
             Type(AppResources.EnterEmailAddress, "dave@example.org");
+            // Next stays covered, so a tap stays on the page, until both addresses match.
+            Type("Confirm email address", "dave@example.com");
+            Tap("button: " + AppResources.next);
+            Assert.Contains("[RegistrationFormPage]", Phone.Screen());
             Type("Confirm email address", "dave@example.org");
             Tap("button: " + AppResources.next);
 
@@ -50,6 +54,9 @@ namespace SmartAC.Tests
             Tap("button: " + AppResources.next);
             Type(AppResources.EnterPassword, "Passw0rd!");
             Tap("button: " + AppResources.next);
+            Phone.WaitFor("[TermAndConditionPage]");
+            Tap("button: " + AppResources.next);
+            Assert.Contains("[TermAndConditionPage]", Phone.Screen());
             Tap("image: uncheck");
             Tap("button: " + AppResources.next);
             Phone.WaitFor("MainRegistrationPage");

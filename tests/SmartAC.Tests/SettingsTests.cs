@@ -57,7 +57,12 @@ namespace SmartAC.Tests
             Tap("tap: Spring service tips");
             Phone.WaitFor("MessagesWebPage");
 
-            Assert.Equal(1, App.CmsDatabase.CountUnreadItemsAsync().Result);
+            // The page blocks the phone's back button; the navigation bar's arrow still leads back, to one unread.
+            Phone.Do("back");
+            Phone.Do("arrow");
+            Phone.WaitFor("=== MessagesPage");
+            Phone.Do("arrow");
+            Phone.WaitFor("tap: 1 | Message");
         }
     
 
