@@ -57,12 +57,12 @@ namespace SmartAC.Tests
             Tap("tap: Spring service tips");
             Phone.WaitFor("MessagesWebPage");
 
-            // The page blocks the phone's back button; the navigation bar's arrow still leads back, to one unread.
+            // The page blocks the phone's back button; the navigation bar's arrow still leads back, and Home to the menu's home with one unread.
             Phone.Do("back");
             Phone.Do("arrow");
             Phone.WaitFor("=== MessagesPage");
-            Phone.Do("arrow");
-            Phone.WaitFor("tap: 1 | Message");
+            Tap("toolbar: Home");
+            Assert.Contains("menu button", Phone.WaitFor("tap: 1 | Message"));
         }
     
 

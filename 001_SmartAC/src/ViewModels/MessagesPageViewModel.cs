@@ -166,7 +166,7 @@ namespace SmartAC.ViewModels
 
         void HomeMenuClicked()
         {
-            _navigationServices.NavigateAsync("HomePage");
+            _navigationServices.NavigateAsync("/MenuPage/NavigationPage/HomePage");
         }
 
         async void TabChangedCommand(object obj)
