@@ -156,6 +156,38 @@ namespace SmartAC.Tests
         }
 
         [Fact]
+        public void HeatPumpGroupSaveSendsEachHeatPumpItsOwnWeek()
+        {
+            StartCloud();
+            Cloud.AddUser("yara01", "yara@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            Cloud.AddAirConditioner("yara01", "Living room");
+            var pump = Cloud.AddEstia("yara01", "Heat pump 1");
+            Cloud.AddEstia("yara01", "Heat pump 2");
+            lock (Cloud.Sync)
+            {
+                Cloud.SavedPrograms[pump.DeviceUniqueId] = new JObject(Days.Select(d => new JProperty(d, new JObject { ["P1"] = d == "Monday" ? "06300c7a03026affffffffff" : "", ["P2"] = "", ["P3"] = "", ["P4"] = "" })));
+            }
+            StartApp();
+            LogInToHome("yara01", "Passw0rd!");
+            Tap("label: ESTIA");
+            Phone.WaitFor("Heat pump 2");
+            Tap("header_schedule_on");
+            Phone.WaitFor("=== SchedulerEstiaPage");
+            Tap("row 1: " + AppResources.allEstias);
+            Phone.Do("tap " + NthItem("uncheck.png", 0));
+            Phone.Do("back");
+
+            for (var i = 0; i < 50 && Cloud.UnitPrograms.Count < 2; i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            lock (Cloud.Sync)
+            {
+                Assert.Equal("06300c7a03026affffffffff", (string)Cloud.UnitPrograms[pump.DeviceUniqueId]["Monday"]["P1"]);
+            }
+        }
+
+        [Fact]
         public void HomeFromTheScheduleIsTheMenuHomeAndALaterSaveGoesOutOnce()
         {
             StartCloud();
