@@ -15,9 +15,11 @@ namespace SmartAC.Tests
         /// <summary>Field i (two hex characters) of the unit's state.</summary>
         static string Field(SimulatedAc unit, int i) => unit.State.Substring(2 * i, 2);
 
+        /// <summary>Waits for the unit to show the change and for the page to finish sending ("Sending..." gone), as a user
+        /// waits before the next touch.</summary>
         void Until(Func<bool> done)
         {
-            for (var i = 0; i < 150 && !done(); i++)
+            for (var i = 0; i < 150 && !(done() && !Phone.Screen().Contains("... loading")); i++)
             {
                 Phone.Do("wait 0.1");
             }
