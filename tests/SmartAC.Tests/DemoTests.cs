@@ -91,6 +91,10 @@ namespace SmartAC.Tests
         public void DemoExitReturnsToTheStartPageAndALoginThenWorks()
         {
             StartDemo();
+            Tap("row 3: Living Room");
+            Tap("image button: cool_off_48");
+            Phone.WaitFor("cool_on_48");
+            Phone.Do("back");
             Tap("menu button");
             Tap("button: " + AppResources.DemoExit);
             Phone.WaitFor("=== SolvimexLoginPage");
@@ -98,10 +102,26 @@ namespace SmartAC.Tests
 
             StartCloud();
             Cloud.AddUser("dora01", "dora@example.org", "Passw0rd!", 6, common.Constants.Solvimex.ToString());
-            Cloud.AddAirConditioner("dora01", "Kitchen");
+            var kitchen = Cloud.AddAirConditioner("dora01", "Kitchen");
             LogInToHome("dora01", "Passw0rd!");
             var home = Phone.WaitFor("Kitchen");
             Assert.DoesNotContain("Living Room", home);
+
+            // A unit's page after the demo page sends each change, a swing after the power included.
+            Tap("Kitchen");
+            Tap("AcPowerIconOff.png");
+            for (var i = 0; i < 100 && !(kitchen.IsOn && !Phone.Screen().Contains("... loading")); i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            Tap("slideup_whitearrow.png");
+            Tap("swing_stop_48.png");
+            Tap("swing_3_48.png");
+            for (var i = 0; i < 50 && kitchen.State.Substring(8, 2) != "52"; i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            Assert.Equal("52", kitchen.State.Substring(8, 2));
         }
     }
 }

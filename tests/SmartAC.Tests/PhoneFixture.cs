@@ -14,7 +14,7 @@ namespace SmartAC.Tests
     /// </summary>
     public abstract class PhoneTest : IDisposable
     {
-        static readonly Dictionary<FieldInfo, object> InitialStatics = new[] { typeof(common.Constants), typeof(App), typeof(Services.EstiaServices.EstiaServiceManager), typeof(Services.EstiaServices.EstiaMQTTManager) }
+        static readonly Dictionary<FieldInfo, object> InitialStatics = new[] { typeof(common.Constants), typeof(App), typeof(Services.EstiaServices.EstiaServiceManager), typeof(Services.EstiaServices.EstiaMQTTManager), typeof(ViewModels.ACOperationSettingsPageViewModel) }
             .SelectMany(type => type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             .Where(field => !field.IsLiteral && !field.IsInitOnly && field.Name != nameof(App.CmsDatabase))
             .ToDictionary(field => field, field => field.GetValue(null));

@@ -4303,6 +4303,7 @@ namespace SmartAC.ViewModels
             MessagingCenter.Unsubscribe<MQTTServices, CommandToACConfiguration>(this, Constants.MESSAGE_RECEIVE_COMMAND);
             MessagingCenter.Unsubscribe<object, TemperatureNotification>(this, Constants.GET_TEMPERATURE);
             MessagingCenter.Unsubscribe<object>(this, Constants.RESET_AC_CONFIG);
+            _isResetAcConfigSubscribed = false;
             MessagingCenter.Unsubscribe<MQTTServices, MQTTSendCommandStatusModel>(this, Constants.MQTT_SENDCOMMAND_STATUS);
             MessagingCenter.Unsubscribe<FirmwareServiceManager, CurrentAcInformation>(this, Constants.WIFIADAPTER_NEW_FIRMWAREAVAILABLE);
             navigatingFromACPage = true;
