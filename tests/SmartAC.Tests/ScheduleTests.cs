@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using SmartAC.common;
@@ -209,13 +210,24 @@ namespace SmartAC.Tests
                 }
                 Phone.Do("wait 2");
                 Assert.Equal(save, Regex.Matches(hub.ToString(), "CMD_SET_SCHEDULE_TO_AC").Count);
+                var schedule = ShownSchedule();
                 Tap("image button: Home");
                 Assert.Contains("menu button", Phone.WaitFor("=== HomePage"));
-                // The schedule page left behind is garbage now, and the phone's collector finds it.
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
+                // The schedule page left behind is garbage now, and the phone's collector takes it.
+                for (var i = 0; i < 50 && schedule.IsAlive; i++)
+                {
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                    Phone.Do("wait 0.1");
+                }
+                Assert.False(schedule.IsAlive);
             }
         }
+
+        /// <summary>The shown schedule page's view model, held weakly.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        WeakReference ShownSchedule() =>
+            new WeakReference(Assert.IsType<ViewModels.SchedulerPageViewModel>(Phone.Invoke(() => ((Xamarin.Forms.NavigationPage)((Xamarin.Forms.FlyoutPage)Xamarin.Forms.Application.Current.MainPage).Detail).CurrentPage.BindingContext)));
 
         [Fact]
         public void HeatPumpWeekIsEditedRepeatedSavedAndFoundAfterReopening()
