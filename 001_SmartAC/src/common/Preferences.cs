@@ -88,7 +88,7 @@ namespace SmartAC.common
             if (status != null)
             {
                 Constants.Status_ChildLockPopUp = (bool)status;
-                Constants.checkStatus = Constants.checkStatusSwitch = Constants.Status_ChildLockPopUp ? "On" : "Off";
+                Constants.checkStatus = Constants.Status_ChildLockPopUp ? "On" : "Off";
             }
         }
 
