@@ -46,6 +46,8 @@ namespace SmartAC.CustomControls
             path.LineTo(info.Width, 0);
             path.Close();
             canvas.DrawPath(path, paint);
+            path.Dispose();
+            paint.Dispose();
         }
 
         public ArrowView ()
