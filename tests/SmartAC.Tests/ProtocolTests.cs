@@ -1,5 +1,7 @@
+using System.Collections.ObjectModel;
 using SmartAC.common;
 using SmartAC.Helper;
+using SmartAC.Models.SchedulerModels;
 using SmartAC.Services.ACServices;
 using SmartAC.Services.MQTTServices;
 using Xunit;
@@ -46,6 +48,20 @@ namespace SmartAC.Tests
             program.SlotTime = "7.5";
 
             Assert.StartsWith("0705", new ReverseParseProgramData().GetConvertedProgramToStringData(program));
+        }
+
+        [Fact]
+        public void LastProgramBarEndsAtMidnight()
+        {
+            // A 403-wide screen gives a timeline of (403 - 3) * 0.6 = 240; markers are 1 wide and each bar follows the last.
+            App.ScreenWidth = 403;
+            var noon = new ProgramsParser().GetParsedProgram("1200304216410141");
+            var evening = new ProgramsParser().GetParsedProgram("1800304216410141");
+
+            var one = new DrawControls().GenerateControls(new ObservableCollection<ParsedProgramSetting> { noon }, new TempBindableGroup());
+            Assert.Equal(240, one.FirstControlPosition + 1 + one.WidthRequestSecondControl);
+            var two = new DrawControls().GenerateControls(new ObservableCollection<ParsedProgramSetting> { noon, evening }, new TempBindableGroup());
+            Assert.Equal(240, two.FirstControlPosition + 1 + two.WidthRequestSecondControl + 1 + two.WidthRequestFourthControl);
         }
 
         [Fact]

@@ -118,7 +118,7 @@ namespace SmartAC.Helper
                     // When this is the only program, its bar runs to the end of the day, which is
                     // the 24:00 position.
                     if (totalProgramCount == programcount)
-                        temp.WidthRequestSecondControl = (int)CalculateThePosition(24, screenWidth, AcStatus.On);
+                        temp.WidthRequestSecondControl = (int)CalculateThePosition(24, screenWidth, AcStatus.On) - (_tempHoldFirstPosition + temp.WidthRequestFirstControl);
                 }
                 else if (programcount == 2)
                 {
@@ -148,7 +148,7 @@ namespace SmartAC.Helper
                     temp.FourthControlVisibility = true;
 
                     if (totalProgramCount == programcount)
-                        temp.WidthRequestFourthControl = (int)CalculateThePosition(24, screenWidth, AcStatus.On);
+                        temp.WidthRequestFourthControl = (int)CalculateThePosition(24, screenWidth, AcStatus.On) - (_tempHoldThirdPosition + temp.WidthRequestThirdControl);
                 }
                 else if (programcount == 3)
                 {
@@ -173,7 +173,7 @@ namespace SmartAC.Helper
                     temp.WidthRequestFifthControl = 1;
                     temp.SixthControlVisibility = true;
                     if (totalProgramCount == programcount)
-                        temp.WidthRequestSixthControl = (int)CalculateThePosition(24, screenWidth, AcStatus.On);
+                        temp.WidthRequestSixthControl = (int)CalculateThePosition(24, screenWidth, AcStatus.On) - (_tempHoldFifthPosition + temp.WidthRequestFifthControl);
                 }
                 else if (programcount == 4)
                 {
@@ -198,7 +198,7 @@ namespace SmartAC.Helper
                     temp.EighthControlVisibility = true;
                     // The fourth program is always the last one drawn, so its bar always runs to
                     // the 24:00 position.
-                    temp.WidthRequestEighthControl = (int)CalculateThePosition(24, screenWidth, AcStatus.On);
+                    temp.WidthRequestEighthControl = (int)CalculateThePosition(24, screenWidth, AcStatus.On) - (endtimesix + temp.WidthRequestSeventhControl);
 
                 }
             }
@@ -301,7 +301,7 @@ namespace SmartAC.Helper
                 {
                     temppos = (calcnumcolumns * eachgrdwidth) + 3;
                 }
-                else if (Time > 21 && Time <= 23.30)
+                else if (Time > 21 && Time < 24)
                 {
                     temppos = (calcnumcolumns * eachgrdwidth) + 3.5;
                 }
