@@ -284,6 +284,7 @@ namespace SmartAC.Helper
             }
             catch (Exception ex)
             {
+                Helper.Utility.HandleExceptionWithoutAlert(ex);
                 return string.Empty;
             }
         }
