@@ -127,7 +127,7 @@ namespace SmartAC.Helper
 
                     // A single program stretches to the 24:00 position.
                     if (totalProgramCount == programcount)
-                        temp.WidthRequestSecondControl = (int)CalculateThePosition(24, screenWidth);
+                        temp.WidthRequestSecondControl = (int)CalculateThePosition(24, screenWidth) - (_tempHoldFirstPosition + temp.WidthRequestFirstControl);
                 }
                 else if (programcount == 2)
                 {
@@ -164,7 +164,7 @@ namespace SmartAC.Helper
                     temp.FourthControlVisibility = true;
 
                     if (totalProgramCount == programcount)
-                        temp.WidthRequestFourthControl = (int)CalculateThePosition(24, screenWidth);
+                        temp.WidthRequestFourthControl = (int)CalculateThePosition(24, screenWidth) - (_tempHoldThirdPosition + temp.WidthRequestThirdControl);
                 }
                 else if (programcount == 3)
                 {
@@ -199,7 +199,7 @@ namespace SmartAC.Helper
                     temp.WidthRequestFifthControl = 1;
                     temp.SixthControlVisibility = true;
                     if (totalProgramCount == programcount)
-                        temp.WidthRequestSixthControl = (int)CalculateThePosition(24, screenWidth);
+                        temp.WidthRequestSixthControl = (int)CalculateThePosition(24, screenWidth) - (_tempHoldFifthPosition + temp.WidthRequestFifthControl);
                 }
                 else if (programcount == 4)
                 {
@@ -235,7 +235,7 @@ namespace SmartAC.Helper
                     temp.WidthRequestSeventhControl = 1;
                     temp.EighthControlVisibility = true;
                     // The fourth program always runs to the end of the day.
-                    temp.WidthRequestEighthControl = (int)CalculateThePosition(24, screenWidth);
+                    temp.WidthRequestEighthControl = (int)CalculateThePosition(24, screenWidth) - (endtimesix + temp.WidthRequestSeventhControl);
 
                 }
             }
@@ -282,7 +282,7 @@ namespace SmartAC.Helper
                 var calcnumcolumns = totalminutes / 15;
 
                 // Each 3-hour band adds 0.5 for the grid spacing, and 24:00 gets the full offset
-                // of 7. Because 23.30 equals 23.3, times after 23:30 also get 7.
+                // of 7.
                 if (Time >= 0 && Time <= 3)
                 {
                     temppos = calcnumcolumns * eachgrdwidth;
@@ -311,7 +311,7 @@ namespace SmartAC.Helper
                 {
                     temppos = (calcnumcolumns * eachgrdwidth) + 3;
                 }
-                else if (Time > 21 && Time <= 23.30)
+                else if (Time > 21 && Time < 24)
                 {
                     temppos = (calcnumcolumns * eachgrdwidth) + 3.5;
                 }
