@@ -73,7 +73,7 @@ namespace SmartAC.Helper
         /// Selection keys are shorter than the icon keys, so "fire" matches both fireplace icons
         /// and "silent" matches both silent icons.
         /// </summary>
-        public const string _isHiopwerSelected = "hipower";
+        public const string _isHiopwerSelected = "hipw";
         public const string _isEcoSelected = "eco";
         public const string _is8cSelected = "8c";
         public const string _isFirePlaceSelected = "fire";
