@@ -47,8 +47,9 @@ namespace SmartAC.Helper
                 // Order must match the parser: time, status, mode, temperature, fan, merit, swing.
                 return convertedSlotHour + convertedSlotMinutes + convertedStatus + convertedMode + convertedTemp + convertedFanSpeed + convertedMeritData + convertedSwingMode;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Utility.HandleExceptionWithoutAlert(ex);
                 return string.Empty;
             }
         }
