@@ -641,9 +641,9 @@ namespace SmartAC.Models.EstiaModels
                             }
                             else
                             {
-                                // Zone 2 water heating is checked against zone 2 limits, but an
-                                // out-of-range value falls back to the zone 1 water-heat minimum.
-                                tempHexString = Zone1_wt_heat_min;
+                                // Zone 2 water heating is checked against zone 2 limits, and an
+                                // out-of-range value falls back to the zone 2 water-heat minimum.
+                                tempHexString = Zone2_wt_heat_min;
                             }
                         }
                     }
@@ -785,9 +785,9 @@ namespace SmartAC.Models.EstiaModels
                     }
                     else if (zone == Constants.ESTIA_ZONE.ZONE_2)
                     {
-                        // The zone 2 fallback uses the zone 1 water-heat minimum, while the range
-                        // check below uses the zone 2 limits.
-                        defaultTempString = Zone1_wt_heat_min;
+                        // The zone 2 fallback uses the zone 2 water-heat minimum, matching the range
+                        // check below, which uses the zone 2 limits.
+                        defaultTempString = Zone2_wt_heat_min;
                         int max = TempStringValueConversionToInt(Zone2_wt_heat_max);
                         int min = TempStringValueConversionToInt(Zone2_wt_heat_min);
                         int recordedTemp = TempStringValueConversionToInt(EstiaState.Zone2_WT_Heat_Latest_SetTemp);
@@ -1081,9 +1081,9 @@ namespace SmartAC.Models.EstiaModels
                 default:
                     break;
             }
-            // This check does not filter out "ff". For zones 1 and 2, 0xFF satisfies the on mask
-            // and so reads as on, unlike IsZone1StatusOn, which rejects "ff".
-            if (!string.IsNullOrEmpty(statusString))
+            // "ff" is filtered out, as in IsZone1StatusOn, because 0xFF would otherwise satisfy
+            // the on mask and read as on.
+            if (!string.IsNullOrEmpty(statusString) && statusString.ToLower() != "ff")
             {
                 if (zone == Constants.ESTIA_ZONE.DHW)
                 {
@@ -1165,7 +1165,7 @@ namespace SmartAC.Models.EstiaModels
                 if (zone == Constants.ESTIA_ZONE.DHW)
                 {
                     int onOff;
-                    if (Int32.TryParse(onOffString, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out onOff))
+                    if (onOffString.ToLower() != "ff" && Int32.TryParse(onOffString, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out onOff))
                     {
                         // If neither pattern matches, the previous image and ZonePowerStatus are
                         // kept. The lock image below then relies on that earlier status.
@@ -1202,7 +1202,7 @@ namespace SmartAC.Models.EstiaModels
                 else
                 {
                     int onOff;
-                    if (Int32.TryParse(onOffString, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out onOff))
+                    if (onOffString.ToLower() != "ff" && Int32.TryParse(onOffString, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out onOff))
                     {
                         if ((onOff & 0x03) == 0x03)
                         {
@@ -1298,7 +1298,7 @@ namespace SmartAC.Models.EstiaModels
             if (zone == Constants.ESTIA_ZONE.DHW)
             {
                 int mode;
-                if (Int32.TryParse(EstiaState.DHW_OnOff, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out mode))
+                if (!string.IsNullOrEmpty(EstiaState.DHW_OnOff) && EstiaState.DHW_OnOff.ToLower() != "ff" && Int32.TryParse(EstiaState.DHW_OnOff, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out mode))
                 {
                     if ((mode & 0x0C) == 0x0C)
                     {
