@@ -554,6 +554,7 @@ namespace SmartAC.Services.ACServices
                         {
                             logger.LogEvent(EventLevel.Info, "After ACServices:RegisterMobileDevice : ",
                                "Unable to register mobile device");
+                            mobileRegObj = mobileRegObj ?? new RegisterMobileDeviceModel.RegisterMobileDeviceRespObj();
                             mobileRegObj.IsSuccess = false;
                         }
                     }
@@ -622,11 +623,12 @@ namespace SmartAC.Services.ACServices
                     consumerACMapRespObj = (RegisterMobileDeviceModel.ConsumerACMappingRespObj)JsonConvert.DeserializeObject(_, typeof(RegisterMobileDeviceModel.ConsumerACMappingRespObj));
                     // A false ResObj or a "MaxDeviceMap" message both mark the result as failed.
                     // The status code set by the server is kept for the caller's retry decision.
-                    if (consumerACMapRespObj == null || consumerACMapRespObj.ResObj == false || consumerACMapRespObj.Message.Equals("MaxDeviceMap"))
+                    if (consumerACMapRespObj == null || consumerACMapRespObj.ResObj == false || "MaxDeviceMap".Equals(consumerACMapRespObj.Message))
                     {
+                        consumerACMapRespObj = consumerACMapRespObj ?? new RegisterMobileDeviceModel.ConsumerACMappingRespObj();
                         // The maximum-devices case is told apart here only for the log text. Both
                         // branches set IsSuccess false.
-                        if (consumerACMapRespObj.ResObj == false && consumerACMapRespObj.StatusCode.Equals("MaxDeviceMap"))
+                        if (consumerACMapRespObj.ResObj == false && "MaxDeviceMap".Equals(consumerACMapRespObj.StatusCode))
                         {
                             var msg = "AC is mapped to Max Devices";
                             msg += " ";
