@@ -125,6 +125,7 @@ namespace SmartAC.Services.EnergyServices
             // The new source's token goes to the service call, so both CancelRequestTask and a
             // newer call can stop this request.
             _policyCTS = Utility.GetTimeoutTokenSource();
+            var requestCTS = _policyCTS;
             GroupACEnergyConsumption response = new GroupACEnergyConsumption();
             try
             {
@@ -281,9 +282,13 @@ namespace SmartAC.Services.EnergyServices
             }
             finally
             {
-                // Runs after every return, including the early ones, so CancelRequestTask has no
-                // source to cancel once this call has ended.
-                _policyCTS = null;
+                // Runs after every return, including the early ones. The field is cleared only if
+                // no newer call has replaced it, and this call's own source is released.
+                if (_policyCTS == requestCTS)
+                {
+                    _policyCTS = null;
+                }
+                requestCTS.Dispose();
             }
 
             return response;
