@@ -203,11 +203,11 @@ namespace SmartAC.Tests
         }
 
         [Theory]
-        [InlineData(0, "--°C")]
+        [InlineData(0, "No sensor")]
         [InlineData(10, "-30 °C")]
         [InlineData(80, "16 °C")]
         [InlineData(170, "66 °C")]
-        [InlineData(254, "-- °C")]
+        [InlineData(254, "Sensor error")]
         public void SensorBytesReadInThreeBands(int value, string shown)
         {
             Assert.Equal(shown, EstiaServiceManager.Instance.SensorValueConversion(value));

@@ -935,17 +935,17 @@ namespace SmartAC.Services.EstiaServices
 
         #region private
         /// <summary>
-        /// Turns a one-byte raw sensor reading into display text. 0 gives "--°C" and 254 or more
-        /// gives "-- °C", note the space. 1 to 32 map in whole degrees from -39, 33 to 160 in half
+        /// Turns a one-byte raw sensor reading into display text. 0 gives "No sensor" and 254 or
+        /// more gives "Sensor error". 1 to 32 map in whole degrees from -39, 33 to 160 in half
         /// degrees, and 161 to 253 in whole degrees again. Examples: 10 gives -30 °C, 80 gives -8 +
         /// 48 * 0.5 = 16 °C, 81 gives 16.5 °C, 170 gives 66 °C. Callers size the font by checking
-        /// for "No sensor" or "Sensor error", but this method never returns either string.
+        /// for "No sensor" or "Sensor error".
         /// </summary>
         public string SensorValueConversion(int value)
         {
             if (value == 0)
             {
-                return "--°C";
+                return "No sensor";
             }
             else if (value >= 1 && value <= 32)
             {
@@ -961,7 +961,7 @@ namespace SmartAC.Services.EstiaServices
             }
             else
             {
-                return "-- °C";
+                return "Sensor error";
             }
         }
 
