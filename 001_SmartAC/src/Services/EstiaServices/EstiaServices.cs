@@ -209,6 +209,13 @@ namespace SmartAC.Services.EstiaServices
                 }
                 return respObj;
             }
+            catch (OperationCanceledException)
+            {
+                // User has stopped the operation..ignore
+                EstiaSensorInformationResponse sendCommandResponse = new EstiaSensorInformationResponse();
+                sendCommandResponse.IsSuccess = true;
+                return sendCommandResponse;
+            }
             catch (Exception ex)
             {
                 logger.LogEvent(EventLevel.Exception, $"EstiaServices:GetConsumerEstiaMapping:" + ex.Message, ex.StackTrace);
