@@ -34,8 +34,8 @@ namespace SmartAC.Services.FirmwareServices
         /// </summary>
         private static FirmwareServiceManager instance = null;
         /// <summary>
-        /// Set before the backend request and cleared in the finally block on every exit path,
-        /// including early returns.
+        /// Set before the backend request and cleared in the finally block by the call that set it,
+        /// on every exit path, including early returns.
         /// </summary>
         bool isLoading;
 
@@ -79,6 +79,7 @@ namespace SmartAC.Services.FirmwareServices
         /// </summary>
         public async Task CheckFirmwareLatestVersionAsync(INavigationService navigationService, INavigation navigation, CurrentAcInformation acInfo)
         {
+            bool ownsLoading = false;
             try
             {
                 // Copies the stack with ToList before searching it, so a second popup for the same
@@ -91,6 +92,7 @@ namespace SmartAC.Services.FirmwareServices
                 if (!isLoading)
                 {
                     isLoading = true;
+                    ownsLoading = true;
                     if (acInfo != null)
                     {
                         ACDeviceServices aCDeviceServices = new ACDeviceServices();
@@ -165,7 +167,8 @@ namespace SmartAC.Services.FirmwareServices
             }
             finally
             {
-                isLoading = false;
+                if (ownsLoading)
+                    isLoading = false;
             }
         }
 
