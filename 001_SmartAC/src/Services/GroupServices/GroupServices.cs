@@ -79,13 +79,12 @@ namespace SmartAC.Services.GroupServices
                      };
 
                     var data = JsonConvert.SerializeObject(acGroupObject);
-                    var Request = new StringContent(data, Encoding.UTF8, "application/json");
 
 
-                    // The StringContent built above is the same object on every retry attempt,
-                    // because the lambda captures it rather than building a new one.
+                    // Each retry attempt builds its own StringContent from the same serialized
+                    // data, so a content object consumed by an earlier attempt is never resent.
                     var response = await azureClientMobileService.
-                    QueryServiceWithRetryPolicy(() => azureClientMobileService.client.InvokeApiAsync("/api/AC/AddGroup", Request, HttpMethod.Post,
+                    QueryServiceWithRetryPolicy(() => azureClientMobileService.client.InvokeApiAsync("/api/AC/AddGroup", new StringContent(data, Encoding.UTF8, "application/json"), HttpMethod.Post,
                          Constants.ClientHeader, acGroupObject));
 
                     // The returned object is whatever the server body deserializes to; a null or
@@ -153,10 +152,9 @@ namespace SmartAC.Services.GroupServices
                      };
 
                     var data = JsonConvert.SerializeObject(groupObject);
-                    var Request = new StringContent(data, Encoding.UTF8, "application/json");
 
                     var response = await azureClientMobileService.
-                    QueryServiceWithRetryPolicy(() => azureClientMobileService.client.InvokeApiAsync("/api/AC/RenameGroup", Request, HttpMethod.Post,
+                    QueryServiceWithRetryPolicy(() => azureClientMobileService.client.InvokeApiAsync("/api/AC/RenameGroup", new StringContent(data, Encoding.UTF8, "application/json"), HttpMethod.Post,
                          Constants.ClientHeader, groupObject));
 
                     changeAcNameResponse = (ChangeAcNameResponse)JsonConvert.DeserializeObject(await response.Content.ReadAsStringAsync(), typeof(ChangeAcNameResponse));
@@ -214,10 +212,9 @@ namespace SmartAC.Services.GroupServices
                      };
 
                     var data = JsonConvert.SerializeObject(acGroupObject);
-                    var Request = new StringContent(data, Encoding.UTF8, "application/json");
 
                     var response = await azureClientMobileService.
-                    QueryServiceWithRetryPolicy(() => azureClientMobileService.client.InvokeApiAsync("/api/AC/AddandRemoveGroupACMapping", Request, HttpMethod.Post,
+                    QueryServiceWithRetryPolicy(() => azureClientMobileService.client.InvokeApiAsync("/api/AC/AddandRemoveGroupACMapping", new StringContent(data, Encoding.UTF8, "application/json"), HttpMethod.Post,
                          Constants.ClientHeader, null));
 
 
@@ -276,10 +273,9 @@ namespace SmartAC.Services.GroupServices
                      };
 
                     var data = JsonConvert.SerializeObject(groupIdList);
-                    var Request = new StringContent(data, Encoding.UTF8, "application/json");
 
                     var response = await azureClientMobileService.
-                    QueryServiceWithRetryPolicy(() => azureClientMobileService.client.InvokeApiAsync("/api/AC/DeleteGroup", Request, HttpMethod.Post,
+                    QueryServiceWithRetryPolicy(() => azureClientMobileService.client.InvokeApiAsync("/api/AC/DeleteGroup", new StringContent(data, Encoding.UTF8, "application/json"), HttpMethod.Post,
                          Constants.ClientHeader, null));
 
 
