@@ -25,7 +25,7 @@ namespace SmartAC.Services.LoggerServices
                 {
                     lock (syncObject)
                     {
-                        _instance = new AppCenterLogger();
+                        if (_instance == null) _instance = new AppCenterLogger();
                         return _instance;
                     }
                 }
