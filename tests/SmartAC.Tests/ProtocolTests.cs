@@ -2,8 +2,10 @@ using System.Collections.ObjectModel;
 using SmartAC.common;
 using SmartAC.Helper;
 using SmartAC.Models.SchedulerModels;
+using SmartAC.Resx;
 using SmartAC.Services.ACServices;
 using SmartAC.Services.MQTTServices;
+using SmartAC.ViewModels;
 using Xunit;
 
 namespace SmartAC.Tests
@@ -25,6 +27,21 @@ namespace SmartAC.Tests
             Assert.Equal(AcFanMode.Auto, state.airFlow);
             Assert.Equal("64", state.PowerSelection);
             Assert.Same(state, parser.PopulateFCUAcCommandModel("3043"));
+        }
+
+        [Fact]
+        public void TimerModesSetTheTimerAndItsText()
+        {
+            var parser = new CommandParser();
+            ACOperationSettingsPageViewModel._isTimerOnModeSet = false;
+
+            // On/off timer (05) due in 02:00, reported at 03:00 UTC: set, whichever field is zero.
+            parser.PopulateFCUAcCommandModel("3043164131640018191e00" + "05" + "0200" + "1001" + "ff" + "0300");
+            Assert.True(ACOperationSettingsPageViewModel._isTimerOnModeSet);
+
+            // A mode that no branch names shows the plain timer text.
+            parser.PopulateFCUAcCommandModel("3043164131640018191e00" + "07" + "0000" + "1001" + "ff" + "0300");
+            Assert.Equal(AppResources.Timer, ACOperationSettingsPageViewModel.TimerMode);
         }
 
         [Fact]

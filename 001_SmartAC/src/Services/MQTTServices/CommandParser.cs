@@ -352,10 +352,8 @@ namespace SmartAC.Services.MQTTServices
                 else if (timermode == 5.ToString("00"))
                 {
                     selectedTimerMode = "On/Off";
-                    // This requires both hours and minutes to be non-zero, so a relative 00:30 or
-                    // 02:00 does not mark the timer as set. This is unlike mode 03, where either
-                    // field being non-zero is enough.
-                    if (relativehours != "00" && relativeminutes != "00")
+                    // As with mode 03, either field being non-zero marks the timer as set.
+                    if (relativehours != "00" || relativeminutes != "00")
                     {
                         ACOperationSettingsPageViewModel._isTimerOnModeSet = true;
                     }
@@ -385,13 +383,13 @@ namespace SmartAC.Services.MQTTServices
                 }
                 else
                 {
-                    ACOperationSettingsPageViewModel.TimerMode = Resx.AppResources.Timer;
+                    selectedTimerMode = Resx.AppResources.Timer;
                     ACOperationSettingsPageViewModel.TimerToShow = string.Empty;
                     ACOperationSettingsPageViewModel._isTimerOnModeSet = false;
                 }
 
-                // This overwrites TimerMode from every branch; the fallthrough branch leaves
-                // selectedTimerMode empty, so TimerMode ends up as an empty string.
+                // This sets TimerMode from the mode chosen in every branch, including the
+                // fallthrough branch.
                 ACOperationSettingsPageViewModel.TimerMode = selectedTimerMode;
             }
             catch (Exception ex)
