@@ -119,8 +119,10 @@ namespace SmartAC.Services.MQTTServices
 
             if (targetID != null)
             {
-                _mQTTCommandJsonModel.targetId = targetID;
-                _mQTTCommandJsonModel.payload = new Payload() { data = CreatePayloadData(acConfiguration, isGroupCommand) };
+                var model = new MQTTCommandJsonModel();
+                model.targetId = targetID;
+                model.payload = new Payload() { data = CreatePayloadData(acConfiguration, isGroupCommand) };
+                _mQTTCommandJsonModel = model;
                 if (!_isSendCommmandTimerRunning)
                 {
                     //start timer
@@ -143,27 +145,28 @@ namespace SmartAC.Services.MQTTServices
                 // The flag is cleared first, so a change that arrives during the send starts a
                 // fresh timer instead of only restarting this one.
                 _isSendCommmandTimerRunning = false;
-                _mQTTCommandJsonModel.messageId = GenrateMessageID();
-                _mQTTCommandJsonModel.sourceId = CrossDeviceInfo.Current.Id;
-                _mQTTCommandJsonModel.timeStamp = _genarateEventDate();
-                _mQTTCommandJsonModel.cmd = Constants.SupportedCommands.CMD_FCU_TO_AC.ToString();
+                var model = _mQTTCommandJsonModel;
+                model.messageId = GenrateMessageID();
+                model.sourceId = CrossDeviceInfo.Current.Id;
+                model.timeStamp = _genarateEventDate();
+                model.cmd = Constants.SupportedCommands.CMD_FCU_TO_AC.ToString();
 
-                if (_mQTTServices != null && _mQTTCommandJsonModel != null && _mQTTCommandJsonModel.payload != null &&
-                    _mQTTCommandJsonModel.targetId != null)
+                if (_mQTTServices != null && model != null && model.payload != null &&
+                    model.targetId != null)
                 {
                     // Nineteen "ff" fields means no change, so an all-unset payload, or one
                     // already sent, is never published.
-                    if (_mQTTCommandJsonModel.payload.data == "ffffffffffffffffffffffffffffffffffffff")
+                    if (model.payload.data == "ffffffffffffffffffffffffffffffffffffff")
                         return;
 
                     //if ap shows connectivitylost, it should reset the properties in payload, once the command is sent. so that next command responses could be processed.
                     MessagingCenter.Send<object>(new object(), "ResetAcConfiguration");
                     //send json command to topic
-                    await _mQTTServices.SendCommand(_mQTTCommandJsonModel);
+                    await _mQTTServices.SendCommand(model);
 
                     // The payload is marked as sent so that a later elapsed event without a new
                     // change does not send it again.
-                    _mQTTCommandJsonModel.payload.data = "ffffffffffffffffffffffffffffffffffffff";
+                    model.payload.data = "ffffffffffffffffffffffffffffffffffffff";
                 }
             }
             catch (Exception ex)
@@ -249,10 +252,10 @@ namespace SmartAC.Services.MQTTServices
                     _mode = GetModeValue(acConfiguration.Mode.CurrentValue);
                 }
 
-                if (acConfiguration.Temparature != null)
+                if (acConfiguration.Temparature != null && acConfiguration.Mode != null)
                 {
                     AcMode mode;
-                    // Mode is dereferenced here without a null check. Temperatures are stored per
+                    // Mode is required here. Temperatures are stored per
                     // mode, so the lookup uses the current mode.
                     Enum.TryParse(acConfiguration.Mode.CurrentValue, out mode);
                     if (acConfiguration.Temparature.ContainsKey(mode))
@@ -284,7 +287,7 @@ namespace SmartAC.Services.MQTTServices
 
                 // Swing is left out when power is also changing in this same command.
                 if (acConfiguration.Swing != null && acConfiguration.Swing.IsModified &&
-                    acConfiguration.Power.IsModified == false)
+                    (acConfiguration.Power == null || acConfiguration.Power.IsModified == false))
                 {
                     _airSwing = acConfiguration.Swing.CurrentValue;
                 }
@@ -383,7 +386,7 @@ namespace SmartAC.Services.MQTTServices
         /// </summary>
         private String GenrateMessageID()
         {
-            autoIncrement++;
+            int sequence = System.Threading.Interlocked.Increment(ref autoIncrement);
             if (_deviceModelId == string.Empty)
             {
                 _deviceModelId = CrossDeviceInfo.Current?.Id + "Model" + CrossDeviceInfo.Current?.Model;
@@ -400,7 +403,7 @@ namespace SmartAC.Services.MQTTServices
                 }
             }
 
-            return "MB_" + _deviceModelId + "-" + autoIncrement.ToString("D8");
+            return "MB_" + _deviceModelId + "-" + sequence.ToString("D8");
         }
 
         private String _genarateEventDate()
