@@ -159,7 +159,7 @@ namespace SmartAC.Services.PushServices
 
                 try
                 {
-                    var backupUri = new Uri(string.Format(PushInformationItemsBackupUrl, string.Empty));
+                    var backupUri = new Uri(PushInformationItemsBackupUrl + "&countryId=" + Constants.countryId);
 
                     var responseBackup = await QueryServiceWithRetryPolicy(() => _client.GetAsync(backupUri), true);
 
