@@ -44,9 +44,8 @@ namespace SmartAC.Services.SchedulerServices
                 BaseResponse result = await _modernClient?.GetHttpClientAsync<BaseResponse>(requestUrl);
                 if (result != null && result.IsSuccess)
                 {
-                    // A successful result with a null ResObj makes response null, and the next
-                    // line then throws into the general catch.
-                    response = result?.ResObj;
+                    // A successful result with a null ResObj keeps the empty default response.
+                    response = result?.ResObj ?? response;
                 }
 
                 // The message is copied even on failure, so callers can show the server's reason.
@@ -96,7 +95,7 @@ namespace SmartAC.Services.SchedulerServices
                 BaseResponse result = await _modernClient?.GetHttpClientAsync<BaseResponse>(requestUrl);
                 if (result != null && result.IsSuccess)
                 {
-                    response = result?.ResObj;
+                    response = result?.ResObj ?? response;
                 }
 
                 response.ResponseMessage = result?.Message;
