@@ -260,6 +260,7 @@ namespace SmartAC.ViewModels
             {
                 NavigatedFromWiFiSettings = false;
                 CancelCommandClicked();
+                return;
             }
             InitializeViewModel(parameters);
         }
@@ -360,6 +361,10 @@ namespace SmartAC.ViewModels
             }
             catch (Exception ex)
             {
+                MessagingCenter.Unsubscribe<object>(this, "FailedToJoinNetwork");
+                MessagingCenter.Unsubscribe<object>(this, "JoinedNetwork");
+                IsPairing = false;
+                NextButtonEnable = true;
                 Utility.HandleExceptionWithoutAlert(ex);
             }
         }
