@@ -402,9 +402,8 @@ namespace SmartAC.ViewModels
             }
             catch (Exception ex)
             {
-                // Returns the default response after showing the retry prompt. The caller then
-                // also sees a non-success status and may prompt a second time.
-                RetryConfirmAsyncPopup(Constants.ACRegistrationStatus.UNABLE_TO_COMMUNICATE_WITH_WIFI_DEVICE);
+                // Returns a communication failure status so the caller shows the retry prompt.
+                devResponse.status = Constants.ACRegistrationStatus.UNABLE_TO_COMMUNICATE_WITH_WIFI_DEVICE;
                 SmartAC.Helper.Utility.HandleExceptionWithoutAlert(ex);
             }
 
@@ -437,14 +436,14 @@ namespace SmartAC.ViewModels
             {
                 _waitInternetCounter = 0;
                 // The counter is reset so the next addition starts a full wait.
-                MapACToUser(null, true);
+                Device.BeginInvokeOnMainThread(() => MapACToUser(null, true));
             }
             else
             {
                 if (_waitInternetCounter >= MAX_WAITING_INTERNET)
                 {
                     _waitInternetCounter = 0;
-                    RetryConfirmAsyncPopup(Constants.ACRegistrationStatus.NETWORK_CONNECTIVITY_ISSUE);
+                    Device.BeginInvokeOnMainThread(() => RetryConfirmAsyncPopup(Constants.ACRegistrationStatus.NETWORK_CONNECTIVITY_ISSUE));
                 }
                 else
                 {
