@@ -42,14 +42,16 @@ namespace SmartAC.ViewModels
             
              Rg.Plugins.Popup.Pages.PopupPage _popupPage = null;
              var pageCount = 0;
+             var guidePages = new List<Rg.Plugins.Popup.Pages.PopupPage>();
              
-            // Counts matches by type name only; the loop then pops from the top that many times,
-            // which removes exactly those pages only when they are the topmost entries.
+            // Collects matches by type name only; the loop then removes each of those pages
+            // wherever it sits on the stack.
             foreach(var element in popupStack)
             {
                 if(element.GetType().Name == "ApModeGuidePage")
                 {
                     _popupPage = element;
+                    guidePages.Add(element);
                     pageCount++;
                 }
             }
@@ -57,7 +59,7 @@ namespace SmartAC.ViewModels
             {
                 for(int i =0 ; i <pageCount ; i++)
                 {
-                    await PopupNavigation.Instance.PopAsync(true);
+                    await PopupNavigation.Instance.RemovePageAsync(guidePages[i], true);
                 }
             }
            await navigationService.NavigateAsync("ApModeGuidePage");
@@ -74,12 +76,14 @@ namespace SmartAC.ViewModels
 
             Rg.Plugins.Popup.Pages.PopupPage _popupPage = null;
             var pageCount = 0;
+            var guidePages = new List<Rg.Plugins.Popup.Pages.PopupPage>();
 
             foreach (var element in popupStack)
             {
                 if (element.GetType().Name == "ApModeGuidePage")
                 {
                     _popupPage = element;
+                    guidePages.Add(element);
                     pageCount++;
                 }
             }
@@ -87,7 +91,7 @@ namespace SmartAC.ViewModels
             {
                 for (int i = 0; i < pageCount; i++)
                 {
-                    await PopupNavigation.Instance.PopAsync(true);
+                    await PopupNavigation.Instance.RemovePageAsync(guidePages[i], true);
                 }
             }
             
