@@ -1735,7 +1735,7 @@ namespace SmartAC.ViewModels
                                 // and clears any other merit that is on, because only one merit is
                                 // shown at a time.
                                 if (setTemp < Constants.DefaultLorsaviaTemperatureTo8CSupport
-                                    && lorsaviaVersion.Is8CSupported && AcConfiguration.operationSettingsLookUpModel.Save == Constants.Supported)
+                                    && (lorsaviaVersion?.Is8CSupported ?? false) && AcConfiguration.operationSettingsLookUpModel.Save == Constants.Supported)
                                 {
                                     if (EcoIconOpacity.Equals(Constants.Enabled)
                                         || SilentOpacity.Equals(Constants.Enabled)
@@ -1830,7 +1830,7 @@ namespace SmartAC.ViewModels
                         // When 8°C is supported, a set point below 17 turns on 8°C. Other merits
                         // that are on are switched off first.
                         if (temperatureInfo.Temperature < 17
-                            && lorsaviaVersion.Is8CSupported && AcConfiguration.operationSettingsLookUpModel.Save == Constants.Supported)
+                            && (lorsaviaVersion?.Is8CSupported ?? false) && AcConfiguration.operationSettingsLookUpModel.Save == Constants.Supported)
                         {
                             if (EcoIconOpacity.Equals(Constants.Enabled)
                                 || SilentOpacity.Equals(Constants.Enabled)
@@ -2254,7 +2254,7 @@ namespace SmartAC.ViewModels
                 }
                 else
                 {
-                    if (GetMeritA(AcConfiguration.SelectedMeritFeature.CurrentValue).Equals(Constants.MeritFeature8cON) && lorsaviaVersion.Is8CSupported)
+                    if (GetMeritA(AcConfiguration.SelectedMeritFeature.CurrentValue).Equals(Constants.MeritFeature8cON) && (lorsaviaVersion?.Is8CSupported ?? false))
                     {
                         EightDegreeIconOpacity = Constants.Enabled;
                         Constants._is8cMeritSelected = true;
@@ -3981,7 +3981,7 @@ namespace SmartAC.ViewModels
                                 var is16degreeCenter = hotMode.CurrentValue;
                                 // A heat set point below the 8°C threshold means the unit is in
                                 // 8°C mode, so the 8°C range and icon are used.
-                                if (is16degreeCenter < Constants.DefaultLorsaviaTemperatureTo8CSupport && lorsaviaVersion.Is8CSupported)
+                                if (is16degreeCenter < Constants.DefaultLorsaviaTemperatureTo8CSupport && (lorsaviaVersion?.Is8CSupported ?? false))
                                 {
                                     Constants._is8cMeritSelected = true;
                                     AcConfiguration.EightDegreeTemperature = is16degreeCenter + Constants.Plus16;

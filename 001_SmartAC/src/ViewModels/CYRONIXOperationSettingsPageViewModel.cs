@@ -347,7 +347,7 @@ namespace SmartAC.ViewModels
                             // A heat setpoint below 17 with 8C support is treated as the 8C range.
                             // The displayed 8C temperature adds 16, so a setpoint of 1 is shown as
                             // 17.
-                            if (temperature < 17 && lorsaviaVersion.Is8CSupported)
+                            if (temperature < 17 && (lorsaviaVersion?.Is8CSupported ?? false))
                             {
                                 Constants._is8cMeritSelected = true;
 
