@@ -199,6 +199,11 @@ namespace SmartAC.ViewModels
             catch (Exception exp)
             {
                 Utility.HandleExceptionWithoutAlert(exp);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    BasePageModel.HideProgressbar();
+                });
+                BasePageModel.ShowAlert(AppResources.ChangePasswordFailed);
             }
         }
     }
