@@ -15,7 +15,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 namespace SmartAC.ViewModels
 {
-    public class ChooseScanOptionPageViewModel : BindableBase, INavigationAware
+    public class ChooseScanOptionPageViewModel : BindableBase, INavigationAware, IDestructible
     {
         INavigationService _navigationServices;
         public static DeviceClient _deviceClient;
@@ -29,8 +29,7 @@ namespace SmartAC.ViewModels
             ScanClickedCommad = new DelegateCommand(GotoLaunchCamera);
             EnterSSIDCommad = new DelegateCommand(GotoScanPage);
             CancelCommad = new DelegateCommand(GotoCancel);
-            // Subscriptions made in the constructor are never removed, so each instance keeps
-            // receiving these messages.
+            // Subscriptions made in the constructor are removed when the page is destroyed.
             MessagingCenter.Subscribe<object>(this, "CameraPermissionAllowed", async (obj) =>
             {
                 await _navigationServices.NavigateAsync("CustomScanPage");
@@ -66,6 +65,7 @@ namespace SmartAC.ViewModels
         private async void GotoLaunchCamera()
         {
             bool _isPermissionNotDetermined = false;
+            MessagingCenter.Unsubscribe<object>(this, "iOScamerapermissionNotdetermined");
             // The flag captures whether the platform reported an undetermined camera permission
             // during the request, and is passed on to the scan page.
             MessagingCenter.Subscribe<object>(this, "iOScamerapermissionNotdetermined", (obj) =>
@@ -112,6 +112,13 @@ namespace SmartAC.ViewModels
 
         }
         #region NavigationAware interface methods
+
+        public void Destroy()
+        {
+            MessagingCenter.Unsubscribe<object>(this, "CameraPermissionAllowed");
+            MessagingCenter.Unsubscribe<object>(this, "CameraPermissionDenied");
+            MessagingCenter.Unsubscribe<object>(this, "iOScamerapermissionNotdetermined");
+        }
 
         public void OnNavigatedFrom(INavigationParameters parameters)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Prism's navigation callbacks on views and view models: INavigatedAware, INavigationAware, IInitialize.
+// Stand-in for Prism's navigation callbacks on views and view models: INavigatedAware, INavigationAware, IInitialize, IDestructible.
 namespace Prism.Navigation
 {
     public interface INavigatedAware
@@ -14,5 +14,10 @@ namespace Prism.Navigation
     public interface IInitialize
     {
         void Initialize(INavigationParameters parameters);
+    }
+
+    public interface IDestructible
+    {
+        void Destroy();
     }
 }

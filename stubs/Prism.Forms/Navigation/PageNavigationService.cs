@@ -189,6 +189,7 @@ namespace Prism.Navigation
 
             SendAppearingChanges(before, Chain(VisibleRootPage(_app)));
             ForViewAndViewModel<INavigatedAware>(page, a => a.OnNavigatedFrom(parameters));
+            ForViewAndViewModel<IDestructible>(page, a => a.Destroy());
             ForViewAndViewModel<INavigatedAware>(CurrentPage(_app), a => a.OnNavigatedTo(parameters));
         }
 
@@ -293,6 +294,7 @@ namespace Prism.Navigation
             var parameters = new NavigationParameters();
             ((IPageController)e.Page).SendDisappearing();
             ForViewAndViewModel<INavigatedAware>(e.Page, a => a.OnNavigatedFrom(parameters));
+            ForViewAndViewModel<IDestructible>(e.Page, a => a.Destroy());
             var current = ((NavigationPage)sender).CurrentPage;
             ((IPageController)current).SendAppearing();
             ForViewAndViewModel<INavigatedAware>(current, a => a.OnNavigatedTo(parameters));
