@@ -89,7 +89,7 @@ namespace SmartAC.ViewModels
             {
                 for( int SelectedDateIndex = 0; SelectedDateIndex < SelectedDate.Count; SelectedDateIndex++)
                 {
-                    CacheSelectedDate[SelectedDateIndex] = SelectedDate[SelectedDateIndex].ToString();
+                    CacheSelectedDate[SelectedDateIndex] = SelectedDate[SelectedDateIndex]?.ToString();
                 }
             }
             
