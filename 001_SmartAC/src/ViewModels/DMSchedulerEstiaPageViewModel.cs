@@ -289,7 +289,7 @@ namespace SmartAC.ViewModels
                 // The response message is compared case-insensitively with the success code; a
                 // null response, or a non-null one with a null message, goes to the generic error
                 // alert.
-                if (scheduleDetailsFromServer == null || scheduleDetailsFromServer.ResponseMessage.ToLower() != Constants.SUCCESS_STATUS_CODE.ToLower())
+                if (scheduleDetailsFromServer == null || scheduleDetailsFromServer.ResponseMessage?.ToLower() != Constants.SUCCESS_STATUS_CODE.ToLower())
                 {
                     BasePageModel.HideProgressbar();
                     if (string.IsNullOrEmpty(scheduleDetailsFromServer?.ResponseMessage))
@@ -332,10 +332,11 @@ namespace SmartAC.ViewModels
             catch (Exception ex)
             {
                 // The progress bar is hidden on the main thread because the exception may come in
-                // on a background continuation. The loading dialog shown earlier is not hidden on
-                // this path.
+                // on a background continuation. The loading dialog shown earlier is hidden there
+                // too.
                 Device.BeginInvokeOnMainThread(() =>
                 {
+                    UserDialogs.Instance.HideLoading();
                     BasePageModel.HideProgressbar();
                 });
                 if (!string.IsNullOrEmpty(ex.Message))
