@@ -53,8 +53,7 @@ namespace SmartAC.ViewModels
                 {
                     return Task.CompletedTask;
                 }
-                // Holds the status of the last unit processed; that single value is sent for all
-                // units below.
+                // Holds the status of the last unit processed.
                 var schedulerStatus = string.Empty;
                 foreach (var groupData in groupList)
                 {
@@ -115,12 +114,13 @@ namespace SmartAC.ViewModels
                     Utility.ShowAlertMessageAysnc(AppResources.Alert, AppResources.DeviceisofflinePleasecheckinternetconnectivity);
                   return  Task.CompletedTask;
                 }
-                // Flattens every unit id across all groups into one target list.
-                var list = groupList.SelectMany(x => x.AcProgramSettingList.Select(q => q.AcUniqueId).ToList()).ToList();
-                // Only the first group's settings travel with the command, so every unit receives
-                // that schedule even when groups differ.
-                var programSettingData = groupList.Select(x => x.ProgramSetting).FirstOrDefault();
-                MQTTServicesManager.Instance.GetScheduleCommnadData(list, programSettingData, schedulerStatus);
+                // Each group's units receive that group's own schedule and status.
+                foreach (var groupData in groupList)
+                {
+                    var list = groupData.AcProgramSettingList.Select(q => q.AcUniqueId).ToList();
+                    var programSettingData = groupData.ProgramSetting;
+                    MQTTServicesManager.Instance.GetScheduleCommnadData(list, programSettingData, GetWeeklySchedulerStatus(programSettingData));
+                }
                 UserDialogs.Instance.HideLoading();
             }
             catch (Exception ex)
