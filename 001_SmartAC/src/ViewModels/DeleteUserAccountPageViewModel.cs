@@ -73,9 +73,8 @@ namespace SmartAC.ViewModels
                 UserDeletionModel.UserDeletionRequest deleteDataModel = new UserDeletionModel.UserDeletionRequest { ConsumerId = consumerId, UserName = userName, Password = _passwordText, BrandId = brandId, EmailId = _emailText };
                 BasePageModel.ShowProgressbar(AppResources.DeleteAccountInProgress);
                 var userDeletionResponse = await UserServices.DeleteUserAccount(deleteDataModel);
-                // A null response throws here and is only logged in the catch block, with no
-                // alert.
-                if (userDeletionResponse.IsSuccess)
+                // A null response falls through to the fallback alert below.
+                if (userDeletionResponse != null && userDeletionResponse.IsSuccess)
                 {
                     BasePageModel.HideProgressbar();
                     // Awaited so the user reads the result before logout navigates away.
