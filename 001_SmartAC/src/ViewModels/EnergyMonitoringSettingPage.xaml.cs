@@ -544,7 +544,7 @@ namespace SmartAC.ViewModels
                 {
 
                     // A forced update skips the cache comparison and always reloads.
-                    if (cacheGroupACEnergyConsumptionParams != null && isForceUpdate == false)
+                    if (cacheGroupACEnergyConsumptionParams != null && cacheGroupEnergyConsumption != null && isForceUpdate == false)
                     {
 
 
@@ -573,8 +573,8 @@ namespace SmartAC.ViewModels
 
 
                     // The old chart is cleared and the request is cached before the fetch. If the
-                    // fetch fails, the same request still counts as a cache hit until a forced
-                    // update, which is why the retry path below calls with true.
+                    // fetch fails, no result is cached, so the same request is loaded again rather
+                    // than counted as a cache hit. The retry path below also calls with true.
                     ClearChartDisplay();
 
                     cacheGroupACEnergyConsumptionParams = reqParams;
