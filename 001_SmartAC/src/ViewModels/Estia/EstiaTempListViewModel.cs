@@ -359,9 +359,9 @@ namespace SmartAC.ViewModels.Estia
                                     {
                                         int zoneMode;
 
-                                        // The schedule path always reads Zone 1's mode, even for
-                                        // zone 2; the live path reads the zone's own mode.
-                                        if (int.TryParse(this.parentScheduleViewModel.EstiaOperationItem.EstiaState.Zone1_Mode, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out zoneMode))
+                                        // Like the live path, the schedule path reads the
+                                        // zone's own mode.
+                                        if (int.TryParse(zoneModel.Zone == ESTIA_ZONE.ZONE_2 ? this.parentScheduleViewModel.EstiaOperationItem.EstiaState.Zone2_Mode : this.parentScheduleViewModel.EstiaOperationItem.EstiaState.Zone1_Mode, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out zoneMode))
                                         {
                                             // With bit 0x02 set, the water heat mode limits apply.
                                             // With it clear, both zones get the same value. If the
