@@ -630,6 +630,7 @@ namespace SmartAC.ViewModels
             MessagingCenter.Subscribe<MQTTServices, EstiaListItemModel>(this, "NewEstiaCommand", OnReceiveCommand);
             MessagingCenter.Subscribe<MQTTServices, SmartAC.Models.MQTTServices.MQTTSendCommandStatusModel>(this, "MQTTSendCommandStatus", OnMQTTSendCommand);
             //subscribing for firmware update status - updating efnot from prism toolbar
+            MessagingCenter.Unsubscribe<WifiAdapterSettingPageViewModel, CurrentAcInformation>(this, "NewFirmwareAvailable");
             MessagingCenter.Subscribe<WifiAdapterSettingPageViewModel, CurrentAcInformation>(this, "NewFirmwareAvailable", (arg1, arg2) => {
                 if (EstiaOperationItem != null)
                 {
@@ -699,7 +700,7 @@ namespace SmartAC.ViewModels
         {
             WaitRegisterMobileToIotHubTimer.Stop();
             WaitRegisterMobileToIotHubTimer.Elapsed -= WaitTimerElapsed;
-            UpdateOperationSettingUI();
+            Device.BeginInvokeOnMainThread(UpdateOperationSettingUI);
         }
         /// <summary>
         /// Until the mobile is registered to the IoT hub, this shows loading and offline and
