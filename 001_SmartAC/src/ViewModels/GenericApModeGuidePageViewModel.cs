@@ -4,6 +4,7 @@ using Prism.Navigation;
 using SmartAC.common;
 using static SmartAC.common.Constants;
 using System;
+using System.Linq;
 using System.Windows.Input;
 using Prism.Commands;
 using Rg.Plugins.Popup.Services;
@@ -39,8 +40,8 @@ namespace SmartAC.ViewModels
         }
 
         /// <summary>
-        /// Keeps at most one guide open. Matching pages are counted by type name, then that many
-        /// pages are popped from the top of the stack.
+        /// Keeps at most one guide open. Matching pages are counted by type name, then each of them
+        /// is removed from the stack.
         /// </summary>
         public static async void ShowGenericApModeGuidePopup(INavigationService navigationService, ACRegistrationStatus status)
         {
@@ -63,10 +64,10 @@ namespace SmartAC.ViewModels
 
             if (existingPage != null)
             {
-                // Each PopAsync removes the topmost popup, whatever its type.
+                // Each RemovePageAsync removes the topmost guide popup, leaving other popups in place.
                 for (int i = 0; i < count; i++)
                 {
-                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last(p => p.GetType().Name == "GenericApModeGuidePage"));
                 }
             }
 
@@ -77,7 +78,7 @@ namespace SmartAC.ViewModels
 
 
         /// <summary>
-        /// Pops as many popups from the top as there are guide pages on the stack, and opens none.
+        /// Removes every guide page from the popup stack, and opens none.
         /// </summary>
         public static async void HideGenericApModeGuidePopup()
         {
@@ -101,7 +102,7 @@ namespace SmartAC.ViewModels
             {
                 for (int i = 0; i < count; i++)
                 {
-                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last(p => p.GetType().Name == "GenericApModeGuidePage"));
                 }
             }
 
