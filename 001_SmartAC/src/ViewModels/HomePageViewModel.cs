@@ -545,8 +545,8 @@ namespace SmartAC.ViewModels
 
         public virtual Task RefreshACList()
         {
-            // Runs on a worker thread. Changes to the visibility flags are posted to the main
-            // thread, while the final IsLoading = false is set from the worker thread.
+            // Runs on a worker thread. Changes to the visibility flags and the final
+            // IsLoading = false are posted to the main thread.
             return Task.Run(async () =>
             {
                 if (SelectedACTypeTab == ACTypeTabEnum.AIR_CONDITIONER)
@@ -574,7 +574,7 @@ namespace SmartAC.ViewModels
                     await EstiaListViewModel.RefreshACList();
                 }
 
-                IsLoading = false;
+                Device.BeginInvokeOnMainThread(() => IsLoading = false);
 
                 return;
             });
