@@ -199,9 +199,10 @@ namespace SmartAC.ViewModels
             }
             catch (Exception ex)
             {
-                // Exceptions are only logged, and only when IsLogNeeded is set, so the user sees
-                // no error.
+                // Exceptions are logged when IsLogNeeded is set, and the user is shown a
+                // generic error.
                 UserDialogs.Instance.HideLoading();
+                BasePageModel.ShowAlert(AppResources.SomethingWentWrong);
 
                 if (Constants.IsLogNeeded) logger.LogEvent(EventLevel.Exception, "LoginPage Exception:" + ex.Message + _userName, ex.StackTrace);
             }
