@@ -133,10 +133,10 @@ namespace SmartAC.ViewModels
                 RaisePropertyChanged("SelectedSettings");
                 {
 
-                    if (count > 1)
+                    if (count > 1 && _selectedSettings != null)
                     {
-                        // A null value assigned after the first selection would throw here,
-                        // because Heading is read without a check.
+                        // A null value (deselection) is skipped, because Heading cannot be
+                        // read on it.
                         if (_selectedSettings.Heading == "Home")
                         {
                             NavigateToNextPage();
@@ -145,9 +145,10 @@ namespace SmartAC.ViewModels
                         {
                             GoToSettingsPage();
                         }
-                        // The field is cleared after handling but no change is raised, so the
-                        // bound view still shows the old selection while the getter returns null.
+                        // The field is cleared after handling and the change is raised, so the
+                        // bound view drops the old selection and the same item can be chosen again.
                         _selectedSettings = null;
+                        RaisePropertyChanged("SelectedSettings");
                     }
                 }
             }
