@@ -152,9 +152,9 @@ namespace SmartAC.ViewModels
                 {
                     registrationRequest = new UserRegistrationRequest
                     {
-                        EmailId = App.emailAddress,
+                        EmailId = EmailAddress,
                         Password = App.regpassword,
-                        UserName = App.regusername,
+                        UserName = UserName,
                         CountryId = App.countryId,
                         BrandId = Constants.Solvimex
                     };
@@ -163,9 +163,9 @@ namespace SmartAC.ViewModels
                 {
                     registrationRequest = new UserRegistrationRequest
                     {
-                        EmailId = App.emailAddress,
+                        EmailId = EmailAddress,
                         Password = App.regpassword,
-                        UserName = App.regusername,
+                        UserName = UserName,
                         CountryId = App.countryId,
                         BrandId = Constants.Carrier,
 
@@ -226,6 +226,12 @@ namespace SmartAC.ViewModels
                             App.popupcondition = Constants.CustomPopUpText.UsernameAlreadyexists;
                             MessagingCenter.Send<MainRegistrationPageViewModel>(this, Constants.CustomPopUpText.ShowCustomPopup);
                             App.CheckRegistrationPageCondition = true;
+                        }
+                        else
+                        {
+                            BasePageModel.HideProgressbar();
+                            await UserDialogs.Instance.AlertAsync(AppResources.RegistrationFailureMessage, AppResources.RegistrationFailure, AppResources.NewRegistration);
+                            await navigationServices.NavigateAsync("/NavigationPage/SolvimexLoginPage/RegistrationFormPage");
                         }
                     }
                     else
