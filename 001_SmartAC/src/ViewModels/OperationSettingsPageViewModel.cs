@@ -623,11 +623,11 @@ namespace SmartAC.ViewModels
         /// Ties 8C to the chosen temperature on model "3" heating units that report 8C support. A
         /// setting below 17, reachable only from the full 30-to-5 heat list, switches 8C on and
         /// dims the other features; 17 or above switches it off. Example: tapping 12 enables 8C,
-        /// and tapping 20 afterwards clears MeritFeatureSelected whatever it held.
+        /// and tapping 20 afterwards switches 8C off again, while another stored feature is kept.
         /// </summary>
         void AutoEightDegreeBySetTemp(int setTemp)
         {
-            if (SelectedProgram.Mode == AcMode.Heat && lorsaviaVersion.Is8CSupported && Constants.ACModelScheduler.Equals("3"))
+            if (SelectedProgram.Mode == AcMode.Heat && lorsaviaVersion != null && lorsaviaVersion.Is8CSupported && Constants.ACModelScheduler.Equals("3"))
             {
                 if (setTemp < 17)
                 {
@@ -635,7 +635,7 @@ namespace SmartAC.ViewModels
                     EightcOpacity = Constants.Enabled;
                     SelectedProgram.MeritFeatureSelected = "func_icon_8c_blk_40.png";
                 }
-                else
+                else if (SelectedProgram.MeritFeatureSelected == "func_icon_8c_blk_40.png")
                 {
                     EightcOpacity = Constants.Disabled;
                     SelectedProgram.MeritFeatureSelected = null;
@@ -1424,7 +1424,7 @@ namespace SmartAC.ViewModels
                 // everything else falls back to the 17-to-30 list.
                 if (SelectedProgram.MeritFeatureSelected != null && SelectedProgram.MeritFeatureSelected == "func_icon_8c_blk_40.png")
                 {
-                    if (Constants.ACModelScheduler.Equals("3") && lorsaviaVersion.Is8CSupported)
+                    if (Constants.ACModelScheduler.Equals("3") && lorsaviaVersion != null && lorsaviaVersion.Is8CSupported)
                     {
                         GetFullHeatTemperatureList();
                     }
@@ -1438,10 +1438,10 @@ namespace SmartAC.ViewModels
                 }
                 else
                 {
-                    // Turning on requires lorsaviaVersion to report 8C support. 5 is the lowest row
+                    // Turning on is refused when lorsaviaVersion reports no 8C support. 5 is the lowest row
                     // of both the 8C list and the full heat list, so the new value has a row to
                     // highlight.
-                    if (!lorsaviaVersion.Is8CSupported)
+                    if (lorsaviaVersion != null && !lorsaviaVersion.Is8CSupported)
                     {
                         UserDialogs.Instance.Toast(AppResources.ModelNotSupport_Error, TimeSpan.FromSeconds(3));
                         return;
@@ -2583,7 +2583,7 @@ namespace SmartAC.ViewModels
             }
             if (program.MeritFeatureSelected.Contains("hipw"))
             {
-                if (!program.Mode.Equals(AcMode.Dry) || !program.Mode.Equals(AcMode.Fan))
+                if (!program.Mode.Equals(AcMode.Dry) && !program.Mode.Equals(AcMode.Fan))
                 {
                     HipowerOpacity = Constants.Enabled;
                 }
@@ -2594,7 +2594,7 @@ namespace SmartAC.ViewModels
             }
             else if (program.MeritFeatureSelected.Contains("eco"))
             {
-                if (!program.Mode.Equals(AcMode.Dry) || !program.Mode.Equals(AcMode.Fan))
+                if (!program.Mode.Equals(AcMode.Dry) && !program.Mode.Equals(AcMode.Fan))
                 {
                     EcoOpacity = Constants.Enabled;
                 }
@@ -2661,7 +2661,7 @@ namespace SmartAC.ViewModels
             }
             else if (program.MeritFeatureSelected.Contains("silent_1"))
             {
-                if (!program.Mode.Equals(AcMode.Dry) || !program.Mode.Equals(AcMode.Fan))
+                if (!program.Mode.Equals(AcMode.Dry) && !program.Mode.Equals(AcMode.Fan))
                 {
                     SilentOpacity = Constants.Enabled;
                     SilentIconImage = "func_icon_silent_1.png";
@@ -2673,7 +2673,7 @@ namespace SmartAC.ViewModels
             }
             else if (program.MeritFeatureSelected.Contains("silent_2"))
             {
-                if (!program.Mode.Equals(AcMode.Dry) || !program.Mode.Equals(AcMode.Fan))
+                if (!program.Mode.Equals(AcMode.Dry) && !program.Mode.Equals(AcMode.Fan))
                 {
                     SilentOpacity = Constants.Enabled;
                     SilentIconImage = "func_icon_silent_2.png";
