@@ -103,7 +103,7 @@ namespace SmartAC.ViewModels
                 if (App.countryId == 0)
                 {
                     BasePageModel.HideProgressbar();
-                    await UserDialogs.Instance.AlertAsync(task.Message, default(string), AppResources.Ok);
+                    await UserDialogs.Instance.AlertAsync(task?.Message ?? AppResources.SomethingWentWrong, default(string), AppResources.Ok);
                     await navigationServices.NavigateAsync("/NavigationPage/SolvimexLoginPage");
                 }
 
