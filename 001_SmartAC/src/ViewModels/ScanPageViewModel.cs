@@ -130,6 +130,10 @@ namespace SmartAC.ViewModels
                 // first two parts are used, and the password goes under the key "ApPassowrd" as
                 // spelled.
                 var adapterInfoSsidPassword = arg.Split(',');
+                if (adapterInfoSsidPassword.Length < 2)
+                {
+                    return;
+                }
                 pairedDeviceAdapterInfoParams.Add("ApSSID", adapterInfoSsidPassword[0]);
                 pairedDeviceAdapterInfoParams.Add("ApPassowrd", adapterInfoSsidPassword[1]);
                 await _navigationServices.NavigateAsync("ScanResultPage", pairedDeviceAdapterInfoParams);
