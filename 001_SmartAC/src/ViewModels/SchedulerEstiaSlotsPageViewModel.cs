@@ -188,6 +188,7 @@ namespace SmartAC.ViewModels {
         private async Task SortProgramListBasedonTime(string timerName) {
 
             if (CheckIsTimeMatch(timerName)) {
+                RedrawControls(TempBindableGroupSettings.EstiaProgramsList, TempGroupSettings);
                 await UserDialogs.Instance.AlertAsync(AppResources.SameProgramTimeConflict_Error, AppResources.warrningText, AppResources.Ok);
                 return;
             }
@@ -747,6 +748,7 @@ namespace SmartAC.ViewModels {
                 // Removes any pending "sortTime" handler so a later message cannot reach this
                 // page.
                 MessagingCenter.Unsubscribe<Global, string>(this, "sortTime");
+                MessagingCenter.Unsubscribe<MQTTServices, MQTTSendCommandStatusModel>(this, "MQTTSendScheduleCommandStatus");
 
                 disposedValue = true;
             }
