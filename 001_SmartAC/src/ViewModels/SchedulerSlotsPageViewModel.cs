@@ -271,6 +271,7 @@ namespace SmartAC.ViewModels
         {
             if (CheckIsTimeMatch(ProgramName))
             {
+                RedrawControls(TempBindableGroupSettings.AcProgramsList, TempGroupSettings);
                 await UserDialogs.Instance.AlertAsync(AppResources.SameProgramTimeConflict_Error, AppResources.warrningText, AppResources.Ok);
                 return;
             }
@@ -827,8 +828,8 @@ namespace SmartAC.ViewModels
         private bool disposedValue = false;
 
         /// <summary>
-        /// Removes the message subscriptions that capture this instance. The MQTT status
-        /// subscription is not included here.
+        /// Removes the message subscriptions that capture this instance, including the MQTT status
+        /// subscription.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -836,6 +837,7 @@ namespace SmartAC.ViewModels
             {
                 MessagingCenter.Unsubscribe<Views.OperationSettingsPage, ParsedProgramSetting>(this, "update");
                 MessagingCenter.Unsubscribe<Global, string>(this, "sortTime");
+                MessagingCenter.Unsubscribe<Services.MQTTServices.MQTTServices, MQTTSendCommandStatusModel>(this, "MQTTSendScheduleCommandStatus");
                 disposedValue = true;
             }
         }
