@@ -344,12 +344,14 @@ namespace SmartAC.ViewModels
                             // whatever is already listed.
                             TimeZoneList.Add(timeZone);
                         }
-                        // FirstOrDefault returns null when no zone has IsSelected set, and reading
-                        // DisplayName on the next line then throws; the catch block hides the
-                        // progress bar and shows the fetch error.
+                        // FirstOrDefault returns null when no zone has IsSelected set; the shown
+                        // time zone text is then left as it was.
                         SelectedTimeZone = TimeZoneList.Where(x => Convert.ToBoolean(x.IsSelected)).FirstOrDefault();
-                        TimeZoneSelected = SelectedTimeZone.DisplayName;
-                        Constants.timeZoneDisplayName = TimeZoneSelected;
+                        if (SelectedTimeZone != null)
+                        {
+                            TimeZoneSelected = SelectedTimeZone.DisplayName;
+                            Constants.timeZoneDisplayName = TimeZoneSelected;
+                        }
                         BasePageModel.HideProgressbar();
                     }
                     else
