@@ -234,8 +234,7 @@ namespace SmartAC.ViewModels
                         }
                     }
                     // The order matters here. This call clears _louverPos. UpdateLouverUIByValue
-                    // then clears _swingDir, so if the key matched a SwingDir, that selection is
-                    // wiped and both end up Disabled.
+                    // clears _swingDir, so it runs only when the key matched a LouverPos.
                     UpdateSwingUIByValue(_swingDir.ToString());
                     foreach (var louverpos in (LouverPos[])Enum.GetValues(typeof(LouverPos)))
                     {
@@ -244,7 +243,10 @@ namespace SmartAC.ViewModels
                             _louverPos = louverpos;
                         }
                     }
-                    UpdateLouverUIByValue(_louverPos.ToString());
+                    if (!_louverPos.Equals(LouverPos.Disabled))
+                    {
+                        UpdateLouverUIByValue(_louverPos.ToString());
+                    }
 
                     // Reads the flags that earlier taps stored for this feature and device. A flag
                     // can only hide a button; a missing or false flag leaves the visibility as it
