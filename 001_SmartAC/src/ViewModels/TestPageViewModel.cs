@@ -68,14 +68,14 @@ namespace SmartAC.ViewModels
 
         /// <summary>
         /// async void, so every exception is swallowed by the empty catch. IsEnabled and IsBusy are
-        /// toggled rather than set, and nothing here toggles them back afterwards.
+        /// set for the duration of the check and restored afterwards.
         /// </summary>
         private async void CommandClickedAction()
         {
             try
             {
-                IsEnabled = !IsEnabled;
-                IsBusy = !IsBusy;
+                IsEnabled = false;
+                IsBusy = true;
                 ACDeviceServices acDeviceServices = new ACDeviceServices();
 
                 // Hard-coded device id and firmware values are what the firmware check is run
@@ -105,6 +105,11 @@ namespace SmartAC.ViewModels
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                IsEnabled = true;
+                IsBusy = false;
             }
         }
 
