@@ -294,10 +294,10 @@ namespace SmartAC.ViewModels
                     IsUpgrading = true;
                     // Not awaited: the status switches to in-progress immediately and the final
                     // state arrives later through the OTA success or failure messages.
-                    UpdateFirmWare();
                     UpdateStatus = SmartAC.Resx.AppResources.OTAUpgradeInProgress;
                     FirmwareButtonEnabled = false;
                     buttonBackgroundColor = "#DCDCDC";
+                    UpdateFirmWare();
                 }
             }
         }
@@ -458,12 +458,14 @@ namespace SmartAC.ViewModels
                 else
                 {
                     BasePageModel.ShowAlert(SmartAC.Resx.AppResources.FirmwareError);
+                    OnOTAUpdateFailure(null, null);
                     return;
                 }
             }
             catch (Exception ex)
             {
                 Utility.HandleExceptionWithoutAlert(ex);
+                OnOTAUpdateFailure(null, null);
             }
         }
 
