@@ -51,9 +51,11 @@ namespace SmartAC.Views
 
                 // Both fields are required, so an open network with an empty password can't be
                 // submitted here. devConfigStatus and registrationStatus are captured by this
-                // handler and keep their values between clicks.
+                // handler, and registrationStatus is reset at the start of each attempt.
                 btnAddAdapter.Clicked += async (a, b) =>
                 {
+                    try
+                    {
                     if (!string.IsNullOrEmpty(txt_Password.Text) && !string.IsNullOrEmpty(txt_SSID.Text))
                     {
                         Constants.isACAdditioninProgress = true;
@@ -66,6 +68,7 @@ namespace SmartAC.Views
                         {
                             string password = txt_Password.Text;
                             string ssid = txt_SSID.Text;
+                            registrationStatus = ACRegistrationStatus.UNUSED;
                             IACServices aCDeviceServices = new ACDeviceServices();
                             UserDialogs.Instance.ShowLoading(AppResources.LoadingDots);
                             devConfigStatus = await aCDeviceServices.ConfigureAC(ssid, password);
@@ -73,9 +76,8 @@ namespace SmartAC.Views
                             if (devConfigStatus.status == ACRegistrationStatus.AC_REGISTRATION_SUCCESS)
                             {
                                 // Provisioning and mapping run only when the user confirms this
-                                // dialog. Otherwise registrationStatus keeps its earlier value,
-                                // which on a first attempt is UNUSED. That value then shows the
-                                // default "unable to add" message below.
+                                // dialog. Otherwise registrationStatus stays UNUSED. That value
+                                // then shows the default "unable to add" message below.
                                 if (await UserDialogs.Instance.ConfirmAsync(new ConfirmConfig()
                                 {
                                     Message = DependencyService.Get<IStringResourcesService>().ACRegistraionFlow,
@@ -101,6 +103,7 @@ namespace SmartAC.Views
                                             // account mapping.
                                             if (i == Constants.InterCheckTry - 1)
                                             {
+                                                BasePageModel.HideProgressbar();
                                                 await PopupAsync();
                                                 MessagingCenter.Send(this, "GoToHomePage");
                                                 return;
@@ -116,6 +119,7 @@ namespace SmartAC.Views
                                     // popup stays open and the status dialog below is skipped.
                                     if (!isProvisioned)
                                     {
+                                        BasePageModel.HideProgressbar();
                                         Utility.ShowAlertMessageAysnc(AppResources.Alert, AppResources.ACProvisioningFail);
                                         return;
                                     }
@@ -153,6 +157,25 @@ namespace SmartAC.Views
                     else
                     {
                         BasePageModel.ShowAlert(AppResources.SSIDandPasswordcannotbeempty);
+                    }
+                    }
+                    catch (Exception ex)
+                    {
+                        UserDialogs.Instance.HideLoading();
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            BasePageModel.HideProgressbar();
+                        });
+                        if (!string.IsNullOrEmpty(ex.Message) && ex.Message.Contains(AppResources.TokenExpired) && !App.IsTokenExpired)
+                        {
+                            BasePageModel.ShowAlert(ex.Message);
+                            App.IsTokenExpired = true;
+                            ((App)App.Current).InitializeLoginPage();
+                        }
+                        else
+                        {
+                            Utility.HandleExceptionWithoutAlert(ex);
+                        }
                     }
                 };
             }
