@@ -21,6 +21,11 @@ namespace SmartAC.Views
                 SliderSwitch.ScaleX = 2;
                 SliderSwitch.ScaleY = 2;
             }
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
 
             MessagingCenter.Subscribe<object>(this, "ReleaseCameraPage", obj =>
             {
@@ -67,6 +72,7 @@ namespace SmartAC.Views
         protected override void OnDisappearing()
         {
             MessagingCenter.Unsubscribe<object>(this, "ReleaseCameraPage");
+            MessagingCenter.Unsubscribe<object>(this, "IsThereScanResultPageAlready");
         }
     }
 }
