@@ -61,9 +61,8 @@ namespace SmartAC.Views
                     // the format check.
                     if (isValidEmail(this._emailEntry.Text.Trim()))
                     {
-                        // The untrimmed text is broadcast; only the trimmed copy was validated, so
-                        // subscribers may receive surrounding spaces.
-                        MessagingCenter.Send(this, "AddEmail", this._emailEntry.Text);
+                        // The trimmed text that was validated is the one broadcast to subscribers.
+                        MessagingCenter.Send(this, "AddEmail", this._emailEntry.Text.Trim());
                         await this.Navigation.PopPopupAsync(true);
                     }
                     else
