@@ -262,7 +262,7 @@ namespace SmartAC.Views
 
         private static void SwitchAutoStatusPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            if (bindable is EstiaTempListView control && newValue is EstiaSwitchAutoStatusEnum newStatus)
+            if (bindable is EstiaTempListView control && newValue is EstiaSwitchAutoStatusEnum newStatus && !control.IsDisableListView)
             {
                 control.UpdateListViewBySwitchAutoStatus(control, newStatus);
             }
