@@ -111,6 +111,7 @@ namespace SmartAC.Views
         {
             base.OnAppearing();
             MessagingCenter.Subscribe<OperationSettingsPageViewModel>(this, "SwingCommandClicked", OnSwingCommandClickedCallback);
+            tempscroll();
         }
 
         protected override void OnDisappearing()
@@ -181,8 +182,9 @@ namespace SmartAC.Views
         }
         public void tempscroll()
         {
-            // This subscription is made once, in the constructor. OnAppearing re-subscribes only
-            // SwingCommandClicked.
+            // This subscription is made in the constructor and again in OnAppearing. Any earlier
+            // one is removed first, so only one is active.
+            MessagingCenter.Unsubscribe<object, OperationSettingsModel>(this, "ScrollTemp");
             MessagingCenter.Subscribe<object, OperationSettingsModel>(this, "ScrollTemp", (sender, arg) =>
             {
                 _temperature = arg;
