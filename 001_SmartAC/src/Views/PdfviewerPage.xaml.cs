@@ -174,11 +174,17 @@ namespace SmartAC.Views
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+            MessagingCenter.Unsubscribe<PdfViewerPageViewModel, string>(this, "ReloadView");
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            MessagingCenter.Unsubscribe<PdfViewerPageViewModel, string>(this, "ReloadView");
+            MessagingCenter.Subscribe<PdfViewerPageViewModel, string>(this, "ReloadView", (s, args) =>
+            {
+                OpenFile(App.PDFFileName);
+            });
 
             // This check runs on each appearance and only warns; the web view still tries to load
             // the document.
