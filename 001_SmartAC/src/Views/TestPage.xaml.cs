@@ -176,9 +176,10 @@ namespace SmartAC.Views
             // info. It is drawn at the origin without scaling, so anything beyond the canvas is
             // cut off.
             var displayInfo = DeviceDisplay.MainDisplayInfo;
-            SKBitmap sk = ArrayToImage(TestPattern((int)displayInfo.Width, (int)(displayInfo.Height) / 3));
-
-            canvas.DrawBitmap(sk, 0, 0);
+            using (SKBitmap sk = ArrayToImage(TestPattern((int)displayInfo.Width, (int)(displayInfo.Height) / 3)))
+            {
+                canvas.DrawBitmap(sk, 0, 0);
+            }
         }
 
         [Obsolete]
