@@ -16,10 +16,18 @@ namespace SmartAC.Views
             {
                 viewModel.RouterSSID = txt_SSID.Text;
             }
+            else
+            {
+                viewModel.RouterSSID = string.Empty;
+            }
 
             if (!string.IsNullOrEmpty(txt_Password.Text) && txt_Password.Text.Length > 0)
             {
                 viewModel.RouterPassword = txt_Password.Text;
+            }
+            else
+            {
+                viewModel.RouterPassword = string.Empty;
             }
 
             if (txt_SSID.Text?.Length > 0 && txt_Password.Text?.Length > 0)
