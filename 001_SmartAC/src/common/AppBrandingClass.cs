@@ -79,10 +79,10 @@ namespace SmartAC.common
                     return "https://store-dev.example/brandfiles/";
                 case EnumBarndUrl.SMARTAC_CONTENT_URL_TEST_QA2:
                     return "https://storage-qa2.example/brandfiles/";
-                // This QA entry uses the mobilefiles folder, while the other content roots in this
-                // table use brandfiles.
+                // This QA entry uses the brandfiles folder, like the other content roots in this
+                // table.
                 case EnumBarndUrl.SMARTAC_CONTENT_URL_TEST_QA:
-                    return "https://storage-qa.example/mobilefiles/";
+                    return "https://storage-qa.example/brandfiles/";
                 case EnumBarndUrl.SMARTAC_CONTENT_URL_PROD:
                     return "https://storage-prod.example/brandfiles/";
                 case EnumBarndUrl.TermCondition:
