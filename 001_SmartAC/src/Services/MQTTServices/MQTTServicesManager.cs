@@ -258,8 +258,11 @@ namespace SmartAC.Services.MQTTServices
                 // Subscribers to "ResetAcConfiguration" are notified before the publish is
                 // awaited, not after it completes.
                 Xamarin.Forms.MessagingCenter.Send(new object(), "ResetAcConfiguration");
+                // Only the payload sent is marked as sent: a change made during the await has its
+                // own new payload, which the next elapse sends.
+                var sentPayload = _mQTTCommandJsonModel.payload;
                 await MQTTServices.GetInstance.SendCommand(_mQTTCommandJsonModel);
-                _mQTTCommandJsonModel.payload.data = "ffffffffffffffffffffffffffffffffffffff";
+                sentPayload.data = "ffffffffffffffffffffffffffffffffffffff";
 
             }
             catch (System.Exception ex)
@@ -339,7 +342,7 @@ namespace SmartAC.Services.MQTTServices
             {
                 _mode = GetModeValue(acConfiguration.Mode.CurrentValue);
             }
-            if ((acConfiguration.Temparature != null))
+            if ((acConfiguration.Temparature != null) && acConfiguration.Mode != null)
             {
                 // If Mode's text does not parse, acModeType becomes the default AcMode value and
                 // the temperature is looked up under that key.
@@ -369,7 +372,7 @@ namespace SmartAC.Services.MQTTServices
             {
                 _fanSpeed = GetFanspeedValue(acConfiguration.AcFanModeData.CurrentValue);
             }
-            if (acConfiguration.Swing != null && acConfiguration.Swing.IsModified && !acConfiguration.Power.IsModified)
+            if (acConfiguration.Swing != null && acConfiguration.Swing.IsModified && !(acConfiguration.Power?.IsModified ?? false))
             {
                 _airSwing = (acConfiguration.Swing.CurrentValue); //swing is only send if power is not modified
             }
@@ -521,7 +524,7 @@ namespace SmartAC.Services.MQTTServices
         {
             // The counter is static and is increased before it is used, so the first id of a
             // process ends in "-00000001".
-            autoIncrement++;
+            int sequence = System.Threading.Interlocked.Increment(ref autoIncrement);
             // The prefix is the device id, then "Model", then the model name, cut or padded to
             // exactly 15 characters. For example, "abcModelX" has length 9, so "9" is padded with
             // '0' to width 6 and the prefix becomes "abcModelX900000". The full id is then
@@ -538,7 +541,7 @@ namespace SmartAC.Services.MQTTServices
                     _deviceModelId += _deviceModelId?.Length.ToString().PadRight(15 - _deviceModelId?.Length ?? 0, '0');
                 }
             }
-            return "MB_" + _deviceModelId + "-" + autoIncrement.ToString("D8");
+            return "MB_" + _deviceModelId + "-" + sequence.ToString("D8");
         }
 
         /// <summary>
