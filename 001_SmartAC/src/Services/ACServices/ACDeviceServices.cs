@@ -284,11 +284,10 @@ namespace SmartAC.Services.ACServices
                                 {"Email", exportToEmail},
                                 {"IsEstia" , reqParams.IsEstia}
                           };
-                var data = new StringContent(JsonConvert.SerializeObject(objBody), System.Text.Encoding.UTF8, "application/json");
                 var res = await azureClientMobileService.QueryServiceWithRetryPolicy(new Func<Task<HttpResponseMessage>>(() =>
                 {
                     return azureClientMobileService.client.InvokeApiAsync("/api/AC/ExportACEnergyData",
-                                data, HttpMethod.Post, Constants.ClientHeader,
+                                new StringContent(JsonConvert.SerializeObject(objBody), System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                 null, Utility.GetTimeoutToken());
                 }), null);
                 var content = await res.Content.ReadAsStringAsync();
@@ -330,11 +329,10 @@ namespace SmartAC.Services.ACServices
                                 {"FromUtcTime", fromUtcTime}, 
                                 {"ToUtcTime", toUtcTime }
                           };
-                var data = new StringContent(JsonConvert.SerializeObject(objBody), System.Text.Encoding.UTF8, "application/json");
                 var res = await azureClientMobileService.QueryServiceWithRetryPolicy(new Func<Task<HttpResponseMessage>>(() =>
                 {
                     return azureClientMobileService.client.InvokeApiAsync("/api/AC/ClearACEnergyData",
-                                data, HttpMethod.Post, Constants.ClientHeader,
+                                new StringContent(JsonConvert.SerializeObject(objBody), System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                 null, Utility.GetTimeoutToken());
                 }), null);
                 var content = await res.Content.ReadAsStringAsync();
@@ -531,11 +529,10 @@ namespace SmartAC.Services.ACServices
                     if (azureClientMobileService.client != null)
                     {
                         string registerMobileConn = JsonConvert.SerializeObject(paramsObj);
-                        StringContent data = new StringContent(registerMobileConn, System.Text.Encoding.UTF8, "application/json");
                         var result = await azureClientMobileService.QueryServiceWithRetryPolicy(new Func<Task<HttpResponseMessage>>(() =>
                         {
                             return azureClientMobileService.client.InvokeApiAsync("Consumer/RegisterMobileDevice",
-                                    data, HttpMethod.Post, Constants.ClientHeader,
+                                    new StringContent(registerMobileConn, System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                     paramsObj, Utility.GetTimeoutToken());
                         }), null);
                         var _ = await result.Content.ReadAsStringAsync();
@@ -609,14 +606,13 @@ namespace SmartAC.Services.ACServices
             };
 
                 string acMapPayLoad = JsonConvert.SerializeObject(acMappingParameter);
-                StringContent data = new StringContent(acMapPayLoad, System.Text.Encoding.UTF8, "application/json");
                 try
                 {
                     logger.LogEvent(EventLevel.Info, "ACServices:MapACToUser Request Object: ", consumerACMapReqObj.ConsumerId +" ACID="+ consumerACMapReqObj.ACId);
                     var result = await azureClientMobileService.QueryServiceWithRetryPolicy(new Func<Task<HttpResponseMessage>>(() =>
                     {
                         return azureClientMobileService.client.InvokeApiAsync("AC/AddConsumerACMapping",
-                                data, HttpMethod.Post, Constants.ClientHeader,
+                                new StringContent(acMapPayLoad, System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                 acMappingParameter, Utility.GetTimeoutToken());
                     }), null);
                     var _ = await result.Content.ReadAsStringAsync();
@@ -867,11 +863,10 @@ namespace SmartAC.Services.ACServices
                    { "FirmwareVersion", acInfo.FirmwareVersion }
                     };
                 var mappingString = JsonConvert.SerializeObject(paramsObj);
-                StringContent data = new StringContent(mappingString, System.Text.Encoding.UTF8, "application/json");
                 var res = await azureClientMobileService.QueryServiceWithRetryPolicy(new Func<Task<HttpResponseMessage>>(() =>
                 {
                     return azureClientMobileService.client.InvokeApiAsync("/api/AC/CheckandUpdateACFirmwareV2",
-                                   data, HttpMethod.Post, Constants.ClientHeader,
+                                   new StringContent(mappingString, System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                     paramsObj, Utility.GetTimeoutToken());
                 }), null
                 );
@@ -1007,12 +1002,11 @@ namespace SmartAC.Services.ACServices
                                 {"ToUtcTime", reqParams.TimeParams.ToUtcTime},
                                 {"IsEstia", reqParams.IsEstia}
                           };
-                var data = new StringContent(JsonConvert.SerializeObject(objBody), System.Text.Encoding.UTF8, "application/json");
 
                 var res = await azureClientMobileService.QueryServiceWithRetryPolicy(new Func<Task<HttpResponseMessage>>(() =>
                 {
                     return azureClientMobileService.client.InvokeApiAsync("/api/AC/GetGroupACEnergyConsumption",
-                                data, HttpMethod.Post, Constants.ClientHeader,
+                                new StringContent(JsonConvert.SerializeObject(objBody), System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                 null, _policyCTS != null ? _policyCTS.Token : Utility.GetTimeoutToken());
                 }), _policyCTS
                 );
@@ -1209,11 +1203,10 @@ namespace SmartAC.Services.ACServices
             };
 
                     var acMapPayLoad = JsonConvert.SerializeObject(acMappingParameter);
-                    StringContent data = new StringContent(acMapPayLoad, System.Text.Encoding.UTF8, "application/json");
                     var result = await azureClientMobileService.QueryServiceWithRetryPolicy(new Func<Task<HttpResponseMessage>>(() =>
                     {
                         return azureClientMobileService.client.InvokeApiAsync("/api/AC/DeleteACByIdorDeviceUniqueId",
-                                            data, HttpMethod.Post, Constants.ClientHeader,
+                                            new StringContent(acMapPayLoad, System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                             acMappingParameter, Utility.GetTimeoutToken());
                     }), null
                     );
@@ -1271,11 +1264,10 @@ namespace SmartAC.Services.ACServices
                 {
                     //converting the object to json
                     var acMapPayLoad = JsonConvert.SerializeObject(deleteACList);
-                    StringContent data = new StringContent(acMapPayLoad, System.Text.Encoding.UTF8, "application/json");
                     var result = await azureClientMobileService.QueryServiceWithRetryPolicy(new Func<Task<HttpResponseMessage>>(() =>
                     {
                         return azureClientMobileService.client.InvokeApiAsync("/api/AC/DeleteMultipleACsByIdorDeviceUniqueId",
-                                            data, HttpMethod.Post, Constants.ClientHeader,
+                                            new StringContent(acMapPayLoad, System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                             null, Utility.GetTimeoutToken());
                     }), null
                     );
@@ -1337,12 +1329,11 @@ namespace SmartAC.Services.ACServices
                               {"Name", userRegisterReqObj.Name},                  
                 };
                     string userRegistrationConn = JsonConvert.SerializeObject(userRegistrationObject);
-                    StringContent data = new StringContent(userRegistrationConn, System.Text.Encoding.UTF8, "application/json");
 
                     var result = await azureClientMobileService.QueryServiceWithRetryPolicy(new Func<Task<HttpResponseMessage>>(() =>
                     {
                         return azureClientMobileService.client.InvokeApiAsync("/api/AC/UpdateACName",
-                                        data, HttpMethod.Post, Constants.ClientHeader,
+                                        new StringContent(userRegistrationConn, System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                         userRegistrationObject, Utility.GetTimeoutToken());
                     }), null
                     );

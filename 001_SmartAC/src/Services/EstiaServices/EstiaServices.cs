@@ -179,14 +179,13 @@ namespace SmartAC.Services.EstiaServices
                     return estiaStateResponse;
 
                 var json = JsonConvert.SerializeObject(uniqueIdList);
-                var data = new StringContent(json, Encoding.UTF8, "application/json");
 
                 #region response
                 // The body is posted as a JSON array of ids, e.g. ["a","b"]; an empty list is
                 // still posted as []. Without a caller token, the call is bounded by
                 // Utility.GetTimeoutToken().
                 estiaStateResponse = (EstiaSensorInformationResponse)JsonConvert.DeserializeObject(await (await azureClientMobileService.QueryServiceWithRetryPolicy(() =>
-                        azureClientMobileService.client.InvokeApiAsync("/api/Estia/GetEstiaListSensorInformation", data, HttpMethod.Post, Constants.ClientHeader, null, _policyCTS != null ? _policyCTS.Token : Utility.GetTimeoutToken()) , _policyCTS)).Content.ReadAsStringAsync(),
+                        azureClientMobileService.client.InvokeApiAsync("/api/Estia/GetEstiaListSensorInformation", new StringContent(json, Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader, null, _policyCTS != null ? _policyCTS.Token : Utility.GetTimeoutToken()) , _policyCTS)).Content.ReadAsStringAsync(),
                         typeof(EstiaSensorInformationResponse));
                 #endregion
                 return estiaStateResponse;

@@ -169,14 +169,13 @@ namespace SmartAC.Services.UserServices
 
                     string json = JsonConvert.SerializeObject(parameters);
 
-                    // The same content instance is handed to every retry attempt.
-                    StringContent data = new StringContent(json, Encoding.UTF8, "application/json");
+                    // Each retry attempt builds its own content from the same JSON.
 
                     Func<Task<HttpResponseMessage>> funcRequest = () =>
                     {
 
                         return azureClientMobileService.client.InvokeApiAsync("/api/Consumer/SaveConsumerSettings",
-                            data,
+                            new StringContent(json, Encoding.UTF8, "application/json"),
                             HttpMethod.Post,
                             common.Constants.ClientHeader,
                             parameters);

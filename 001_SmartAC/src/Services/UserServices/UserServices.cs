@@ -176,14 +176,13 @@ namespace SmartAC.Services.UserServices
 
                     var serializedToken = JsonConvert.SerializeObject(token);
 
-                    StringContent data = new StringContent(serializedToken, Encoding.UTF8, "application/json");
 
                     // This overload takes HttpContent and returns the raw HttpResponseMessage,
                     // unlike the JToken overload used elsewhere. That is why the body is read and
                     // deserialized by hand below.
                     HttpResponseMessage response = await azureClientMobileService.QueryServiceWithRetryPolicy(() =>
                                                                                                                     azureClientMobileService.client.InvokeApiAsync("/api/Consumer/DeleteConsumer",
-                                                                                                                                                           data, HttpMethod.Post,
+                                                                                                                                                           new StringContent(serializedToken, Encoding.UTF8, "application/json"), HttpMethod.Post,
                                                                                                                                                            Constants.ClientHeader, token,
                                                                                                                                                            GenericHelper.GetTimeoutToken()),
                                                                                                                     null);
@@ -513,13 +512,12 @@ namespace SmartAC.Services.UserServices
 
                     var serializedToken = JsonConvert.SerializeObject(token);
 
-                    StringContent data = new StringContent(serializedToken, Encoding.UTF8, "application/json");
 
                     // This needs the Authorization header that MakeUserLogin placed in
                     // Constants.ClientHeader.
                     HttpResponseMessage response = await azureClientMobileService.QueryServiceWithRetryPolicy(() =>
                                                                                                                     azureClientMobileService.client.InvokeApiAsync("/api/Consumer/ChangePassword",
-                                                                                                                                                         data, HttpMethod.Post,
+                                                                                                                                                         new StringContent(serializedToken, Encoding.UTF8, "application/json"), HttpMethod.Post,
                                                                                                                                                          Constants.ClientHeader, token,
                                                                                                                                                          GenericHelper.GetTimeoutToken()),
                                                                                                                     null);
