@@ -1,4 +1,4 @@
-// Stand-in for the phone's implementations of the app's platform interfaces (001_SmartAC/src/Interfaces).
+// Stand-in for the phone's implementations of the app's platform interfaces (SmartAC/src/Interfaces).
 using System;
 using System.Globalization;
 using System.Reflection;
