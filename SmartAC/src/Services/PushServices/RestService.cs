@@ -103,7 +103,7 @@ namespace SmartAC.Services.PushServices
 
             try
             {
-                // refer issue AC-267. behave similar to Androi/IOS using primary and backup
+                // behave similar to Androi/IOS using primary and backup
                 var response = await QueryServiceWithRetryPolicy(() => _client.GetAsync(uri));
 
                 if (response.IsSuccessStatusCode)
@@ -140,12 +140,12 @@ namespace SmartAC.Services.PushServices
         {
             List<PushItemModel> Items = new List<PushItemModel>();
 
-            // Refer AC-4456/2. Pass countryId
+            // Pass countryId
             Uri uri = new Uri(PushInformationItemsUrl + "&countryId=" + Constants.countryId);
 
             try
             {
-                // refer issue AC-267. behave similar to Androi/IOS using primary and backup
+                // behave similar to Androi/IOS using primary and backup
                 var response = await QueryServiceWithRetryPolicy(() => _client.GetAsync(uri));
 
                 if (response.IsSuccessStatusCode)
