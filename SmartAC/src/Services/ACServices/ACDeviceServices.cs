@@ -535,9 +535,9 @@ namespace SmartAC.Services.ACServices
                                     new StringContent(registerMobileConn, System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                     paramsObj, Utility.GetTimeoutToken());
                         }), null);
-                        var _ = await result.Content.ReadAsStringAsync();
+                        var reply = await result.Content.ReadAsStringAsync();
 
-                        mobileRegObj = (RegisterMobileDeviceModel.RegisterMobileDeviceRespObj)JsonConvert.DeserializeObject(_, typeof(RegisterMobileDeviceModel.RegisterMobileDeviceRespObj));
+                        mobileRegObj = (RegisterMobileDeviceModel.RegisterMobileDeviceRespObj)JsonConvert.DeserializeObject(reply, typeof(RegisterMobileDeviceModel.RegisterMobileDeviceRespObj));
                         // The credentials are stored only when the reply carries ResObj. Otherwise
                         // the reply is flagged as failed and the previously saved settings are
                         // kept.
@@ -615,8 +615,8 @@ namespace SmartAC.Services.ACServices
                                 new StringContent(acMapPayLoad, System.Text.Encoding.UTF8, "application/json"), HttpMethod.Post, Constants.ClientHeader,
                                 acMappingParameter, Utility.GetTimeoutToken());
                     }), null);
-                    var _ = await result.Content.ReadAsStringAsync();
-                    consumerACMapRespObj = (RegisterMobileDeviceModel.ConsumerACMappingRespObj)JsonConvert.DeserializeObject(_, typeof(RegisterMobileDeviceModel.ConsumerACMappingRespObj));
+                    var reply = await result.Content.ReadAsStringAsync();
+                    consumerACMapRespObj = (RegisterMobileDeviceModel.ConsumerACMappingRespObj)JsonConvert.DeserializeObject(reply, typeof(RegisterMobileDeviceModel.ConsumerACMappingRespObj));
                     // A false ResObj or a "MaxDeviceMap" message both mark the result as failed.
                     // The status code set by the server is kept for the caller's retry decision.
                     if (consumerACMapRespObj == null || consumerACMapRespObj.ResObj == false || "MaxDeviceMap".Equals(consumerACMapRespObj.Message))
@@ -690,8 +690,8 @@ namespace SmartAC.Services.ACServices
                 paramsObj, _policyCTS != null ? _policyCTS.Token : Utility.GetTimeoutToken());
                 }), _policyCTS
                 );
-                var _ = await res.Content.ReadAsStringAsync();
-                solvimexACResponse = (SolvimexACResponse)JsonConvert.DeserializeObject(_, typeof(SolvimexACResponse));
+                var reply = await res.Content.ReadAsStringAsync();
+                solvimexACResponse = (SolvimexACResponse)JsonConvert.DeserializeObject(reply, typeof(SolvimexACResponse));
                 return solvimexACResponse;
             }
             catch (MobileServiceInvalidOperationException mex)
@@ -745,8 +745,8 @@ namespace SmartAC.Services.ACServices
                                             paramsObj, Utility.GetTimeoutToken());
                 }), null
                 );
-                var _ = await res.Content.ReadAsStringAsync();
-                aCCount = (ACCountResponse)JsonConvert.DeserializeObject(_, typeof(ACCountResponse));
+                var reply = await res.Content.ReadAsStringAsync();
+                aCCount = (ACCountResponse)JsonConvert.DeserializeObject(reply, typeof(ACCountResponse));
                 return aCCount;
             }
             catch (MobileServiceInvalidOperationException mex)
@@ -816,11 +816,11 @@ namespace SmartAC.Services.ACServices
                     }), null
                     );
                 }
-                var _ = await res.Content.ReadAsStringAsync();
+                var reply = await res.Content.ReadAsStringAsync();
 
                 // The server's reply replaces the preset failure object, so IsSuccess and every
                 // other field come straight from the server.
-                solvimexACResponse = (CurrentACstateResponse)JsonConvert.DeserializeObject(_, typeof(CurrentACstateResponse));
+                solvimexACResponse = (CurrentACstateResponse)JsonConvert.DeserializeObject(reply, typeof(CurrentACstateResponse));
 
                 return solvimexACResponse;
             }
@@ -870,8 +870,8 @@ namespace SmartAC.Services.ACServices
                                     paramsObj, Utility.GetTimeoutToken());
                 }), null
                 );
-                var _ = await res.Content.ReadAsStringAsync();
-                firmwareResponse = (FirmwareResponse)JsonConvert.DeserializeObject(_, typeof(FirmwareResponse));
+                var reply = await res.Content.ReadAsStringAsync();
+                firmwareResponse = (FirmwareResponse)JsonConvert.DeserializeObject(reply, typeof(FirmwareResponse));
                 return firmwareResponse;
             }
             catch (MobileServiceInvalidOperationException mex)
@@ -917,8 +917,8 @@ namespace SmartAC.Services.ACServices
                                          paramsObj, Utility.GetTimeoutToken());
                 }), null
                 );
-                var _ = await res.Content.ReadAsStringAsync();
-                firmwareResponse = (FirmwareResponse)JsonConvert.DeserializeObject(_, typeof(FirmwareResponse));
+                var reply = await res.Content.ReadAsStringAsync();
+                firmwareResponse = (FirmwareResponse)JsonConvert.DeserializeObject(reply, typeof(FirmwareResponse));
                 return firmwareResponse;
             }
             catch (MobileServiceInvalidOperationException mex)
@@ -956,8 +956,8 @@ namespace SmartAC.Services.ACServices
                                             null, Utility.GetTimeoutToken());
                 }), null
                 );
-                var _ = await res.Content.ReadAsStringAsync();
-                addACResponse = (AddACManagementResponse)JsonConvert.DeserializeObject(_, typeof(AddACManagementResponse));
+                var reply = await res.Content.ReadAsStringAsync();
+                addACResponse = (AddACManagementResponse)JsonConvert.DeserializeObject(reply, typeof(AddACManagementResponse));
                 return addACResponse;
             }
             catch (MobileServiceInvalidOperationException mex)
@@ -1010,11 +1010,11 @@ namespace SmartAC.Services.ACServices
                                 null, _policyCTS != null ? _policyCTS.Token : Utility.GetTimeoutToken());
                 }), _policyCTS
                 );
-                var _ = await res.Content.ReadAsStringAsync();
+                var reply = await res.Content.ReadAsStringAsync();
                 // This flag is overwritten by the deserialised reply on the next line, so the
                 // reported success is the server's own.
                 energyResponse.IsSuccess = true;
-                energyResponse = (GroupACEnergyConsumptionResponse)JsonConvert.DeserializeObject(_, typeof(GroupACEnergyConsumptionResponse));
+                energyResponse = (GroupACEnergyConsumptionResponse)JsonConvert.DeserializeObject(reply, typeof(GroupACEnergyConsumptionResponse));
                 return energyResponse;
             }
             catch (MobileServiceInvalidOperationException mex)
@@ -1151,8 +1151,8 @@ namespace SmartAC.Services.ACServices
                                         paramsObj, Utility.GetTimeoutToken());
                 }), null
                 );
-                var _ = await res.Content.ReadAsStringAsync();
-                mobileRegObj = (RegisterMobileDeviceModel.RegisterMobileDeviceRespObj)JsonConvert.DeserializeObject(_, typeof(RegisterMobileDeviceModel.RegisterMobileDeviceRespObj));
+                var reply = await res.Content.ReadAsStringAsync();
+                mobileRegObj = (RegisterMobileDeviceModel.RegisterMobileDeviceRespObj)JsonConvert.DeserializeObject(reply, typeof(RegisterMobileDeviceModel.RegisterMobileDeviceRespObj));
 
                 return mobileRegObj;
             }
@@ -1341,9 +1341,9 @@ namespace SmartAC.Services.ACServices
                     // and not thrown.
                     if (result != null)
                     {
-                        var _ = await result.Content.ReadAsStringAsync();
+                        var reply = await result.Content.ReadAsStringAsync();
 
-                        ChangeAcnameRespObj = (ChangeAcNameResponse)JsonConvert.DeserializeObject(_, typeof(ChangeAcNameResponse));
+                        ChangeAcnameRespObj = (ChangeAcNameResponse)JsonConvert.DeserializeObject(reply, typeof(ChangeAcNameResponse));
                     }
                     else
                     {
