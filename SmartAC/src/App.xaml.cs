@@ -216,6 +216,8 @@ namespace SmartAC
             Preferences.ClearApplicationLocalPropertiesData();
             Constants.LoginStatus = false;
             Constants.isRegisteredMobileToIoTHub = false;
+            MQTTServicesManager.isSentStatusGet = false;
+            Services.EstiaServices.EstiaMQTTManager.isSentStatusGet = false;
             await NavigationService.NavigateAsync("/NavigationPage/SolvimexLoginPage");
         }
     }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using SmartAC.common;
 using SmartAC.Resx;
@@ -98,6 +99,7 @@ namespace SmartAC.Tests
         {
             StartCloud();
             Cloud.AddUser("frank1", "frank@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            Cloud.AddAirConditioner("frank1", "Hall");
             StartApp();
             LogInToHome("frank1", "Passw0rd!");
 
@@ -111,7 +113,15 @@ namespace SmartAC.Tests
             OpenFromMenu(AppResources.Logout);
             Phone.Do("answer " + AppResources.ConfirmCaps);
             Phone.WaitFor("=== SolvimexLoginPage");
+            var hub = new StringWriter();
+            Cloud.Log = TextWriter.Synchronized(hub);
             LogInToHome("frank1", "Newpass1!");
+            // The new session asks the units for their state again.
+            for (var i = 0; i < 50 && !hub.ToString().Contains("CMD_GET_STATUS"); i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            Assert.Contains("CMD_GET_STATUS", hub.ToString());
 
             Assert.Equal("Newpass1!", Cloud.Users["frank1"].Password);
         }

@@ -27,10 +27,10 @@ namespace SmartAC.Services.EstiaServices
         /// </summary>
         MQTTCommandJsonModel _mQTTCommandJsonModel = new MQTTCommandJsonModel();
         /// <summary>
-        /// Static; once a status request succeeds, SendStatusGetCommand skips every later call,
-        /// because this class never clears the flag.
+        /// Static; once a status request succeeds, SendStatusGetCommand skips every later call
+        /// until the session ends and clears the flag.
         /// </summary>
-        static bool isSentStatusGet = false;
+        internal static bool isSentStatusGet = false;
         /// <summary>
         /// Static counter that becomes the last eight digits of each message id, so ids keep rising
         /// across both send methods.

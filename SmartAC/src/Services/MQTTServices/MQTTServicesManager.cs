@@ -75,9 +75,9 @@ namespace SmartAC.Services.MQTTServices
 
         /// <summary>
         /// This static flag is set only after a status request succeeds, and from then on
-        /// SendStatusGetCommand does nothing for the rest of the process.
+        /// SendStatusGetCommand does nothing until the session ends and clears it.
         /// </summary>
-        private static bool isSentStatusGet = false;
+        internal static bool isSentStatusGet = false;
 
         //logger instance
         private static ILogger logger = AppCenterLogger.Instance;
@@ -618,8 +618,8 @@ namespace SmartAC.Services.MQTTServices
         {
             try
             {
-                // Once a status request has succeeded, later calls are ignored even when they pass
-                // different targets.
+                // Once a status request has succeeded, later calls in the session are ignored even
+                // when they pass different targets.
                 if (targetIDs is object && !isSentStatusGet)
                 {
                     // Duplicates are removed before nulls are filtered. For example, ["a", null,

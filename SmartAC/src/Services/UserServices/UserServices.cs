@@ -659,6 +659,8 @@ namespace SmartAC.Services.UserServices
             // keep their signed-in values.
             Constants.LoginStatus = false;
             Constants.isRegisteredMobileToIoTHub = false;
+            MQTTServicesManager.isSentStatusGet = false;
+            EstiaServices.EstiaMQTTManager.isSentStatusGet = false;
         }
     }
 }
