@@ -106,8 +106,8 @@ namespace SmartAC.Services.MQTTServices
         }
 
         /// <summary>
-        /// The status-get path and the debounced command path both use this one model. Each of them
-        /// overwrites targetId, payload and the stamp fields before it sends.
+        /// The debounced command path's model. It overwrites targetId, payload and the stamp fields
+        /// before it sends.
         /// </summary>
         MQTTCommandJsonModel _mQTTCommandJsonModel = new MQTTCommandJsonModel();
         #region Constructor
@@ -625,19 +625,21 @@ namespace SmartAC.Services.MQTTServices
                     // Duplicates are removed before nulls are filtered. For example, ["a", null,
                     // "a"] becomes ["a"].
                     var uniqueTargetIds = targetIDs.Distinct().AsEnumerable().Where(i => i != null).ToList();
-                    _mQTTCommandJsonModel.targetId = uniqueTargetIds;
-                    // A status request carries an empty Payload. This also replaces any payload
-                    // waiting for the send timer.
-                    _mQTTCommandJsonModel.payload = new Payload();
+                    // The request is built in its own model, so a command waiting for the send
+                    // timer keeps its targets and payload.
+                    var statusGetCommand = new MQTTCommandJsonModel();
+                    statusGetCommand.targetId = uniqueTargetIds;
+                    // A status request carries an empty Payload.
+                    statusGetCommand.payload = new Payload();
 
-                    _mQTTCommandJsonModel.messageId = GenrateMessageID();
-                    _mQTTCommandJsonModel.sourceId = CrossDeviceInfo.Current.Id;
-                    _mQTTCommandJsonModel.timeStamp = _genarateEventDate();
-                    _mQTTCommandJsonModel.cmd = SupportedCommands.CMD_GET_STATUS.ToString();
+                    statusGetCommand.messageId = GenrateMessageID();
+                    statusGetCommand.sourceId = CrossDeviceInfo.Current.Id;
+                    statusGetCommand.timeStamp = _genarateEventDate();
+                    statusGetCommand.cmd = SupportedCommands.CMD_GET_STATUS.ToString();
 
-                    if (MQTTServices.GetInstance is null || _mQTTCommandJsonModel is null || _mQTTCommandJsonModel?.payload is null || _mQTTCommandJsonModel?.targetId is null)
+                    if (MQTTServices.GetInstance is null || statusGetCommand is null || statusGetCommand?.payload is null || statusGetCommand?.targetId is null)
                         return;
-                    var result = await MQTTServices.GetInstance.SendStatusGetCommand(_mQTTCommandJsonModel);
+                    var result = await MQTTServices.GetInstance.SendStatusGetCommand(statusGetCommand);
                     // A send that returns false leaves the flag unset, so the next call tries
                     // again.
                     if (result)
