@@ -12,7 +12,7 @@ namespace SmartAC.Tests
             StartCloud();
             Cloud.AddUser("ivan01", "ivan@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
             var unit = Cloud.AddAirConditioner("ivan01", "Living room");
-            Cloud.AddAirConditioner("ivan01", "Bedroom");
+            Cloud.AddAirConditioner("ivan01", "Bedroom").Connected = false;
             StartApp();
             LogInToHome("ivan01", "Passw0rd!");
             // The units' live state (set point and room temperature) comes with home's first status request.
@@ -33,6 +33,15 @@ namespace SmartAC.Tests
             Assert.True(unit.IsOn);
             var after = Phone.WaitFor("on_40_24").Split('\n').ToList();
             Assert.Contains("on_40_24", after[after.FindIndex(l => l.Contains("Living room")) + 1]);
+
+            // The all-units switch leaves the offline unit's icon as it is.
+            TapAfter(Resx.AppResources.allACs, "button: image");
+            for (var i = 0; i < 50 && unit.IsOn; i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            var all = Phone.Screen().Split('\n').ToList();
+            Assert.Contains("wifi_off_40_24", all[all.FindIndex(l => l.Contains("Bedroom")) + 1]);
         }
     
 

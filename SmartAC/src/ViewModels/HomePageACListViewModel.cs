@@ -459,7 +459,7 @@ namespace SmartAC.ViewModels
 
         /// <summary>
         /// The all-units header gets the header-form name (powerStatus). Every other row in the
-        /// list gets the unit-form name, except rows showing the error icon.
+        /// list gets the unit-form name, except rows showing the error or offline icon.
         /// </summary>
         private void GroupPowerIconStatus(List<HomeAcBindableGroup> group, string powerStatus, string powerOnOffImg)
         {
@@ -472,7 +472,7 @@ namespace SmartAC.ViewModels
                         homeAc.PowerOnOffImg = powerStatus;
                         continue;
                     }
-                    else if (!homeAc.PowerOnOffImg.Equals("error_24_new"))
+                    else if (!homeAc.PowerOnOffImg.Equals("error_24_new") && !homeAc.PowerOnOffImg.Equals("wifi_off_40_24"))
                     {
                         homeAc.PowerOnOffImg = powerOnOffImg;
                     }
