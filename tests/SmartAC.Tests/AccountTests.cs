@@ -156,6 +156,13 @@ namespace SmartAC.Tests
             StartCloud();
             Cloud.AddUser("hank01", "hank@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
             Cloud.TokenLifetimeSeconds = 2;
+            var hall = Cloud.AddAirConditioner("hank01", "Hall");
+            lock (Cloud.Sync)
+            {
+                var upstairs = new Server.AcGroup { GroupId = System.Guid.NewGuid().ToString(), Name = "Upstairs", UserName = "hank01" };
+                Cloud.Groups.Add(upstairs);
+                hall.GroupId = upstairs.GroupId;
+            }
             StartApp();
             LogInToHome("hank01", "Passw0rd!");
             Phone.Do("wait 2.5");
@@ -163,6 +170,18 @@ namespace SmartAC.Tests
             OpenFromMenu(AppResources.Home);
 
             Phone.WaitFor("=== SolvimexLoginPage");
+
+            // A group rename that finds the session ended closes its loading overlay too.
+            Cloud.TokenLifetimeSeconds = 3600;
+            LogInToHome("hank01", "Passw0rd!");
+            lock (Cloud.Sync)
+            {
+                Cloud.Tokens.Clear();
+            }
+            RowAction("Upstairs", "Change name");
+            Phone.Do("type " + Item("entry (): Upstairs") + " First floor");
+            Tap("button: OK");
+            Assert.DoesNotContain("... loading", Phone.WaitFor("=== SolvimexLoginPage"));
         }
     
 

@@ -894,6 +894,7 @@ namespace SmartAC.ViewModels
             }
             catch (Exception ex)
             {
+                UserDialogs.Instance.HideLoading();
                 if (!string.IsNullOrEmpty(ex.Message) && ex.Message.Contains(AppResources.TokenExpired) && !App.IsTokenExpired)
                 {
                     BasePageModel.ShowAlert(ex.Message);

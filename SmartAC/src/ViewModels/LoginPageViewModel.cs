@@ -164,9 +164,11 @@ namespace SmartAC.ViewModels
                 }
                 else
                     BasePageModel.ShowAlert(AppResources.DeviceisofflinePleasecheckinternetconnectivity);
+                BasePageModel.HideProgressbar();
             }
             catch (Exception ex)
             {
+                BasePageModel.HideProgressbar();
                 BasePageModel.ShowAlert(ex.Message);
             }
         }

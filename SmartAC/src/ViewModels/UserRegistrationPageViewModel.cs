@@ -321,6 +321,7 @@ namespace SmartAC.ViewModels
             }
             catch (Exception ex)
             {
+                BasePageModel.HideProgressbar();
                 BasePageModel.ShowAlert(ex.Message);
             }
         }
