@@ -1,12 +1,14 @@
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
+using SmartAC.Resx;
 using SmartAC.Views;
 
 namespace SmartAC.ViewModels
 {
     /// <summary>
-    /// Screen shown before registration; both buttons lead on to UserRegistrationPage.
+    /// Screen shown before registration; both buttons lead on to UserRegistrationPage with the
+    /// answer given.
     /// </summary>
     public class EULAPageViewModel : BindableBase
     {
@@ -27,21 +29,23 @@ namespace SmartAC.ViewModels
         }
 
         /// <summary>
-        /// Passes userDecision under the "UserDecision" key, the same key and page as the accept
-        /// path.
+        /// Passes the decline text under the "UserDecision" key, the same key and page as the
+        /// accept path.
         /// </summary>
         private void RejectAgreement()
         {
+            userDecision = AppResources.Idonotagree;
             NavigationParameters param = new NavigationParameters();
             param.Add("UserDecision", userDecision);
             _navigationServices.NavigateAsync("UserRegistrationPage", param);
         }
 
         /// <summary>
-        /// Passes userDecision to UserRegistrationPage in the same way as the reject path.
+        /// Passes the agree text to UserRegistrationPage in the same way as the reject path.
         /// </summary>
         private void AcceptAgreement()
         {
+            userDecision = AppResources.IAgree;
             NavigationParameters param = new NavigationParameters();
             param.Add("UserDecision", userDecision);
             _navigationServices.NavigateAsync("UserRegistrationPage", param);

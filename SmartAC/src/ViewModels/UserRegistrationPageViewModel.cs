@@ -495,7 +495,8 @@ namespace SmartAC.ViewModels
 
         public void OnNavigatedTo(INavigationParameters parameters)
         {
-           
+            if (parameters.ContainsKey("UserDecision"))
+                UserDecision = parameters["UserDecision"].ToString();
         }
         #endregion
         #region Implementation for IDisposable
