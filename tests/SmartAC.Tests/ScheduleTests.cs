@@ -189,6 +189,39 @@ namespace SmartAC.Tests
         }
 
         [Fact]
+        public void HeatPumpGroupSwitchReachesOnlyItsOwnHeatPumps()
+        {
+            StartCloud();
+            var hub = new StringWriter();
+            Cloud.Log = TextWriter.Synchronized(hub);
+            Cloud.AddUser("zack01", "zack@example.org", "Passw0rd!", 6, Constants.Solvimex.ToString());
+            var pump1 = Cloud.AddEstia("zack01", "Heat pump 1");
+            var pump2 = Cloud.AddEstia("zack01", "Heat pump 2");
+            lock (Cloud.Sync)
+            {
+                var upstairs = new Server.AcGroup { GroupId = Guid.NewGuid().ToString(), Name = "Upstairs", UserName = "zack01" };
+                Cloud.Groups.Add(upstairs);
+                pump2.GroupId = upstairs.GroupId;
+            }
+            StartApp();
+            LogInToHome("zack01", "Passw0rd!");
+            Phone.WaitFor("Heat pump 2");
+            Tap("header_schedule_on");
+            // The second group's heat pump is listed with its zones too.
+            Phone.WaitFor("row 14: ZONE 1");
+            Phone.Do("tap " + RowButton("Upstairs").Trim().Split(']')[0].TrimStart('['));
+
+            for (var i = 0; i < 50 && !hub.ToString().Contains("CMD_HDU_TO_ESTIA"); i++)
+            {
+                Phone.Do("wait 0.1");
+            }
+            var command = hub.ToString().Split('\n').Single(l => l.Contains("CMD_HDU_TO_ESTIA"));
+            Assert.Contains(pump2.DeviceUniqueId, command);
+            Assert.DoesNotContain(pump1.DeviceUniqueId, command);
+            Assert.Contains("off_40_24", RowButton("Heat pump 1"));
+        }
+
+        [Fact]
         public void HomeFromTheScheduleIsTheMenuHomeAndALaterSaveGoesOutOnce()
         {
             StartCloud();

@@ -122,9 +122,9 @@ namespace SmartAC.ViewModels
                     List<string> acidlist = null;
                     if (tempGroup.IsGroupAll)
                     {
-                        // The targets are the unit header rows, not the group rows. Distinct
+                        // The targets are the group's unit header rows, not the group rows. Distinct
                         // removes units listed more than once, so each device gets one command.
-                        acidlist = ScheduleDayWiseList.Where(c=> !c.IsGroupAll && c.IsGroupHeader).Select(x => x.ACUniqueId).Distinct().ToList();
+                        acidlist = ScheduleDayWiseList.Where(c=> !c.IsGroupAll && c.IsGroupHeader && c.GroupId == tempGroup.GroupId).Select(x => x.ACUniqueId).Distinct().ToList();
                         // Nothing is sent when the group has no units, or when its own item has no
                         // valid zone.
                         if (acidlist.Count == 0 || tempGroup.EstiaItem == null || tempGroup.EstiaItem?.IsAnyZoneValid() == false)
@@ -148,12 +148,12 @@ namespace SmartAC.ViewModels
                         // Group header rows get the 40 icons. Group zone rows and unit rows below
                         // get the 40_24 variants. A "_lock" suffix is used whenever the row is
                         // prohibited.
-                        ScheduleDayWiseList.Where(c => c.IsGroupAll && c.IsGroupHeader).ToList().ForEach(group =>
+                        ScheduleDayWiseList.Where(c => c.IsGroupAll && c.IsGroupHeader && c.GroupId == tempGroup.GroupId).ToList().ForEach(group =>
                         {
                             group.ImageIcon = tempGroup.IsSchedulerTurnOn ? tempGroup.IsEstiaProhibit ? "on_40_lock" : "on_40" : tempGroup.IsEstiaProhibit ? "off_40_lock" : "off_40";
                             group.IsSchedulerTurnOn = tempGroup.IsSchedulerTurnOn;
                         });
-                        ScheduleDayWiseList.Where(c => c.IsGroupAll && !c.IsGroupHeader).ToList().ForEach(group =>
+                        ScheduleDayWiseList.Where(c => c.IsGroupAll && !c.IsGroupHeader && c.GroupId == tempGroup.GroupId).ToList().ForEach(group =>
                         {
                             // ESTIA zONE 2  do not have icons
                             if(group.EstiaZone != Constants.ESTIA_ZONE.ZONE_2)
@@ -162,10 +162,9 @@ namespace SmartAC.ViewModels
                             }
                             group.IsSchedulerTurnOn = tempGroup.IsSchedulerTurnOn;
                         });
-                        // This loop changes every non-group row in the list, not only the rows of
-                        // the toggled group. The icon uses each unit's own prohibit flag, while
-                        // the on/off state comes from the toggled group.
-                        ScheduleDayWiseList.Where(c => !c.IsGroupAll).ToList().ForEach(ac =>
+                        // This loop changes the toggled group's unit rows. The icon uses each
+                        // unit's own prohibit flag, while the on/off state comes from the group.
+                        ScheduleDayWiseList.Where(c => !c.IsGroupAll && c.GroupId == tempGroup.GroupId).ToList().ForEach(ac =>
                         {
                             if (ac.EstiaZone != Constants.ESTIA_ZONE.ZONE_2)
                             {
@@ -194,16 +193,16 @@ namespace SmartAC.ViewModels
                                 }
                                 group.IsSchedulerTurnOn = false;
                             });
-                            // Once a unit is off, the group rows stay on only while some other
-                            // unit row is still on. For example, with one of three units left on,
-                            // the group rows keep showing on.
-                            bool isAnyScheduleOn = ScheduleDayWiseList.Any(c => !c.IsGroupAll && c.IsSchedulerTurnOn);
-                            ScheduleDayWiseList.Where(c => c.IsGroupAll && c.IsGroupHeader).ToList().ForEach(group =>
+                            // Once a unit is off, its group's rows stay on only while some other
+                            // unit row of the group is still on. For example, with one of three
+                            // units left on, the group rows keep showing on.
+                            bool isAnyScheduleOn = ScheduleDayWiseList.Any(c => !c.IsGroupAll && c.IsSchedulerTurnOn && c.GroupId == tempGroup.GroupId);
+                            ScheduleDayWiseList.Where(c => c.IsGroupAll && c.IsGroupHeader && c.GroupId == tempGroup.GroupId).ToList().ForEach(group =>
                             {
                                 group.ImageIcon = isAnyScheduleOn ? group.IsEstiaProhibit ? "on_40_lock" : "on_40" : group.IsEstiaProhibit ? "off_40_lock" : "off_40";
                                 group.IsSchedulerTurnOn = isAnyScheduleOn;
                             });
-                            ScheduleDayWiseList.Where(c => c.IsGroupAll && !c.IsGroupHeader).ToList().ForEach(group =>
+                            ScheduleDayWiseList.Where(c => c.IsGroupAll && !c.IsGroupHeader && c.GroupId == tempGroup.GroupId).ToList().ForEach(group =>
                             {
                                 // ESTIA zONE 2  do not have icons
                                 if (group.EstiaZone != Constants.ESTIA_ZONE.ZONE_2)
@@ -227,13 +226,13 @@ namespace SmartAC.ViewModels
                                 }
                                 group.IsSchedulerTurnOn = true;
                             });
-                            // Turning any unit on always turns every group row on.
-                            ScheduleDayWiseList.Where(c => c.IsGroupAll && c.IsGroupHeader).ToList().ForEach(group =>
+                            // Turning any unit on always turns its group's rows on.
+                            ScheduleDayWiseList.Where(c => c.IsGroupAll && c.IsGroupHeader && c.GroupId == tempGroup.GroupId).ToList().ForEach(group =>
                             {
                                 group.ImageIcon = group.IsEstiaProhibit ? "on_40_lock" : "on_40";
                                 group.IsSchedulerTurnOn = true;
                             });
-                            ScheduleDayWiseList.Where(c => c.IsGroupAll && !c.IsGroupHeader).ToList().ForEach(group =>
+                            ScheduleDayWiseList.Where(c => c.IsGroupAll && !c.IsGroupHeader && c.GroupId == tempGroup.GroupId).ToList().ForEach(group =>
                             {
                                 // ESTIA zONE 2  do not have icons
                                 if (group.EstiaZone != Constants.ESTIA_ZONE.ZONE_2)
@@ -292,8 +291,8 @@ namespace SmartAC.ViewModels
 
 
         /// <summary>
-        /// Loads the customer's program settings and links each first-group program to its matching
-        /// unit header item. It then rebuilds the day list. A missing network, an empty consumer
+        /// Loads the customer's program settings and links each program to its matching unit header
+        /// item. It then rebuilds the day list. A missing network, an empty consumer
         /// id, or a response that is not a success ends with an alert and keeps the old data.
         /// </summary>
         protected virtual async Task GetDataAsync(string selectedDay)
@@ -342,9 +341,8 @@ namespace SmartAC.ViewModels
                     {
                         if (EstiaListItems != null && scheduleResponse.AcGroupProgramSettings != null && scheduleResponse.AcGroupProgramSettings.Count > 0)
                         {
-                            // Only the first group's programs are linked to a unit item. Programs
-                            // in other groups keep whatever EstiaItem they already had.
-                            foreach (var program in scheduleResponse.AcGroupProgramSettings[0].AcProgramSettingList)
+                            // Every group's programs are linked to their unit items.
+                            foreach (var program in scheduleResponse.AcGroupProgramSettings.SelectMany(g => g.AcProgramSettingList ?? new List<AcProgramSetting>()))
                             {
                                 // Only header items are matched, so zone rows of the same device
                                 // are skipped. When no unit matches, EstiaItem stays null.
@@ -873,7 +871,7 @@ namespace SmartAC.ViewModels
                     if (SelectedItemListView.IsGroupAll)
                     {
                         // need to get the count of only location section from New list, not from main list. due to it may be change after acent change event (search and sort).
-                        acList = ScheduleDayWiseList.Where(c => c.IsGroupHeader && !c.IsGroupAll).ToList();
+                        acList = ScheduleDayWiseList.Where(c => c.IsGroupHeader && !c.IsGroupAll && c.GroupId == SelectedItemListView.GroupId).ToList();
                         countAC = acList.Count;
                     }
 
