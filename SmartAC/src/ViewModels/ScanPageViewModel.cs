@@ -127,15 +127,13 @@ namespace SmartAC.ViewModels
             {
                 NavigationParameters pairedDeviceAdapterInfoParams = new NavigationParameters();
                 // The scanned string must hold at least one comma, as in "ssid,password". Only the
-                // first two parts are used, and the password goes under the key "ApPassowrd" as
-                // spelled.
+                // first two parts are passed on, under the key the result page reads.
                 var adapterInfoSsidPassword = arg.Split(',');
                 if (adapterInfoSsidPassword.Length < 2)
                 {
                     return;
                 }
-                pairedDeviceAdapterInfoParams.Add("ApSSID", adapterInfoSsidPassword[0]);
-                pairedDeviceAdapterInfoParams.Add("ApPassowrd", adapterInfoSsidPassword[1]);
+                pairedDeviceAdapterInfoParams.Add("fromscanviewResult", adapterInfoSsidPassword[0] + "," + adapterInfoSsidPassword[1]);
                 await _navigationServices.NavigateAsync("ScanResultPage", pairedDeviceAdapterInfoParams);
             });
         }
