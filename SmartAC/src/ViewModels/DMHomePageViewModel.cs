@@ -57,7 +57,7 @@ namespace SmartAC.ViewModels
                 var navigationParams = new NavigationParameters();
                 // Passes a snapshot copy of the AC groups, so later list refreshes do not change
                 // what the scheduler page got.
-                navigationParams.Add("IsScheduleSet", ACListViewModel.AcGroupList.ToList());
+                navigationParams.Add("IsScheduleSet", ACListViewModel.AcGroupList?.ToList());
                 await this._navigationService.NavigateAsync("DMSchedulerPage", navigationParams);
             }
             else
